@@ -1,0 +1,21 @@
+using UnityEngine;
+using DorvaDex.Data;
+
+/// <summary>
+/// Base for game managers: subclasses must supply the three lifecycle steps, and may override the
+/// response and save hooks, which do nothing by default.
+/// </summary>
+public abstract class AbstractManager : MonoBehaviour, IManager
+{
+    protected TManagerStatus _status;
+
+    public TManagerStatus Status { get { return _status; } }
+
+    public abstract void PreInit();
+    public abstract void Startup();
+    public abstract void Shutdown();
+
+    public virtual void OnAPIResponse(JSONObject json) { }
+
+    public virtual void AppendSaveData(JSONObject saveData) { }
+}

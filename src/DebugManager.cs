@@ -1,0 +1,9 @@
+using DorvaDex;
+
+
+/// <summary>
+/// Empty singleton holder.
+/// </summary>
+public class DebugManager : SynapseBehaviourSingleton<DebugManager>
+{   
+}

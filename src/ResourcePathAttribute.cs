@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute with no members; it carries no data of its own.
+/// </summary>
+public class ResourcePathAttribute : PropertyAttribute
+{
+}
