@@ -2,6 +2,17 @@ using UnityEngine;
 using DorvaDex.Data;
 
 /// <summary>
+/// Started comes before Initializing, so integer comparisons follow this order.
+/// </summary>
+public enum TManagerStatus
+{
+    Uninitialized,
+    Started,
+    Initializing,
+    Shutdown
+}
+
+/// <summary>
 /// Base for game managers: subclasses must supply the three lifecycle steps, and may override the
 /// response and save hooks, which do nothing by default.
 /// </summary>

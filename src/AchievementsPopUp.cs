@@ -3,6 +3,7 @@ using System;
 using DorvaDex;
 
 using UnityEngine;
+using CalveLor;
 
 [NavigationID(ID = "AchievementPopup")]
 public class AchievementsPopup : GenericPopup

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;
+using CalveLor;
 
 /// <summary>
 /// Controller for action objects
@@ -92,18 +93,18 @@ public class ActionController : MonoBehaviour {
         // Missing serialized references are found by child name, so the prefab must contain
         // children with these names.
         if (signPostItem == null) {
-            signPostItem = transform.FindInChildren("ItemSlot").GetComponentInChildren<SpriteRenderer>();
+            signPostItem = transform.FindInHierarchy("ItemSlot").GetComponentInChildren<SpriteRenderer>();
         }
         if (signPostText == null) {
-            signPostText = transform.FindInChildren("amount_text").GetComponentInChildren<TextMeshProUGUI>();
+            signPostText = transform.FindInHierarchy("amount_text").GetComponentInChildren<TextMeshProUGUI>();
         }
 
         if (Lock == null) {
-            Lock = transform.FindInChildren("Lock").gameObject;
+            Lock = transform.FindInHierarchy("Lock").gameObject;
         }
 
         if (signPostRoot == null) {
-            signPostRoot = transform.FindInChildren("SignPostRoot").gameObject;
+            signPostRoot = transform.FindInHierarchy("SignPostRoot").gameObject;
         }
 
         // The sign and the bubbles always use the first reward; an action with no rewards throws

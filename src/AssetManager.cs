@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using DorvaDex;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 
 /// <summary>
 /// Registers download bundles by numeric ID and loads assets from them, substituting serialized

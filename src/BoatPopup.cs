@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
 using TMPro;
+using CalveLor;
 
 /// <summary>
 /// Boat screen: repair building 10 with items, then sail away to reset for reset currency (item 3).
@@ -182,12 +183,12 @@ public class BoatPopup : GenericPopup
 		// Sailing with nothing to gain opens the no-coins popup instead of the reset confirmation.
 		if (Managers.Progression.GetNewResetCurrencyAmount() > 0)
 		{
-			ResetPopup popup = StaticLoadAndOpenPopup<ResetPopup>();
+			ResetPopup popup = ResourcePopup.StaticLoadAndOpenPopup<ResetPopup>();
 			popup.Initialize("", null);
 		}
 		else
 		{
-			NoCoinsPopup noCoinsPopup = StaticLoadAndOpenPopup<NoCoinsPopup>();
+			NoCoinsPopup noCoinsPopup = ResourcePopup.StaticLoadAndOpenPopup<NoCoinsPopup>();
 		}
 	}
 	

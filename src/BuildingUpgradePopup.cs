@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using DorvaDex;
 using UnityEngine.UI;
+using CalveLor;
 
 public class BuildingUpgradePopup : GenericPopup {
     public static string ResourcePath { get { return "Popups/Building Upgrade Popup"; } }

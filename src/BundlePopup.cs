@@ -39,7 +39,7 @@ public class BundlePopup : GenericPopup
     {
         base.OnEnable();
 
-        DorvaDex.SynapseBehaviourSingleton<MainHUDController>.Instance.PushCurrencyItem(MainHUDController.EElement.HardCurrency);
+        DorvaDex.SynapseBehaviourSingleton<MainHUDController>.Instance.PushCurrencyItem(ServiceItemData.ITEM_GEMS);
     }
 
     void Awake()
@@ -119,7 +119,7 @@ public class BundlePopup : GenericPopup
 
             Managers.IAP.Purchase(data.ProductID);
         }
-        else if (data.Cost > 0 && data.Cost > Managers.Item.GetNumUserItem(ServiceItemData.ITEM_ID_HARD_CURRENCY))
+        else if (data.Cost > 0 && data.Cost > Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS))
         {
             // Closed before the message so the store section opened from the callback is not
             // covered by this popup.
@@ -130,7 +130,7 @@ public class BundlePopup : GenericPopup
                 StorePopup.StaticOpenToSection(3);
             });
         }
-        else if (data.SoftCost > 0 && data.SoftCost > Managers.Item.GetNumUserItem(ServiceItemData.ITEM_ID_SOFT_CURRENCY))
+        else if (data.SoftCost > 0 && data.SoftCost > Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GOLD))
         {
             Managers.Canvas.ImmediatelyClosePopup(this);
 

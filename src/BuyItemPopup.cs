@@ -51,7 +51,7 @@ public class BuyItemPopup : GenericPopup
 
         title.text = titleTXT;
         description.text = string.Format("You require {0} for that.", data.Name);
-        cost.SetItem(ServiceItemData.ITEM_ID_SOFT_CURRENCY);
+        cost.SetItem(ServiceItemData.ITEM_GOLD);
         cost.SetValue(data.SoftCurrencyCost);
         buyButton.interactable = data.IsAffordable;
 
@@ -78,7 +78,7 @@ public class BuyItemPopup : GenericPopup
         // button was last updated.
         if (data != null && data.IsAffordable)
         {
-            Managers.Item.RemoveUserItem(ServiceItemData.ITEM_ID_SOFT_CURRENCY, data.SoftCurrencyCost);
+            Managers.Item.RemoveUserItem(ServiceItemData.ITEM_GOLD, data.SoftCurrencyCost);
             Managers.Item.AddUserItem(data.ID,1);
 
             if (onBuySuccessCallback != null)

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
+using CalveLor;
 
 /// <summary>
 /// This component manages our Canvas, which is the parent of all of our UI elements.

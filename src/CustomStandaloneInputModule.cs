@@ -5,6 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using System;
 using TMPro;
+using CalveLor;
 
 
 // Handles multiple EventSystems (i.e. one from the UI, one from UnityWebView)

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using DorvaDex;
+using CalveLor;
 
 /// <summary>
 /// Offline-earnings popup; the rewards shown are granted only when the player presses OK.
@@ -42,7 +43,7 @@ public class DoubleUpPopup : GenericPopup {
 
             // Other reward types are skipped here and also in OnThanks, so they are neither shown
             // nor granted.
-            if (data.Type == RewardType.Item) {        //We currently only support itemInfoBoxes
+            if (data.Type == ServiceRewardItemData.ERewardType.Item) {        //We currently only support itemInfoBoxes
                 ItemInfoBox box = Instantiate(itemTemplate);
                 box.transform.SetParent(itemTemplate.transform.parent);
                 box.transform.Identity();
@@ -88,7 +89,7 @@ public class DoubleUpPopup : GenericPopup {
 
         // Rewards are added to the player's items only here, when OK is pressed.
         foreach (ServiceRewardItemData data in rewards) {
-            if (data.Type == RewardType.Item) {
+            if (data.Type == ServiceRewardItemData.ERewardType.Item) {
                 Managers.Item.AddUserItem(data.ID, data.Number);
             }
         }

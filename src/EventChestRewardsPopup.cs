@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
+using CalveLor;
 
 public class EventChestRewardsPopup : GenericPopup
 {

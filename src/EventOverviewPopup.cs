@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using TMPro;
+using CalveLor;
 
 public class EventOverviewPopup : GenericPopup {
 	[SerializeField] private TextMeshProUGUI title;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using DorvaDex;
+using CalveLor;
 
 public class EventUpgradesPopup : GenericPopup
 {

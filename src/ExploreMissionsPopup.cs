@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using DorvaDex;
+using CalveLor;
 
 [NavigationID(ID = "MissionsPopup")]
 public class ExploreMissionsPopup : GenericPopup

@@ -40,7 +40,7 @@ public class FeatureLock : MonoBehaviour
     {
         Refresh();
 
-        Messenger.AddListener("MISSION_UPDATED", Refresh);
+        Messenger.AddListener("MISSION_DATA_UPDATED", Refresh);
         Messenger.AddListener("ASCENSION_UPDATED", Refresh);
     }
 
@@ -53,7 +53,7 @@ public class FeatureLock : MonoBehaviour
     {
         Refresh();
 
-        Messenger.RemoveListener("MISSION_UPDATED", Refresh);
+        Messenger.RemoveListener("MISSION_DATA_UPDATED", Refresh);
         Messenger.RemoveListener("ASCENSION_UPDATED", Refresh);
     }
 

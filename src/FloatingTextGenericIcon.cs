@@ -153,8 +153,8 @@ public class FloatingTextGenericIcon : MonoBehaviour
 	{
 		// Removes this tally from the HUD's pending coins so the gold counter can show the amount
 		// as landed.
-		ZaldatraBehaviourSingleton<MainHUDController>.Instance.floatingCoins -= tally;
-		ZaldatraBehaviourSingleton<MainHUDController>.Instance.PunchSoftIcon();
+		SynapseBehaviourSingleton<MainHUDController>.Instance.floatingCoins -= tally;
+		SynapseBehaviourSingleton<MainHUDController>.Instance.PunchSoftIcon();
 		ObjectPool.Recycle(this);
 	}
 	

@@ -1,9 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 using DorvaDex;
 using DorvaDex.Data;
+using CalveLor;
 
 /// <summary>
 /// Singleton that queues notifications and hands them one at a time to a popup component on the

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine.UI;
+using CalveLor;
 
 /// <summary>
 /// Sub-element of bubble indicator representing a generator upgrade, shows info about what it will accomplish to the generator the indicator own's

@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using CalveLor;
 
 /// <summary>
 /// The Generator List item that will be displayed in the Generator Indicator Popup.
@@ -191,7 +192,7 @@ public class GeneratorListItem : MonoBehaviour
 
         if (icon != null)
         {
-            DorvaDex.SynapseBehaviourSingleton<DorvaDex.AssetManager>.Instance.LoadSprite(generator.ImageAsset.assetName, generator.ImageAsset.assetBundleID, s => {
+            DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(generator.ImageAsset.assetName, generator.ImageAsset.assetBundleID, s => {
                 if (s != null)
                 {
                     icon.sprite = s;

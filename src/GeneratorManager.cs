@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using DorvaDex;
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 using UnityEngine;
 using DorvaDex.Utilities;
 

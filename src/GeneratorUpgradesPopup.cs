@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using DorvaDex;
+using CalveLor;
 
 /// <summary>
 /// Lists every generator upgrade in server sort order and shows only those whose boosted generators
@@ -25,7 +26,7 @@ public class GeneratorUpgradesPopup : GenericPopup
 
 	    // On first enable this runs before Start, while itemList is still empty, so that Refresh
 	    // does nothing.
-	    Messenger.AddListener("UPGRADE_DATA_UPDATED",Refresh);
+	    Messenger.AddListener("GENERATOR_DATA_UPDATED",Refresh);
 		
     	SynapseBehaviourSingleton<MainHUDController>.Instance.ShowHUDElements(MainHUDController.EElement.Popup,false);
 
@@ -36,7 +37,7 @@ public class GeneratorUpgradesPopup : GenericPopup
     {
         base.OnDisable();
 
-        Messenger.RemoveListener("UPGRADE_DATA_UPDATED", Refresh);
+        Messenger.RemoveListener("GENERATOR_DATA_UPDATED", Refresh);
     }
 
     #endregion

@@ -1,6 +1,7 @@
 using System.Collections;
 using TMPro;
 using UnityEngine;
+using DorvaDex;
 using UnityEngine.UI;
 
 /// <summary>
@@ -46,7 +47,7 @@ public class GoldLabel : MonoBehaviour
         }
 		// Coins still in flight are subtracted so the total rises as floating numbers land. The
 		// result is clamped at zero.
-		var number = Managers.Item.GetNumUserItem(itemID) - ZaldatraBehaviourSingleton<MainHUDController>.Instance.floatingCoins;
+		var number = Managers.Item.GetNumUserItem(itemID) - SynapseBehaviourSingleton<MainHUDController>.Instance.floatingCoins;
 		if (number < 0)
 		{
 			number = 0;

@@ -159,9 +159,9 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
       // here. Without rewards the action's own image is used.
       ServiceItemData serviceItemData = actionById.rewards != null ? Managers.Item.GetItemData(actionById.rewards[0].itemID) : (ServiceItemData) null;
       if (serviceItemData != null)
-        DorvaDex.ZaldatraBehaviourSingleton<AssetManager>.Instance.LoadSprite(serviceItemData.ImageAsset.assetName, serviceItemData.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.taskIcon.sprite = s));
+        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(serviceItemData.ImageAsset.assetName, serviceItemData.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.taskIcon.sprite = s));
       else
-        DorvaDex.ZaldatraBehaviourSingleton<AssetManager>.Instance.LoadSprite(actionById.image.assetName, actionById.image.assetBundleID, (System.Action<Sprite>) (s => this.taskIcon.sprite = s));
+        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(actionById.image.assetName, actionById.image.assetBundleID, (System.Action<Sprite>) (s => this.taskIcon.sprite = s));
     }
     if ((bool) (Object) taskProgressGroup)
       taskProgressGroup.SetActive(isAquired && actionById != null);
@@ -197,7 +197,7 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
     }
     else if (isAquired)
     {
-      if (DorvaDex.ZaldatraBehaviourSingleton<WorldMapController>.Instance.IsGeneratorScene)
+      if (DorvaDex.SynapseBehaviourSingleton<WorldMapController>.Instance.IsGeneratorScene)
       {
         // In generator scenes the multiplier is shown whole, e.g. 1.25 gives "+125%".
         productionModifier.text = string.Format("+{0:P0}", (object) hero.ProdMultiplier);
@@ -224,19 +224,19 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
     // Rows beyond this hero's skill count stay pooled but hidden.
     for (int index1 = index; index1 < modifiers.Count; ++index1)
       modifiers[index1].gameObject.SetActive(false);
-    if (DorvaDex.ZaldatraBehaviourSingleton<WorldMapController>.Instance.isEventScene)
+    if (DorvaDex.SynapseBehaviourSingleton<WorldMapController>.Instance.isEventScene)
     {
       taskProgressGroup.SetActive(false);
       // Inside this branch isEventScene is already true, so the current event ID is always chosen.
-      int eventId = DorvaDex.ZaldatraBehaviourSingleton<WorldMapController>.Instance.isEventScene ? Managers.Events.CurrentEventID : EventManager.VILLAGE_GENERATORS_EVENT_ID;
+      int eventId = DorvaDex.SynapseBehaviourSingleton<WorldMapController>.Instance.isEventScene ? Managers.Events.CurrentEventID : EventManager.VILLAGE_GENERATORS_EVENT_ID;
       ServiceEventData eventById = Managers.Events.GetEventByID(eventId);
       if (eventById != null)
       {
         ServiceGeneratorData assignedGenerator = eventById.GetAssignedGenerator(hero.ID);
         // The production icon shows the current location's currency; the callback assigns it when
         // the sprite finishes loading.
-        ServiceItemData itemData = Managers.Item.GetItemData(DorvaDex.ZaldatraBehaviourSingleton<WorldMapController>.Instance.CurrentLocationData.currencyItemID);
-        DorvaDex.ZaldatraBehaviourSingleton<AssetManager>.Instance.LoadSprite(itemData.ImageAsset.assetName, itemData.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.productionModifierIcon.sprite = s));
+        ServiceItemData itemData = Managers.Item.GetItemData(DorvaDex.SynapseBehaviourSingleton<WorldMapController>.Instance.CurrentLocationData.currencyItemID);
+        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(itemData.ImageAsset.assetName, itemData.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.productionModifierIcon.sprite = s));
         if ((Object) generatorName != (Object) null)
         {
           // Name and icon are shown only when the hero has a generator in this event, and are read
@@ -249,7 +249,7 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
         {
           generatorIcon.gameObject.SetActive(assignedGenerator != null);
           if (generatorIcon.gameObject.activeSelf)
-            DorvaDex.ZaldatraBehaviourSingleton<AssetManager>.Instance.LoadSprite(assignedGenerator.ImageAsset.assetName, assignedGenerator.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.generatorIcon.sprite = s));
+            DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(assignedGenerator.ImageAsset.assetName, assignedGenerator.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.generatorIcon.sprite = s));
         }
       }
     }
@@ -260,7 +260,7 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
       taskProgressGroup.SetActive(true);
       generatorName.gameObject.SetActive(false);
       generatorIcon.gameObject.SetActive(false);
-      DorvaDex.ZaldatraBehaviourSingleton<AssetManager>.Instance.LoadSprite("lightning_icon", 3000, (System.Action<Sprite>) (s => this.productionModifierIcon.sprite = s));
+      DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite("lightning_icon", 3000, (System.Action<Sprite>) (s => this.productionModifierIcon.sprite = s));
     }
   }
 

@@ -58,12 +58,12 @@ public class HeroListItem : MonoBehaviour
     if (hero.WorkerActionID > 0)
     {
       this.actionIcon.gameObject.SetActive(true);
-      this.actionIcon.sprite = DorvaDex.ZaldatraBehaviourSingleton<WorldMapController>.Instance.GetLocation(Managers.Action.GetActionByID(hero.WorkerActionID).locationID).GetLocationSprite();
+      this.actionIcon.sprite = DorvaDex.SynapseBehaviourSingleton<WorldMapController>.Instance.GetLocation(Managers.Action.GetActionByID(hero.WorkerActionID).locationID).GetLocationSprite();
     }
     else if (hero.Level > 0)
     {
       this.actionIcon.gameObject.SetActive(true);
-      DorvaDex.ZaldatraBehaviourSingleton<AssetManager>.Instance.LoadSprite("hero_blank_button", 3000, (System.Action<Sprite>) (s => this.actionIcon.sprite = s));
+      DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite("hero_blank_button", 3000, (System.Action<Sprite>) (s => this.actionIcon.sprite = s));
     }
     else
       this.actionIcon.gameObject.SetActive(false);

@@ -23,11 +23,11 @@ public class HeroWallPopup : GenericPopup
 
   protected override void OnEnable()
   {
-    DorvaDex.ZaldatraBehaviourSingleton<MainHUDController>.Instance.ShowHUDElements(MainHUDController.EElement.Popup, false);
+    DorvaDex.SynapseBehaviourSingleton<MainHUDController>.Instance.ShowHUDElements(MainHUDController.EElement.Popup, false);
     this.CreateList();
     // Auto-assign controls show only outside explore-mission builds and event scenes; without a
     // world map controller they are shown.
-    int num = Managers.App.IsExploreMissionVersion ? 0 : (DorvaDex.ZaldatraBehaviourSingleton<WorldMapController>.HasInstance ? (DorvaDex.ZaldatraBehaviourSingleton<WorldMapController>.Instance.isEventScene ? 0 : 1) : 1);
+    int num = Managers.App.IsExploreMissionVersion ? 0 : (DorvaDex.SynapseBehaviourSingleton<WorldMapController>.HasInstance ? (DorvaDex.SynapseBehaviourSingleton<WorldMapController>.Instance.isEventScene ? 0 : 1) : 1);
     this.workerAutoAssignGroup.SetActive(num != 0);
     this.workerAutoAssignCheckmark.SetActive(Managers.Action.IsAutoAssignAllowed);
     base.OnEnable();

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using DorvaDex;
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using kAnalyticsType = AnalyticsTracking.AnalyticsType;

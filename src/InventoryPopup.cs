@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CalveLor;
 
 /// <summary>
 /// Grid popup listing every visible item the user holds, padded with empty cells.

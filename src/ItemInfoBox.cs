@@ -24,7 +24,7 @@ public class ItemInfoBox : MonoBehaviour
 		
 		// This sprite may be replaced by the tier sprite below, depending on which callback
 		// finishes last.
-		DorvaDex.ZaldatraBehaviourSingleton<AssetManager>.Instance.LoadSprite(itemData.ImageAsset.assetName, itemData.ImageAsset.assetBundleID, s =>
+		DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(itemData.ImageAsset.assetName, itemData.ImageAsset.assetBundleID, s =>
 		{			
 			icon.sprite = s;
 		});

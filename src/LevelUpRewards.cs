@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using TMPro;
 using DorvaDex;
 using DorvaDex.Data;
+using CalveLor;
 
 /// <summary>
 /// Level-up overlay. A tap claims the level and spawns the reward bubbles.

@@ -5,6 +5,7 @@ using DorvaDex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using CalveLor;
 
 /// <summary>
 /// Singleton that drives the top bar, main nav bar, map and menu drawers and the event button;

@@ -126,7 +126,7 @@ public class Managers : AbstractManagers
         Messenger.AddListener("KONGREGATE_ACCOUNT_CHANGE", OnKongLogged);
     }
     
-    void OnDestory()
+    void OnDestroy()
     {
         Messenger.RemoveListener("KONGREGATE_ACCOUNT_CHANGE", OnKongLogged);
     }

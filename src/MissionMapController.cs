@@ -9,6 +9,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using CalveLor;
 
 public class MissionMapController : SynapseBehaviourSingleton<MissionMapController> {
 	[SerializeField]

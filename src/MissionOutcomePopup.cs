@@ -3,6 +3,7 @@ using TMPro;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using CalveLor;
 
 public class MissionOutcomePopup : GenericPopup
 {

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using CalveLor;
 
 /// <summary>
 /// One tab of the navigation bar; the selected state is shown only through which sprite is

@@ -7,7 +7,7 @@ using SynUnityUtils;
 #endif
 using DorvaDex;
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 using Performance;
 using TMPro;
 using UnityEngine;

@@ -2,6 +2,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
+using CalveLor;
 
 /// <summary>
 /// Confirmation step for a store purchase; the actual purchase only runs through okAction when OK
@@ -41,7 +42,7 @@ public class PurchaseConfirmationPopup : GenericPopup
 
     public void Initialize(ServiceStoreItemData storeItem, System.Action okAction, string okText="Buy")
     {
-        DorvaDex.SynapseBehaviourSingleton<MainHUDController>.Instance.PushCurrencyItem(MainHUDController.EElement.HardCurrency);
+        DorvaDex.SynapseBehaviourSingleton<MainHUDController>.Instance.PushCurrencyItem(ServiceItemData.ITEM_GEMS);
 
         if (titleLabel)
         {
@@ -60,13 +61,13 @@ public class PurchaseConfirmationPopup : GenericPopup
             }
             else if (storeItem.SoftCost > 0)
             {
-                var itemData = Managers.Item.GetItemData(ServiceItemData.ITEM_ID_SOFT_CURRENCY);
+                var itemData = Managers.Item.GetItemData(ServiceItemData.ITEM_GOLD);
                 // Large soft costs are shown in a tier unit with a matching icon; the icon arrives
                 // asynchronously, so the label is filled in the callback.
                 int tier = Managers.Item.GetItemTier(storeItem.SoftCost, itemData.NumTiers);
                 var value = Managers.Item.ConvertItemTierValue(storeItem.SoftCost, tier);
 
-                Managers.Item.AssignItemTierSprite(ServiceItemData.ITEM_ID_SOFT_CURRENCY, tier, (Sprite icon) =>
+                Managers.Item.AssignItemTierSprite(ServiceItemData.ITEM_GOLD, tier, (Sprite icon) =>
                     {
                         costLabel.Populate(value.ToString(), icon);
                     });

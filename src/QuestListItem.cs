@@ -4,6 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using TMPro;
 using DEF = GameDefinitions;
+using CalveLor;
 
 /// <summary>
 /// Quest row that reuses its task rows. Its minimum height comes from the task container, so the

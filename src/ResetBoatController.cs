@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using DorvaDex;
+using CalveLor;
 
 /// <summary>
 /// World-map boat: swaps art by repair level, walks heroes aboard, sails off and lands on the new

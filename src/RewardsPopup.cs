@@ -7,6 +7,7 @@ using DorvaDex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using CalveLor;
 
 public class RewardsPopup : GenericPopup {
 	

@@ -9,14 +9,7 @@ using System.Collections.Generic;
 using DorvaDex.Async;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-
-public enum TScreen
-{
-    None,
-    SplashScreen,
-    Home,
-    Intro, 
-}
+using CalveLor;
 
 public class ScreenManager : GameManager
 {

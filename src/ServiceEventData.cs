@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using DorvaDex;
 using DorvaDex.Data;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 
 public class ServiceEventData : ServiceData, IXPManager
 {

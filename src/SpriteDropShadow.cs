@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using CalveLor;
 
 /// <summary>
 /// Builds the shadow once; later enables reuse the existing child.

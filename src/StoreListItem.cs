@@ -132,7 +132,7 @@ public class StoreListItem : MonoBehaviour, IOptimizedScrollingElement
         else if(data.SoftCost > 0)
         {
             softCostLabel.transform.gameObject.SetActive(true);
-            softCostLabel.SetItem(ServiceItemData.ITEM_ID_SOFT_CURRENCY);
+            softCostLabel.SetItem(ServiceItemData.ITEM_GOLD);
             softCostLabel.SetValue(data.SoftCost);
             softCostCenterLabel.MarkDirty();
         }

@@ -113,7 +113,7 @@ public class StoreManager : GameManager
 		Debug.Log("IAP Purchase failed: " + message);
 		
 		var popup = ResourcePopup.StaticLoadAndOpenPopup<ConfirmationPopup>();
-		popup.Initialize("Purchase failed", "Make sure you are logged into your Google account.");
+		popup.Initialize("Purchase failed", "Make sure you are logged into your Google account.", null);
         popup.HideCancel();
 	}
 
@@ -178,7 +178,7 @@ public class StoreManager : GameManager
                         Managers.Notification.ClearNotification("storeItem:" + data.ID);
                     }
                 }
-                else if(data.SoftCost > 0 && Managers.Item.GetNumUserItem(ServiceItemData.ITEM_ID_SOFT_CURRENCY) >= data.SoftCost)
+                else if(data.SoftCost > 0 && Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GOLD) >= data.SoftCost)
                 {
                     findFreeIAPNotification = true;
                     Managers.Notification.AddNotification("storeItem:" + data.ID);

@@ -3,6 +3,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
 using System.Collections;
+using CalveLor;
 
 public class SubScene : MonoBehaviour {
 

@@ -2,6 +2,7 @@ using System;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using CalveLor;
 
 public class TownBuilding : MonoBehaviour {
     [SerializeField]
@@ -130,7 +131,7 @@ public class TownBuilding : MonoBehaviour {
             FloatingText fText = cheer.GetComponent<FloatingText>();
             fText.transform.SetParent(rewardFloatingTextTemplate.transform.parent);
             fText.transform.localPosition = Vector3.zero;
-            fText.Initialize(false);
+            fText.Initialize(false, null, 0, false);
             // The popup shows the bonus rounded to one decimal place. For example, 2.04 shows as
             // 2.0.
             fText.TallyCombatEffect((float)Math.Round(bonus, 1));

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using DorvaDex;
 using TMPro;
+using CalveLor;
 
 /// <summary>
 /// Town hub singleton: wires building menus, the doubloon counter, the hermit, the coin chest, the

@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Xml;
 using DorvaDex;
-using DorvaDex.AbstractManagers;
+using static DorvaDex.AbstractManagers;
 using DorvaDex.Data;
 using DorvaDex.MilaNex;
 using Synapse.Utils;
@@ -74,7 +74,7 @@ public class TutorialManager : GameManager
     
     public override void Startup()
     {
-        Messenger.AddListener("MISSION_UPDATED", Refresh);
+        Messenger.AddListener("MISSION_DATA_UPDATED", Refresh);
         Messenger.AddListener("ASCENSION_UPDATED", Refresh);
         
         DorvaDex.AbstractManagers.Data.LoadLocalData(tutorialFile, "tutorial");
@@ -87,7 +87,7 @@ public class TutorialManager : GameManager
         _activeTutorial = null;
         pendingTutorials.Clear();
         StopAllCoroutines();
-        Messenger.RemoveListener("MISSION_UPDATED", Refresh);
+        Messenger.RemoveListener("MISSION_DATA_UPDATED", Refresh);
         Messenger.RemoveListener("ASCENSION_UPDATED", Refresh);
         _status = TManagerStatus.Shutdown;
     }

@@ -4,6 +4,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using CalveLor;
 
 /// <summary>
 /// Shows one tutorial line: the speech balloon, optional character and dimmed background, and a

@@ -6,6 +6,7 @@ using TMPro;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using System;
+using CalveLor;
 
 /// <summary>
 /// One upgrade row: its name, boost, item costs, buy button and level pips, refreshed whenever item

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Managers;
+using static Managers;
 using UnityEngine.UI;
 
 using UnityObject = UnityEngine.Object;
@@ -115,7 +115,7 @@ public static class UtilitiesUI
 		return button;
 	}
 
-	public static void MakeForwardDragEvents(MonoBehaviour inMonoBehaviour, bool invokeWhenDrag = true)
+	public static void MakeForwardDragEvents(this MonoBehaviour inMonoBehaviour, bool invokeWhenDrag = true)
 	{
 		var scrollRect = inMonoBehaviour.GetComponentInParent<ScrollRect>();
 		if (scrollRect)
@@ -126,12 +126,12 @@ public static class UtilitiesUI
 		}
 	}
 
-	public static void MakeTooltip(GameObject inGameObject, ITooltipSource inTooltipSource, float inWait, UnityEngine.Events.UnityAction inAction = null, bool sidePos = false)
+	public static void MakeTooltip(this GameObject inGameObject, ITooltipSource inTooltipSource, float inWait = 0.5f, UnityEngine.Events.UnityAction inAction = null, bool sidePos = false)
 	{
 		MakeTooltip(inGameObject.transform, inTooltipSource, inWait, inAction, sidePos);
 	}
 
-	public static void MakeTooltip(Component inComponent, ITooltipSource inTooltipSource, float inWait, UnityEngine.Events.UnityAction inAction = null, bool sidePos = false)
+	public static void MakeTooltip(this Component inComponent, ITooltipSource inTooltipSource, float inWait = 0.5f, UnityEngine.Events.UnityAction inAction = null, bool sidePos = false)
 	{
 		// Offsets are in small units scaled by 25, e.g. the default gives 175 up.
 		Vector2 off = sidePos ? new Vector2(9.0f, -6.0f) : new Vector2(0.0f, 7.0f);

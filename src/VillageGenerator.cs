@@ -5,6 +5,7 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Serialization;
+using CalveLor;
 
 /// <summary>
 /// One building on the village screen. Shows rank art and reward progress, plays build, upgrade and

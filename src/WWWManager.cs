@@ -96,7 +96,7 @@ public class WWWManager : AbstractManager
 			if (errors != null) {
 				ErrorReporting.PushErrors(errors);
 			}
-            ErrorReporting.ReportError(ErrorReporting.Error.CONNECTION_WWW_ERROR, 0, www.error);
+            ErrorReporting.ReportError(ErrorReporting.Code.NETWORK_ERROR, 0, www.error);
         }
 
         if (www.assetBundle == null)

@@ -5,6 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DorvaDex;
 using DorvaDex.Data;
+using CalveLor;
 
 /// <summary>
 /// Card for one worker: name and level, rarity, portrait, skills, and either its current action or

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using DorvaDex;
 using UnityEngine;
 using UnityEngine.UI;
+using CalveLor;
 
 
 [NavigationID(ID = "QuestPopup")]
