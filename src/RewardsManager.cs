@@ -51,7 +51,7 @@ public class RewardsManager : GameManager {
 				reward.Number = JSONUtils.ToJSONInt(fragmentsInfoJson, fragmentsInfoJson.keys[i].ToString());
 				// The units array is rebuilt for every fragment, and each fragment's ID is looked
 				// up in "new_units" to fill its level and EP change.
-				JSONObject[] unitJSON = (JSONObject[])json.GetField("new_units").list.ToArray(typeof(JSONObject));
+				JSONObject[] unitJSON = (JSONObject[])json.GetField("new_units").list.ToArray();
 				JSONObject result = Array.Find(unitJSON, (JSONObject u) => JSONUtils.ToJSONInt(u, "unit_id") == reward.ID);
 				reward.PrevLevel = JSONUtils.ToJSONInt(result, "start_level");
 				reward.CurLevel = JSONUtils.ToJSONInt(result, "level");

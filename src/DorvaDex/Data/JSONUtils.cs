@@ -39,7 +39,7 @@ namespace DorvaDex.Data
 		/// <summary>
 		/// for JSON type convert to float
 		/// </summary>
-		public static float ToJSONFloat( this JSONObject json, string fieldName, float defaultValue )
+		public static float ToJSONFloat( this JSONObject json, string fieldName, float defaultValue = 0f )
 		{ 
 			if ( json == null )
 				return defaultValue;
@@ -82,7 +82,7 @@ namespace DorvaDex.Data
 		/// <summary>
 		/// for JSON type convert to int
 		/// </summary>
-		public static int ToJSONInt( this JSONObject json, string fieldName, int defaultValue )
+		public static int ToJSONInt( this JSONObject json, string fieldName, int defaultValue = 0 )
 		{ 
 			if ( json == null )
 				return defaultValue;
