@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 using System.Security.Cryptography;
 using System.Text; // For StringBuilder and Encoding;
