@@ -1,5 +1,4 @@
 using DorvaDex;
-using DorvaDex.Util;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

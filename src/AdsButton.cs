@@ -1,7 +1,6 @@
 using UnityEngine;
 using TMPro;
 using DorvaDex;
-using DorvaDex.Util;
 
 /// <summary>
 /// Opens the video-ad popup for boost 1 and animates the button while that boost runs.

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using CalveLor;
 
 /// <summary>
 /// Detail view for one store bundle: shows the store entry itself plus one widget per reward item,
@@ -93,7 +94,7 @@ public class BundlePopup : GenericPopup
             t.SetParent(Content);
             // Reset locals after reparenting so the clone takes the layout of Content rather than
             // its spawn transform.
-            t.DefaultLocals();
+            t.Identity();
             t.gameObject.SetActive(true);
 
             itemList.Add(t);

@@ -831,7 +831,7 @@ public class CanvasManager : GameManager
         T notification = ObjectPool.Spawn(inPrefab);
         notification.gameObject.SetActive(true);
         notification.transform.SetParent(parent);
-        notification.transform.DefaultLocals();
+        notification.transform.Identity();
 
         Vector3 worldPosition = UtilitiesUI.ViewportToWorldRespectingOverlay(parent as RectTransform, inViewportPosition);
         notification.transform.position = worldPosition;

@@ -1,6 +1,4 @@
 using System.Collections;
-using BansheeGz.BGSpline.Components;
-using MapLocate;
 using DorvaDex;
 using TMPro;
 using UnityEngine;

@@ -3,7 +3,6 @@ using DorvaDex;
 using DorvaDex.Data;
 using static DorvaDex.AbstractManagers;
 using UnityEngine;
-using DorvaDex.Utilities;
 
 public class GeneratorManager : GameManager 
 {

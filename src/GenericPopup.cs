@@ -1,19 +1,13 @@
 using System.Reflection;
 
-using Kongregate.K2.iOS.Iap;
 
-using MapLocate;
 
-using Merge;
 
 using DorvaDex;
-using DorvaDex.PopupManager;
 
 using TMPro;
 
-using UnityEngine.Assertions;
 
-using ZaldatraAPI;
 
 using UnityEngine;
 using UnityEngine.Events;

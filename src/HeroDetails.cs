@@ -1,4 +1,3 @@
-using DorvaDex.Localization;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using CalveLor;
 
 /// <summary>
 /// Side list of every hero with their current job location; rows are built once in Start and
@@ -38,7 +39,7 @@ public class HeroList : MonoBehaviour
     {
       GameObject original = Object.Instantiate<GameObject>(itemTemplate.gameObject);
       original.transform.SetParent(this.content);
-      original.transform.DefaultLocals();
+      original.transform.Identity();
       HeroListItem component = original.GetComponent<HeroListItem>();
       component.MakeTooltip((ITooltipSource) allHero);
       component.MakeForwardDragEvents();

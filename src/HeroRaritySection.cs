@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using CalveLor;
 
 /// <summary>
 /// One rarity group in the roster, reusing its rows across refreshes.
@@ -59,7 +60,7 @@ public class HeroRaritySection : MonoBehaviour
   {
     HeroDetails original = Object.Instantiate<HeroDetails>(this.sectionItemTemplate);
     original.transform.SetParent(this.content);
-    original.transform.DefaultLocals();
+    original.transform.Identity();
     original.SetData(hero);
     this.sectionList.Add(original);
   }

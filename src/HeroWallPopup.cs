@@ -1,6 +1,6 @@
-using DorvaDex.Localization;
 using System.Collections.Generic;
 using UnityEngine;
+using CalveLor;
 
 /// <summary>
 /// Roster popup: characters grouped into rarity sections in ascending rarity order.
@@ -74,7 +74,7 @@ public class HeroWallPopup : GenericPopup
   {
     GameObject original = Object.Instantiate<GameObject>(sectionItemTemplate.gameObject);
     original.transform.SetParent(this.content);
-    original.transform.DefaultLocals();
+    original.transform.Identity();
     HeroRaritySection component = original.GetComponent<HeroRaritySection>();
     component.SetData(rarity, heroes);
     this.sectionList.Add(component);

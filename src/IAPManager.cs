@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using SimpleJSON;
 using Kongregate;
 using UnityEngine;
-using UnityEngine.Analytics;
 
 /// <summary>
 /// Base for platform stores. Subclasses fill _purchaseItems and verify receipts; this class turns a

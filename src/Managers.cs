@@ -1,11 +1,9 @@
 using System;
 using Kongregate;
-using Soomla.Store;
 using UnityEngine;
 using DorvaDex;
 using DorvaDex.Data;
 using UnityEngine.SceneManagement;
-using UnityEngine.Analytics;
 
 /// <summary>
 /// Central registry of managers. Priority managers carry InitStageArg 0 to 2: App, ScreenMgr,

@@ -1,10 +1,8 @@
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 
 using DorvaDex;
-using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// In-mission HUD: enables each hero's skill button while it is ready, handles tap damage, and

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-using Syn.UI;
 using DorvaDex;
-using DorvaDex.Effects.UI;
 using DorvaDex.Data;
 
 public class MissionManager : GameManager

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DorvaDex;
 using DorvaDex.Data;
-using DorvaDex.NotificationService;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

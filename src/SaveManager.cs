@@ -1,8 +1,6 @@
 using UnityEngine;
 using DorvaDex;
 using DorvaDex.Data;
-using DorvaDex.Util;
-using DorvaDex.Async;
 
 public class SaveManager : GameManager
 {

@@ -1,10 +1,10 @@
-using HyperSkip;
 using DorvaDex;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using CalveLor;
 
 [NavigationID( ID = "StorePopup" )]
 public class StorePopup : GenericPopup {
@@ -158,7 +158,7 @@ public class StorePopup : GenericPopup {
         GameObject sectionInstance = Instantiate( template );
         sectionInstance.name = name;
         sectionInstance.transform.SetParent( content );
-        sectionInstance.transform.DefaultLocals();
+        sectionInstance.transform.Identity();
         StoreSectionItem section = sectionInstance.GetComponent<StoreSectionItem>();
         section.SetItemType( name, itemType );
         sectionList.Add( section );

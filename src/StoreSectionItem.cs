@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using CalveLor;
 
 public class StoreSectionItem : MonoBehaviour {
     [SerializeField]
@@ -62,7 +63,7 @@ public class StoreSectionItem : MonoBehaviour {
                 listItemTemplate.gameObject.SetActive( true );
                 li = Instantiate( listItemTemplate.gameObject ).GetComponent<StoreListItem>();
                 li.transform.SetParent( content );
-                li.transform.DefaultLocals();
+                li.transform.Identity();
                 itemList.Add( li );
             } else {
                 li = itemList[ i ];

@@ -6,7 +6,8 @@ using System.Xml;
 using DorvaDex;
 using static DorvaDex.AbstractManagers;
 using DorvaDex.Data;
-using DorvaDex.MilaNex;
+using static DorvaDex.MilaNex;
+using static DorvaDex.SynDebug;
 using Synapse.Utils;
 
 public class TutorialManager : GameManager

@@ -1,7 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
-using DG.Tweening.Core;
-using DG.Tweening.Plugins.Options;
 using System;
 
 using System.Reflection;
