@@ -37,6 +37,27 @@ namespace UnityEngine
         }
     }
 
+    public class RenderTexture : Texture
+    {
+        internal RenderTexture()
+        {
+        }
+
+        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
+        {
+        }
+    }
+
+    public enum RenderTextureFormat
+    {
+        ARGB32 = 0
+    }
+
+    public enum RenderTextureReadWrite
+    {
+        Default = 0
+    }
+
     public enum TextureFormat
     {
         ARGB32 = 5

@@ -18,6 +18,7 @@ namespace UnityEngine
         internal static List<Coroutine> _running = new List<Coroutine>();
 
         internal readonly MonoBehaviour _owner;
+        internal readonly IEnumerator _routine;
         readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
         object _wait;
         float _resumeAt;
@@ -27,6 +28,7 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             _owner = owner;
+            _routine = routine;
             _stack.Push(routine);
         }
 

@@ -192,11 +192,22 @@ namespace UnityEngine
             }
         }
 
+        public void StopCoroutine(IEnumerator routine)
+        {
+            foreach (Coroutine coroutine in Coroutine._running.ToArray())
+            {
+                if (ReferenceEquals(coroutine._owner, this) && coroutine._routine == routine)
+                {
+                    coroutine.Stop();
+                }
+            }
+        }
+
         public void StopAllCoroutines()
         {
             foreach (Coroutine coroutine in Coroutine._running.ToArray())
             {
-                if (coroutine._owner == this)
+                if (ReferenceEquals(coroutine._owner, this))
                 {
                     coroutine.Stop();
                 }

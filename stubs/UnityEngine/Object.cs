@@ -343,6 +343,7 @@ namespace UnityEngine
 
         static void CopyFields(object source, object target, Dictionary<Object, Object> map, int depth = 0)
         {
+            (source as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             foreach (FieldInfo f in SerializedFields(source.GetType(), true))
             {
                 object value = CopyValue(f.GetValue(source), f.FieldType, map, depth);
@@ -351,6 +352,7 @@ namespace UnityEngine
                     f.SetValue(target, value);
                 }
             }
+            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
         static object CopyValue(object value, Type declared, Dictionary<Object, Object> map, int depth)

@@ -109,7 +109,7 @@ namespace UnityEngine
         /// <summary>Moves this transform under parent (a root stays in the scene of its old root) without running scripts.</summary>
         internal void SetParentRaw(Transform parent, bool worldPositionStays)
         {
-            if (parent == _parent && (parent != null || _gameObject._scene != null))
+            if (ReferenceEquals(parent, _parent) && (parent != null || _gameObject._scene != null))
             {
                 return;
             }
@@ -159,6 +159,11 @@ namespace UnityEngine
                 }
             }
             return t;
+        }
+
+        public Transform FindChild(string name)
+        {
+            return Find(name);
         }
 
         public int GetSiblingIndex()
