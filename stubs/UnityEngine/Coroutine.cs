@@ -40,9 +40,13 @@ namespace UnityEngine
 
         bool Ready(bool endOfFrame)
         {
-            if (_done || _steppedFrame == Time.frameCount || (_wait is WaitForEndOfFrame) != endOfFrame)
+            if (_done || (_wait is WaitForEndOfFrame) != endOfFrame)
             {
                 return false;
+            }
+            if (endOfFrame || _steppedFrame == Time.frameCount)
+            {
+                return endOfFrame;
             }
             if (_wait is WaitForSeconds)
             {

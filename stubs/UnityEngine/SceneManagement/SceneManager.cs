@@ -184,7 +184,9 @@ namespace UnityEngine.SceneManagement
                 _building = null;
             }
             scene.IsLoaded = true;
-            foreach (GameObject root in scene.Roots.ToArray())
+            List<GameObject> roots = new List<GameObject>(scene.Roots);
+            roots.AddRange(_dontDestroyOnLoad.Roots);
+            foreach (GameObject root in roots)
             {
                 root.Refresh();
             }
