@@ -17,6 +17,8 @@ namespace UnityEngine
         /// <summary>Set by the player (a folder of its own; tests use a temporary one).</summary>
         public static string persistentDataPath { get; set; } = Path.Combine(Path.GetTempPath(), "unity-player");
 
+        /// <summary>The app's shipped data folder: StreamingAssets beside Assets/Resources.</summary>
+        public static string streamingAssetsPath { get { return Path.Combine(Resources.RootPath, "..", "StreamingAssets"); } }
         public static bool isPlaying { get { return true; } }
         public static bool isWebPlayer { get { return false; } }
         public static string unityVersion { get { return "5.6.0f3"; } }

@@ -58,6 +58,14 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera { get; set; }
+        public RenderMode renderMode { get; set; }
+    }
+
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
     }
 
     public sealed class CanvasGroup : Behaviour
