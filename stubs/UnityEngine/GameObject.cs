@@ -252,6 +252,11 @@ namespace UnityEngine
             {
                 return child.transform;
             }
+            if (typeof(UI.Selectable).IsAssignableFrom(type))
+            {
+                // A UI button or toggle made in the editor comes with the Image it draws with.
+                child.AddComponent(typeof(UI.Image));
+            }
             Component component = child.AddComponent(type);
             if (depth + 1 < 2)
             {

@@ -34,6 +34,7 @@ namespace UnityEngine.UI
 
     public abstract class LayoutGroup : UIBehaviour
     {
+        public RectOffset padding { get; set; } = new RectOffset();
         List<RectTransform> _rectChildren = new List<RectTransform>();
 
         /// <summary>The active children, gathered by CalculateLayoutInputHorizontal.</summary>
