@@ -164,7 +164,7 @@ public class MissionManager : GameManager
 		{
 			if( eachMission.Requirement == 0 || missionMap[eachMission.Requirement].Completed )
 			{
-				foreach( MissionNodeObstacleData eachNode in eachMission.Nodes )
+				foreach( ServiceMissionNodeData eachNode in eachMission.Nodes )
 				{
 					int ItemID = eachNode.ItemID;
 					// Each item ID appears once, in the order first met.
