@@ -1,0 +1,106 @@
+using System.Collections;
+using DorvaDex;
+using DorvaDex.Data;
+
+/// <summary>
+/// Holds the server's config values (config_data), tells which variant of the game runs, and enters
+/// the game once every manager is ready: it sets up the asset bundles and opens the Home screen.
+/// </summary>
+public class AppManager : GameManager
+{
+    /// <summary>
+    /// Only a Kongregate web build waits for the web login; this is the Android player.
+    /// </summary>
+    public static bool IsKongWebBuild { get { return false; } }
+
+    /// <summary>
+    /// Null until the first config_data arrives; each one replaces the last.
+    /// </summary>
+    private JSONObject configData;
+
+    /// <summary>
+    /// Heroes go on explore missions instead of working village actions.
+    /// </summary>
+    public bool IsExploreMissionVersion
+    {
+        get { return GetConfigInt("explore_mission_version", 0) == 1; }
+    }
+
+    public bool IsDashboardVersion
+    {
+        get { return GetConfigInt("dashboard_version", 0) == 1; }
+    }
+
+    public override void Startup()
+    {
+        _status = TManagerStatus.Started;
+        StartCoroutine(EnterGameWhenReady());
+    }
+
+    public override void Shutdown()
+    {
+        _status = TManagerStatus.Shutdown;
+    }
+
+    /// <summary>
+    /// ScreenManager refuses navigation until it has seen the managers ready, so the Home screen is
+    /// asked for until it accepts.
+    /// </summary>
+    IEnumerator EnterGameWhenReady()
+    {
+        while (!AbstractManagers.IsReady)
+            yield return null;
+
+        AssetManager.Setup();
+
+        while (!Managers.ScreenMgr.NavigateTo(TScreen.Home))
+            yield return null;
+    }
+
+    public override void OnAPIResponse(JSONObject json)
+    {
+        JSONObject config = json.GetField("config_data");
+        if (config)
+        {
+            configData = config;
+            Messenger.Broadcast("CONFIG_DATA_UPDATED");
+        }
+    }
+
+    /// <summary>
+    /// The whole config object, or null before the server sent one.
+    /// </summary>
+    public JSONObject GetConfigData()
+    {
+        return configData;
+    }
+
+    public float GetConfigFloat(string key, float defaultValue = 0f)
+    {
+        float value;
+        Config.FieldValue(key, out value, defaultValue);
+        return value;
+    }
+
+    public int GetConfigInt(string key, int defaultValue)
+    {
+        int value;
+        Config.FieldValue(key, out value, defaultValue);
+        return value;
+    }
+
+    public string GetConfigString(string key, string defaultValue)
+    {
+        string value;
+        Config.FieldValue(key, out value, defaultValue);
+        return value;
+    }
+
+    /// <summary>
+    /// Before any config arrives every value reads as its default.
+    /// </summary>
+    private JSONObject Config
+    {
+        get { return configData ?? new JSONObject(); }
+    }
+}
