@@ -2,7 +2,6 @@ namespace GooglePlayGames.BasicApi.Events
 {
     using System;
     using System.Collections.Generic;
-    using GooglePlayGames.OurUtils;
 
     /// <summary>
     /// Contains a summary of event achievements, for use in the multiplayer
