@@ -9,7 +9,6 @@ using kAnalyticsType = AnalyticsTracking.AnalyticsType;
 using kMessage = Message;
 
 #if UNITY_ANDROID
-using UnityEngine.Purchasing.Security;
 #endif
 
 public class IAPDroidManager : IAPManager, IStoreListener, IPurchaseManager

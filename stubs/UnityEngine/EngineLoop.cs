@@ -58,7 +58,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Destroys every object and forgets scenes, loaded resources, coroutines, timers, input
-        /// and recorded device calls and logged errors; time restarts. persistentDataPath and
+        /// and recorded device calls and logged errors, and the service stand-ins (Kongregate, Social,
+        /// Unity IAP, IronSource) start over; time restarts. persistentDataPath and
         /// SceneManager.SceneBuilder stay. Lets a test boot a fresh game in the same process.
         /// </summary>
         public static void Reset()
@@ -75,6 +76,10 @@ namespace UnityEngine
             Application.QuitRequested = false;
             Application.targetFrameRate = -1;
             Debug.LoggedErrors.Clear();
+            Social.Reset();
+            Purchasing.StandInBilling.Reset();
+            Kongregate.KongregateAPI.Reset();
+            IronSource.Reset();
             Time.Reset();
         }
     }
