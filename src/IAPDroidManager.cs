@@ -185,8 +185,7 @@ public class IAPDroidManager : IAPManager, IStoreListener, IPurchaseManager
         Debug.Log(string.Format("ProcessPurchase: PASS. Product: '{0}'", args.purchasedProduct.definition.id));
 
         JSONObject receiptData = new JSONObject(args.purchasedProduct.receipt);
-        string payload = JSONUtils.ToJSONString(receiptData, "Payload", string.Empty)
-                                  .Replace("\\", string.Empty);
+        string payload = JSONUtils.ToJSONString(receiptData, "Payload", string.Empty);
         JSONObject processed = new JSONObject(payload);
         
         VerifyPurchase("Droid", 
