@@ -26,6 +26,7 @@ namespace UnityEngine
         }
 
         public void SetTrigger(string name) { _parameters[name] = true; }
+        public void SetTrigger(int id) { _parameters["#" + id] = true; }
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }
         public void SetInteger(string name, int value) { _parameters[name] = value; }

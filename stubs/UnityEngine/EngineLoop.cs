@@ -73,6 +73,7 @@ namespace UnityEngine
             Input.NextFrame();
             PlayerPrefs.Forget();
             Application.OpenedURLs.Clear();
+            AndroidJavaClass.Calls.Clear();
             Application.QuitRequested = false;
             Application.targetFrameRate = -1;
             Debug.LoggedErrors.Clear();
