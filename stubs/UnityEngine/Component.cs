@@ -16,6 +16,7 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
+        public Component[] GetComponentsInChildren(Type type) { return (Component[])typeof(GameObject).GetMethod(nameof(GetComponentsInChildren), Type.EmptyTypes).MakeGenericMethod(type).Invoke(_gameObject, null); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
 

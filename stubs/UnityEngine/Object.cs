@@ -158,6 +158,11 @@ namespace UnityEngine
             return null;
         }
 
+        public static Object[] FindObjectsOfType(Type type)
+        {
+            return (Object[])typeof(Object).GetMethod(nameof(FindObjectsOfType), Type.EmptyTypes).MakeGenericMethod(type).Invoke(null, null);
+        }
+
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             List<T> found = new List<T>();
