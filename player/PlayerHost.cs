@@ -74,11 +74,14 @@ namespace Player
             return true;
         }
 
-        /// <summary>OnApplicationQuit to the game, then the server stops.</summary>
+        /// <summary>
+        /// OnApplicationQuit to the game; the requests it sends (the save) get half a second of
+        /// frames to finish before the server stops.
+        /// </summary>
         public static void Quit()
         {
             EngineLoop.SendApplicationQuit();
-            EngineLoop.RunFrame();
+            EngineLoop.RunFor(0.5f);
             Server.GameServer.Stop();
         }
 

@@ -18,7 +18,10 @@ namespace Player
         {
             ["BootLoader"] = () =>
             {
-                Root("Managers", ManagerTypes());
+                GameObject managers = Root("Managers", ManagerTypes());
+                // The quest speech popup waits hidden until a quest speaks.
+                ((TutorialPopup)typeof(QuestManager).GetField("speechPopup", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .GetValue(managers.GetComponent<QuestManager>())).gameObject.SetActive(false);
                 Root("Kongregate", typeof(KongregateGameObject), typeof(DontDestroyOnLoad));
                 Splash();
                 Root("Notifications", typeof(GameNotifications), typeof(SimpleNotificationPopup));
@@ -105,7 +108,8 @@ namespace Player
         /// <summary>The splash and init progress, shown while the managers start.</summary>
         static GameObject Splash()
         {
-            return Root("Splash", typeof(Canvas), typeof(SplashScreenController), typeof(InitProgressBar));
+            return Root("Splash", typeof(Canvas), typeof(SplashScreenController), typeof(InitProgressBar))
+                .Set<InitProgressBar>("messages", new[] { "Gathering coconuts...", "Lighting the fire..." });
         }
 
         /// <summary>An action node, named as its action's location_node, with its worker slots.</summary>

@@ -1,0 +1,51 @@
+// Boots the game through the player's code on a fresh temporary data folder, and drives it as the
+// player's typed commands do.
+using System;
+using System.IO;
+using System.Linq;
+using Player;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    public sealed class GameSession : IDisposable
+    {
+        public readonly string DataPath;
+
+        public GameSession(string dataPath = null)
+        {
+            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "castaway-test-" + Guid.NewGuid().ToString("N"));
+            PlayerHost.Boot(DataPath);
+            WaitFor(() => DorvaDex.AbstractManagers.IsReady && Managers.ScreenMgr.CurrentScreen == TScreen.Home && MainHUDController.HasInstance, 20f);
+        }
+
+        /// <summary>Runs frames until the condition holds; fails after the timeout.</summary>
+        public void WaitFor(Func<bool> condition, float timeout = 10f)
+        {
+            DateTime end = DateTime.Now.AddSeconds(timeout);
+            while (!condition())
+            {
+                if (DateTime.Now > end)
+                {
+                    throw new TimeoutException("the game did not get there in " + timeout + "s");
+                }
+                EngineLoop.RunFor(1f / EngineLoop.FrameRate);
+            }
+        }
+
+        public void Run(string command)
+        {
+            PlayerHost.Execute(command);
+        }
+
+        public string Show()
+        {
+            return PlayerHost.Show();
+        }
+
+        public void Dispose()
+        {
+            PlayerHost.Quit();
+        }
+    }
+}
