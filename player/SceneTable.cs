@@ -42,10 +42,12 @@ namespace Player
             ["WorldMap"] = () =>
             {
                 Root("Main Camera", typeof(Camera)).tag = "MainCamera";
-                GameObject town = Root("Town", typeof(TownController));
+                GameObject town = Root("Town", typeof(TownController))
+                    .Set<TownController>("buildingMenuPrefab", Resources.Load<BuildingMenu>("Prefabs/BuildingMenu"));
                 foreach (int generatorID in new[] { 1, 2, 3, 4, 51, 52 })
                 {
-                    Root("Generator " + generatorID, typeof(VillageGenerator)).Set<VillageGenerator>("generatorID", generatorID);
+                    GameObject generator = Root("Generator " + generatorID, typeof(VillageGenerator)).Set<VillageGenerator>("generatorID", generatorID);
+                    generator.Placeholder<VillageGenerator>("emptyArt").AddComponent<Animator>();
                 }
                 Root("Hut", typeof(BuildingController)).Set<BuildingController>("buildingID", 2);
                 Root("Boat", typeof(BuildingController), typeof(ResetBoatController))
@@ -73,9 +75,11 @@ namespace Player
                 {
                     navBar.Child("Tab " + i, typeof(Image), typeof(Button), typeof(NavButton));
                 }
-                hud.Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
+                hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
+                    .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
-                Root("MissionMap", typeof(MissionMapController));
+                Root("MissionMap", typeof(MissionMapController))
+                    .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },
             ["mission_beach"] = () => Root("Environment", typeof(EnvironmentController)),
         };
@@ -115,7 +119,8 @@ namespace Player
         /// <summary>An action node, named as its action's location_node, with its worker slots.</summary>
         static void ActionNode(string locationNode, int slotCount)
         {
-            GameObject node = Root(locationNode, typeof(ActionController));
+            GameObject node = Root(locationNode, typeof(ActionController))
+                .Set<ActionController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             var slots = new InteractWorkerSlot[slotCount];
             for (int i = 0; i < slotCount; i++)
             {
@@ -141,6 +146,13 @@ namespace Player
             GameObject child = Root(name, components);
             child.transform.SetParent(parent.transform, false);
             return child;
+        }
+
+        /// <summary>The placeholder object a serialized field was wired with.</summary>
+        static GameObject Placeholder<T>(this GameObject root, string field) where T : Component
+        {
+            object value = typeof(T).GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(root.GetComponent<T>());
+            return value is Component ? ((Component)value).gameObject : (GameObject)value;
         }
 
         /// <summary>
