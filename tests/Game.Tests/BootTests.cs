@@ -18,6 +18,7 @@ namespace Game.Tests
                 Assert.False(string.IsNullOrEmpty(userID));
                 Assert.Contains("screen: Home", game.Show());
                 Assert.True(TownController.HasInstance);
+                game.AssertNoErrors();
 
                 Managers.Item.AddUserItem(ServiceItemData.ITEM_GOLD, 1234);
             }

@@ -43,6 +43,12 @@ namespace Game.Tests
             return PlayerHost.Show();
         }
 
+        /// <summary>Fails with the first one when the game logged an error or an exception.</summary>
+        public void AssertNoErrors()
+        {
+            Xunit.Assert.True(Debug.LoggedErrors.Count == 0, string.Join("\n", Debug.LoggedErrors.Take(1)));
+        }
+
         public void Dispose()
         {
             PlayerHost.Quit();
