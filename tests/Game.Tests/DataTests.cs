@@ -77,4 +77,30 @@ public class DataTests
 		Assert.Throws<MessengerInternal.BroadcastException>(
 			() => Messenger<int>.Broadcast("DATA_TEST_EVENT", 6, MessengerMode.REQUIRE_LISTENER));
 	}
+
+	[Fact]
+	public void TutorialMapperReadsTutorials()
+	{
+		var doc = new System.Xml.XmlDocument();
+		doc.LoadXml("<tutorials><tutorial name=\"welcome\" id=\"3\" repeat=\"true\">"
+			+ "<line><character>Hermit</character><message>Hi</message><point_to>Town/Button</point_to><x_offset>1.5</x_offset></line>"
+			+ "<begin_req><main_level>2</main_level><item id=\"1\" amount=\"50\"/><completed_tutorial id=\"intro\"/></begin_req>"
+			+ "</tutorial></tutorials>");
+
+		Tutorial tutorial = (Tutorial)Assert.Single(new TutorialMapper().Map(doc));
+
+		Assert.Equal("welcome", tutorial.TutorialID);
+		Assert.Equal(3, tutorial.TutorialStepID);
+		Assert.True(tutorial.Repeat);
+		TutorialLine line = Assert.Single(tutorial.Lines);
+		Assert.Equal("Hi", line.Message);
+		Assert.Equal(1.5f, line.XOffset);
+		Assert.True(line.EndRequirement.WaitForPointToActivation);
+		Assert.Null(line.ConditionalRequirement);
+		Assert.Equal(2, tutorial.BeginRequirement.MainLevel);
+		Assert.Equal(-1, tutorial.BeginRequirement.HeroMin);
+		Assert.Equal(new KeyValuePair<int, int>(1, 50), Assert.Single(tutorial.BeginRequirement.Items));
+		Assert.Equal(new KeyValuePair<string, bool>("intro", true), Assert.Single(tutorial.BeginRequirement.CompletedTutorials));
+		Assert.Null(tutorial.SkipRequirement);
+	}
 }
