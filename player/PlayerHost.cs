@@ -87,7 +87,8 @@ namespace Player
 
         /// <summary>
         /// Calls the method on the active component of that type, the topmost open popup first, as a
-        /// button's persistent onClick does; arguments are converted to the parameter types.
+        /// button's persistent onClick does; arguments are converted to the parameter types (a
+        /// component by its index, see Row).
         /// </summary>
         public static void Tap(string typeName, string methodName, params string[] args)
         {
@@ -110,9 +111,19 @@ namespace Player
             MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
             object[] values = method.GetParameters()
-                .Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture))
+                .Select((p, i) => typeof(Component).IsAssignableFrom(p.ParameterType) ? Row(target, p.ParameterType, args[i])
+                    : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture))
                 .ToArray();
             method.Invoke(target, values);
+        }
+
+        /// <summary>
+        /// A component argument (a list row that its button passes, say) is given by its index among
+        /// the target's active components of that type.
+        /// </summary>
+        static Component Row(Component target, Type type, string index)
+        {
+            return target.GetComponentsInChildren(type).Where(IsActive).ElementAt(int.Parse(index, CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -131,6 +142,12 @@ namespace Player
                 {
                     ShowObject(root.transform, 0, text);
                 }
+            }
+            // The popups and the tutorial and quest speech live under the Managers object, which is
+            // kept across scenes.
+            foreach (Component popup in popups.Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<TutorialPopup>()))
+            {
+                ShowObject(popup.transform, 0, text);
             }
             return text.ToString();
         }
