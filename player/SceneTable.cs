@@ -19,9 +19,9 @@ namespace Player
             ["BootLoader"] = () =>
             {
                 GameObject managers = Root("Managers", ManagerTypes());
-                // The quest speech popup waits hidden until a quest speaks.
-                ((TutorialPopup)typeof(QuestManager).GetField("speechPopup", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .GetValue(managers.GetComponent<QuestManager>())).gameObject.SetActive(false);
+                // One popup speaks for the tutorials and the quests (hidden by TutorialManager until one
+                // speaks): the quests step a tutorial's line when it is tapped.
+                managers.Set<QuestManager>("speechPopup", managers.Placeholder<TutorialManager>("tutorialPopup").GetComponent<TutorialPopup>());
                 Root("Kongregate", typeof(KongregateGameObject), typeof(DontDestroyOnLoad));
                 Splash();
                 Root("Notifications", typeof(GameNotifications), typeof(SimpleNotificationPopup));

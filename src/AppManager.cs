@@ -4,7 +4,8 @@ using DorvaDex.Data;
 
 /// <summary>
 /// Holds the server's config values (config_data), tells which variant of the game runs, and enters
-/// the game once every manager is ready: it sets up the asset bundles and opens the Home screen.
+/// the game once every manager is ready: it sets up the asset bundles and opens the Home screen, and
+/// lets the tutorials and quests run there.
 /// </summary>
 public class AppManager : GameManager
 {
@@ -31,14 +32,25 @@ public class AppManager : GameManager
         get { return GetConfigInt("dashboard_version", 0) == 1; }
     }
 
+    /// <summary>
+    /// The quests hold from their start; they run only while the Home screen (the village and its
+    /// HUD) is up.
+    /// </summary>
+    private bool questsRunning;
+
     public override void Startup()
     {
         _status = TManagerStatus.Started;
+        Messenger.AddListener("SCREEN_NAVIGATING_AWAY", HoldQuests);
+        Messenger.AddListener("SCREEN_LOADED", OnScreenLoaded);
         StartCoroutine(EnterGameWhenReady());
     }
 
     public override void Shutdown()
     {
+        Messenger.RemoveListener("SCREEN_NAVIGATING_AWAY", HoldQuests);
+        Messenger.RemoveListener("SCREEN_LOADED", OnScreenLoaded);
+        HoldQuests();
         _status = TManagerStatus.Shutdown;
     }
 
@@ -55,6 +67,30 @@ public class AppManager : GameManager
 
         while (!Managers.ScreenMgr.NavigateTo(TScreen.Home))
             yield return null;
+
+        // The tutorials hold from their data load until the game is entered.
+        while (Managers.ScreenMgr.CurrentScreen != TScreen.Home)
+            yield return null;
+
+        Managers.Tutorial.Pause(false);
+    }
+
+    void OnScreenLoaded()
+    {
+        if (!questsRunning && Managers.ScreenMgr.CurrentScreen == TScreen.Home)
+        {
+            questsRunning = true;
+            Managers.Quests.Pause(false);
+        }
+    }
+
+    void HoldQuests()
+    {
+        if (questsRunning)
+        {
+            questsRunning = false;
+            Managers.Quests.Pause(true);
+        }
     }
 
     public override void OnAPIResponse(JSONObject json)

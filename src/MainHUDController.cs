@@ -169,7 +169,7 @@ public class MainHUDController : SynapseBehaviourSingleton<MainHUDController> {
 	}
 
 	public void SetQuestIconComplete(bool b) {
-		Animator status = questButtonRoot.GetComponentInChildren<Animator>();
+		Animator status = questButtonRoot.GetComponentInChildren<Animator>(true);
 
 		// SetBool is skipped while the quest button is hidden, so a completion flag set then is
 		// not applied.

@@ -90,13 +90,15 @@ public class QuestManager : GameManager
 	// { "user_tutorial_data": { feature_unlock} , "achievement_data": { "quest_id": "progress_rep" } }
 	public override void AppendSaveData(JSONObject saveData)
 	{
-		var featureSave = new JSONObject(JSONObject.Type.OBJECT);
+		// The key is shared with TutorialManager's completed tutorials, which are gathered first; each
+		// manager reads the other's keys too, so a key already there is not written twice.
+		var featureSave = saveData.GetField("user_tutorial_data") ?? new JSONObject(JSONObject.Type.OBJECT);
 		foreach (var feature in unlockedFeatures)
 		{
-			featureSave.AddField(feature, 1);
+			if (!featureSave.HasField(feature)) featureSave.AddField(feature, 1);
 		}
 		// Empty sections are left out of the save instead of being written as empty objects.
-		if (featureSave.numChildren > 0) saveData.AddField("user_tutorial_data", featureSave);
+		if (featureSave.numChildren > 0 && !saveData.HasField("user_tutorial_data")) saveData.AddField("user_tutorial_data", featureSave);
 
 		var progressSave = new JSONObject(JSONObject.Type.OBJECT);
 		foreach (var quest in allQuests)
