@@ -78,6 +78,8 @@ namespace Player
                 hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
+                // The achievements button: a popup button naming the popup's resource.
+                UnityEngine.Object.Instantiate(Resources.Load<GenericPopupButton>("Prefabs/AchievementsButton"), hud.transform).name = "AchievementsButton";
                 // The level-up overlay, hidden until the XP bar fills.
                 hud.Placeholder<MainHUDController>("castawayLevelBar")
                     .Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), hud.transform));
