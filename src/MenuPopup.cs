@@ -44,7 +44,7 @@ public class MenuPopup : MonoBehaviour {
 	}
 
 	public void OnTapTestIntro() {
-		Managers.ScreenMgr.NavigateTo(TScreen.Intro);
+		Managers.ScreenMgr.NavigateTo(TScreen.Intro, new ScreenManager.ScreenLoadOptions { ShowHUD = false });
 	}
 
 	public void OnTapAccount() {
