@@ -87,8 +87,7 @@ namespace Player
 
         /// <summary>
         /// Calls the method on the active component of that type, the topmost open popup first, as a
-        /// button's persistent onClick does; arguments are converted to the parameter types (a
-        /// component by its index, see Row).
+        /// button's persistent onClick does; arguments are converted to the parameter types.
         /// </summary>
         public static void Tap(string typeName, string methodName, params string[] args)
         {
@@ -110,20 +109,29 @@ namespace Player
 
             MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
-            object[] values = method.GetParameters()
-                .Select((p, i) => typeof(Component).IsAssignableFrom(p.ParameterType) ? Row(target, p.ParameterType, args[i])
-                    : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture))
-                .ToArray();
+            object[] values = method.GetParameters().Select((p, i) => Argument(p.ParameterType, args[i], target)).ToArray();
             method.Invoke(target, values);
         }
 
         /// <summary>
-        /// A component argument (a list row that its button passes, say) is given by its index among
-        /// the target's active components of that type.
+        /// A component argument, as a list entry's button passes itself, is named by its object:
+        /// "name" is the first active one (under the tapped component first), "name:n" the n-th.
         /// </summary>
-        static Component Row(Component target, Type type, string index)
+        static object Argument(Type type, string arg, Component target)
         {
-            return target.GetComponentsInChildren(type).Where(IsActive).ElementAt(int.Parse(index, CultureInfo.InvariantCulture));
+            if (!typeof(Component).IsAssignableFrom(type))
+            {
+                return type.IsEnum ? Enum.Parse(type, arg) : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+            }
+            string[] parts = arg.Split(':');
+            Component[] found = target.GetComponentsInChildren(type).Concat(UnityEngine.Object.FindObjectsOfType(type).OfType<Component>())
+                .Where(c => c.name == parts[0] && IsActive(c)).Distinct().ToArray();
+            int index = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+            if (index >= found.Length)
+            {
+                throw new InvalidOperationException("no active " + type.Name + " " + arg);
+            }
+            return found[index];
         }
 
         /// <summary>
