@@ -75,8 +75,16 @@ public class AppManager : GameManager
         Managers.Tutorial.Pause(false);
     }
 
+    /// <summary>
+    /// The HUD starts with every element hidden; the Home screen shows the village's layout.
+    /// </summary>
     void OnScreenLoaded()
     {
+        if (Managers.ScreenMgr.CurrentScreen == TScreen.Home)
+        {
+            MainHUDController.Instance.ResetHUDElements();
+        }
+
         if (!questsRunning && Managers.ScreenMgr.CurrentScreen == TScreen.Home)
         {
             questsRunning = true;
