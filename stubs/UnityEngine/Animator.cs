@@ -32,6 +32,7 @@ namespace UnityEngine
         public void SetInteger(string name, int value) { _parameters[name] = value; }
         public bool GetBool(string name) { return _parameters.TryGetValue(name, out object value) && value is bool && (bool)value; }
         public float GetFloat(string name) { return _parameters.TryGetValue(name, out object value) && value is float ? (float)value : 0f; }
+        public int GetInteger(string name) { return _parameters.TryGetValue(name, out object value) && value is int ? (int)value : 0; }
 
         public bool HasState(int layerIndex, int stateID)
         {
