@@ -109,10 +109,29 @@ namespace Player
 
             MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
-            object[] values = method.GetParameters()
-                .Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture))
-                .ToArray();
+            object[] values = method.GetParameters().Select((p, i) => Argument(p.ParameterType, args[i], target)).ToArray();
             method.Invoke(target, values);
+        }
+
+        /// <summary>
+        /// A component argument, as a list entry's button passes itself, is named by its object:
+        /// "name" is the first active one (under the tapped component first), "name:n" the n-th.
+        /// </summary>
+        static object Argument(Type type, string arg, Component target)
+        {
+            if (!typeof(Component).IsAssignableFrom(type))
+            {
+                return type.IsEnum ? Enum.Parse(type, arg) : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+            }
+            string[] parts = arg.Split(':');
+            Component[] found = target.GetComponentsInChildren(type).Concat(UnityEngine.Object.FindObjectsOfType(type).OfType<Component>())
+                .Where(c => c.name == parts[0] && IsActive(c)).Distinct().ToArray();
+            int index = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+            if (index >= found.Length)
+            {
+                throw new InvalidOperationException("no active " + type.Name + " " + arg);
+            }
+            return found[index];
         }
 
         /// <summary>
@@ -131,6 +150,12 @@ namespace Player
                 {
                     ShowObject(root.transform, 0, text);
                 }
+            }
+            // The popups and the tutorial and quest speech live under the Managers object, which is
+            // kept across scenes.
+            foreach (Component popup in popups.Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<TutorialPopup>()))
+            {
+                ShowObject(popup.transform, 0, text);
             }
             return text.ToString();
         }

@@ -19,9 +19,9 @@ namespace Player
             ["BootLoader"] = () =>
             {
                 GameObject managers = Root("Managers", ManagerTypes());
-                // The quest speech popup waits hidden until a quest speaks.
-                ((TutorialPopup)typeof(QuestManager).GetField("speechPopup", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .GetValue(managers.GetComponent<QuestManager>())).gameObject.SetActive(false);
+                // One popup speaks for the tutorials and the quests (hidden by TutorialManager until one
+                // speaks): the quests step a tutorial's line when it is tapped.
+                managers.Set<QuestManager>("speechPopup", managers.Placeholder<TutorialManager>("tutorialPopup").GetComponent<TutorialPopup>());
                 Root("Kongregate", typeof(KongregateGameObject), typeof(DontDestroyOnLoad));
                 Splash();
                 Root("Notifications", typeof(GameNotifications), typeof(SimpleNotificationPopup));
@@ -78,6 +78,11 @@ namespace Player
                 hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
+                // The achievements button: a popup button naming the popup's resource.
+                UnityEngine.Object.Instantiate(Resources.Load<GenericPopupButton>("Prefabs/AchievementsButton"), hud.transform).name = "AchievementsButton";
+                // The level-up overlay, hidden until the XP bar fills.
+                hud.Placeholder<MainHUDController>("castawayLevelBar")
+                    .Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), hud.transform));
                 Root("MissionMap", typeof(MissionMapController))
                     .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },
