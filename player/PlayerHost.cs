@@ -132,6 +132,11 @@ namespace Player
                     ShowObject(root.transform, 0, text);
                 }
             }
+            // The popups live under the canvas manager, which is kept across scenes.
+            foreach (GenericPopup popup in popups)
+            {
+                ShowObject(popup.transform, 0, text);
+            }
             return text.ToString();
         }
 

@@ -18,6 +18,8 @@ public class AppManager : GameManager
     /// </summary>
     private JSONObject configData;
 
+    private static readonly ScreenManager.ScreenLoadOptions kEnterGameOptions = new ScreenManager.ScreenLoadOptions { FlushPopups = false };
+
     /// <summary>
     /// Heroes go on explore missions instead of working village actions.
     /// </summary>
@@ -44,7 +46,8 @@ public class AppManager : GameManager
 
     /// <summary>
     /// ScreenManager refuses navigation until it has seen the managers ready, so the Home screen is
-    /// asked for until it accepts.
+    /// asked for until it accepts. The popups that the startup opened (a forced update) stay open
+    /// over it; a restart has already closed the earlier ones.
     /// </summary>
     IEnumerator EnterGameWhenReady()
     {
@@ -53,7 +56,7 @@ public class AppManager : GameManager
 
         AssetManager.Setup();
 
-        while (!Managers.ScreenMgr.NavigateTo(TScreen.Home))
+        while (!Managers.ScreenMgr.NavigateTo(TScreen.Home, kEnterGameOptions))
             yield return null;
     }
 

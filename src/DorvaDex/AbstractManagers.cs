@@ -12,8 +12,8 @@ namespace DorvaDex
 	/// WWW, Data, AssetBundles, Popup) and every [Manager] static property of the subclass: each
 	/// manager is the component of that type on this object (added when missing), or, with
 	/// CustomHookup, what the named method returns. Every property is set before any manager wakes.
-	/// Startup then runs stage by stage: the framework managers, stage 0, the platform login wait,
-	/// stage 1, stage 2, then the managers without a stage in declaration order; each stage waits
+	/// Startup then runs stage by stage: the framework managers, stage 0, the platform login wait
+	/// (the first startup only), stage 1, stage 2, then the managers without a stage in declaration order; each stage waits
 	/// until its managers report Started. IsReady follows.
 	/// </summary>
 	public abstract class AbstractManagers : MonoBehaviour
@@ -34,6 +34,7 @@ namespace DorvaDex
 		private readonly List<IManager> _frameworkManagers = new List<IManager>();
 		private readonly List<KeyValuePair<int?, IManager>> _managers = new List<KeyValuePair<int?, IManager>>();
 		private int _startedCount;
+		private bool _loginsBegun;
 
 		protected virtual bool IsWaitingForLogins { get { return false; } }
 		protected abstract string _UserID { get; }
@@ -109,13 +110,15 @@ namespace DorvaDex
 		}
 
 		/// <summary>
-		/// Shuts every manager down and stops its coroutines; IsReady keeps its value, so a restart
-		/// can still tell that the game had been running.
+		/// Shuts every manager down and stops its coroutines, but for the canvas: its popups stay on
+		/// screen while the game is down (the reconnect popup shuts the game down from its own Start,
+		/// and closes the popups itself once the server answers), and a restart does not start it
+		/// again. IsReady keeps its value, so a restart can still tell that the game had been running.
 		/// </summary>
 		public static void ForceShutdown()
 		{
 			instance.StopAllCoroutines();
-			foreach (IManager manager in instance.AllManagers())
+			foreach (IManager manager in instance.AllManagers().Where(m => !(m is CanvasManager)))
 			{
 				((MonoBehaviour)manager).StopAllCoroutines();
 				manager.Shutdown();
@@ -156,13 +159,19 @@ namespace DorvaDex
 			yield return StartStage(_frameworkManagers);
 			yield return StartStage(Stage(0));
 
+			// The platform logins belong to the run, not to one startup: the sign-in services stay
+			// signed in across a restart and report ready only once, so a restart does not wait again.
+			if (!_loginsBegun)
+			{
+				_loginsBegun = true;
 #if UNITY_ANDROID
-			BeginLogin_Android();
+				BeginLogin_Android();
 #elif UNITY_IOS
-			BeginLogin_iPhone();
+				BeginLogin_iPhone();
 #else
-			BeginLogin_Webplayer();
+				BeginLogin_Webplayer();
 #endif
+			}
 			while (IsWaitingForLogins)
 			{
 				yield return null;
@@ -182,7 +191,7 @@ namespace DorvaDex
 
 		private IEnumerator StartStage(List<IManager> stage)
 		{
-			foreach (IManager manager in stage)
+			foreach (IManager manager in stage.Where(m => m.Status != TManagerStatus.Started))
 			{
 				manager.Startup();
 			}

@@ -1,7 +1,8 @@
 // Stand-in for the game's server behind AppInfo.SynapseServerUrl: POST api.php?message=<name>&user_id=<id>
-// (the messages GameService sends, answered in GameServer.Messages.cs) and GET assets/<file>. It listens
-// on 127.0.0.1 only, reads the game's static data from data.json (embedded in this assembly) and keeps
-// accounts and saves in <dataFolder>/server-state.json, so a second start on the same folder finds them.
+// (the messages GameService sends, answered in GameServer.Messages.cs), GET assets/<file> and GET of the
+// root (the reconnect ping). It listens on 127.0.0.1 only, reads the game's static data from data.json
+// (embedded in this assembly) and keeps accounts and saves in <dataFolder>/server-state.json, so a second
+// start on the same folder finds them.
 using System;
 using System.Collections.Specialized;
 using System.Globalization;
@@ -58,6 +59,19 @@ namespace Server
         }
 
         /// <summary>
+        /// Stand-in member (not server API), for tests: a new server build goes live, as a deploy
+        /// would; the replies that follow carry its API version and the lowest client version it
+        /// takes. The next Start reads data.json again.
+        /// </summary>
+        public static void Deploy(string version, int clientVersion)
+        {
+            var data = _data.DeepClone().AsObject();
+            data["version"] = version;
+            data["client_version"] = clientVersion;
+            _data = data;
+        }
+
+        /// <summary>
         /// Requests are answered one at a time, in arrival order.
         /// </summary>
         private static void Serve(object listener)
@@ -93,6 +107,12 @@ namespace Server
                         status = 200;
                         text = asset.GetValue<string>();
                     }
+                }
+                else if (request.HttpMethod == "GET" && path == "/")
+                {
+                    // The game pings the server's root to see whether it is back (reconnect popup).
+                    status = 200;
+                    text = "ok";
                 }
                 else if (request.HttpMethod == "POST" && path.EndsWith("/api.php"))
                 {
