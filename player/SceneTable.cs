@@ -78,6 +78,11 @@ namespace Player
                 hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
+                // The menu drawer's Google Play Games button and its "rate us" button.
+                GameObject menu = hud.Placeholder<MenuPopup>("menuRoot");
+                GameObject gpg = menu.Child("GPGButton", typeof(Image), typeof(Button), typeof(GPGButton));
+                gpg.Set<GPGButton>("gpgImage", gpg.GetComponent<Image>());
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/RateButton"), menu.transform).name = "RateButton";
                 Root("MissionMap", typeof(MissionMapController))
                     .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },

@@ -1,8 +1,11 @@
 // Issue 12, account and connection: forced update and restart, lost connection, profile sync,
 // Google Play Games, notifications, analytics and experiments, the debug cheats.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json.Nodes;
 using Kongregate;
 using Server;
 using UnityEngine;
@@ -18,6 +21,20 @@ namespace Game.Tests
         {
             game.WaitFor(() => fromBefore == null);
             game.WaitFor(() => DorvaDex.AbstractManagers.IsReady && Managers.ScreenMgr.CurrentScreen == TScreen.Home && MainHUDController.HasInstance);
+        }
+
+        /// <summary>
+        /// The same Google Play player starts the game on another phone: the server makes an account
+        /// linked to that player.
+        /// </summary>
+        static string AccountOnAnotherPhone(string googlePlayID)
+        {
+            using (var http = new HttpClient())
+            {
+                var form = new FormUrlEncodedContent(new Dictionary<string, string> { { "gc_id", googlePlayID } });
+                var reply = http.PostAsync(AppInfo.SynapseServerUrl + "api.php?message=get_user_account", form).Result;
+                return (string)JsonNode.Parse(reply.Content.ReadAsStringAsync().Result)["new_user"];
+            }
         }
 
         [Fact]
@@ -90,6 +107,57 @@ namespace Game.Tests
                 game.Run("tap LostConnectionController OnRetry");
                 WaitForRestart(game, town);
                 Assert.False(Managers.Canvas.IsAnyPopupOpen());
+                game.AssertNoErrors();
+            }
+        }
+    
+
+        [Fact]
+        public void GooglePlaySignInReportsAchievementsAndProfileSyncKeepsOrSwitchesToTheLinkedAccount()
+        {
+            using (var game = new GameSession())
+            {
+                string mine = Managers.Authentication.UserID;
+                Assert.Empty(Social.Progress);
+                game.Run("tap GPGButton onTap");
+                game.WaitFor(() => game.Show().Contains("GPGButton: [onSprite]"));
+                game.Run("tap GPGButton onTap");
+                Assert.Equal(1, Social.AchievementsUIShown);
+                string other = AccountOnAnotherPhone(Social.localUser.id);
+
+                game.Run("tap MenuPopup OnTapAccount");
+                Assert.Equal(1, KongregateAPI.GetAPI().Mobile.WindowsOpened);
+                // Signing in to Kongregate restarts the game; its account request carries the Google
+                // Play id, which the server links to the other phone's account.
+                TownController town = TownController.Instance;
+                KongregateAPI.GetAPI().SimulateUserChange(7, "kong_player", "token");
+                game.WaitFor(() => Managers.Canvas.TopMostPopup is ProfileSyncPopup);
+                string show = game.Show();
+                Assert.Contains("nameLabel: \"Castaway " + mine + "\"", show);
+                Assert.Contains("nameLabel: \"Castaway " + other + "\"", show);
+                // The village level went to Google Play with the account's user data.
+                Assert.Equal(20, Social.Progress["CgkIt8SPytwCEAIQDA"]);
+
+                game.Run("tap ProfileSyncPopup OnSelectCurrentProfile");
+                WaitForRestart(game, town);
+                Assert.Equal(mine, Managers.Authentication.UserID);
+                Assert.True(Managers.Authentication.NoSync);
+
+                // Kept: another Kongregate sign-in restarts without asking.
+                town = TownController.Instance;
+                KongregateAPI.GetAPI().SimulateUserChange(8, "kong_player_2", "token2");
+                WaitForRestart(game, town);
+                Assert.False(Managers.Canvas.IsAnyPopupOpen());
+
+                // Back to a Kongregate guest: sync is on again and the restart asks again.
+                town = TownController.Instance;
+                KongregateAPI.GetAPI().SimulateUserChange(0, "Guest", null);
+                game.WaitFor(() => Managers.Canvas.TopMostPopup is ProfileSyncPopup);
+                Assert.False(Managers.Authentication.NoSync);
+                game.Run("tap ProfileSyncPopup OnSelectNewProfile");
+                WaitForRestart(game, town);
+                Assert.Equal(other, Managers.Authentication.UserID);
+                Assert.Contains("uidLabel: \"User ID: " + other + "\"", game.Show());
                 game.AssertNoErrors();
             }
         }
