@@ -117,7 +117,7 @@ namespace Player
 
         /// <summary>
         /// The screen: the current TScreen, the open popups, then the texts, images and buttons of the
-        /// active UI objects, indented by hierarchy.
+        /// active UI objects, indented by hierarchy, and the buttons that OnGUI laid out (toasts).
         /// </summary>
         public static string Show()
         {
@@ -136,6 +136,10 @@ namespace Player
             foreach (GenericPopup popup in popups)
             {
                 ShowObject(popup.transform, 0, text);
+            }
+            foreach (string label in GUILayout.Buttons)
+            {
+                text.AppendLine("gui: \"" + label.Replace("\n", " / ") + "\"");
             }
             return text.ToString();
         }

@@ -75,6 +75,8 @@ namespace Player
                 {
                     navBar.Child("Tab " + i, typeof(Image), typeof(Button), typeof(NavButton));
                 }
+                Badge(navBar.transform.GetChild(0).gameObject, "store");
+                Badge(navBar.transform.GetChild(3).gameObject, "explore");
                 hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
@@ -119,6 +121,13 @@ namespace Player
         {
             return Root("Splash", typeof(Canvas), typeof(SplashScreenController), typeof(InitProgressBar))
                 .Set<InitProgressBar>("messages", new[] { "Gathering coconuts...", "Lighting the fire..." });
+        }
+
+        /// <summary>A notification badge on the object: shown while the key is set.</summary>
+        static void Badge(GameObject parent, string key)
+        {
+            GameObject badge = parent.Child("badge", typeof(NotificationIndicator)).Set<NotificationIndicator>("notificationKey", key);
+            badge.Placeholder<NotificationIndicator>("indicator").AddComponent<TMPro.TextMeshProUGUI>().text = "!";
         }
 
         /// <summary>An action node, named as its action's location_node, with its worker slots.</summary>

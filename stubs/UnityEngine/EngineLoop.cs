@@ -13,7 +13,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: time step, scene loads, Start, Update, Invoke timers, coroutines, LateUpdate,
-        /// destroys, end-of-frame coroutines, destroys.
+        /// OnGUI, destroys, end-of-frame coroutines, destroys.
         /// </summary>
         public static void RunFrame()
         {
@@ -24,6 +24,7 @@ namespace UnityEngine
             MonoBehaviour.RunInvokes();
             Coroutine.RunWaiting(false);
             MonoBehaviour.RunLateUpdates();
+            MonoBehaviour.RunOnGUI();
             Object.RunDestroys();
             Coroutine.RunWaiting(true);
             Object.RunDestroys();
@@ -77,6 +78,7 @@ namespace UnityEngine
             Application.QuitRequested = false;
             Application.targetFrameRate = -1;
             Debug.LoggedErrors.Clear();
+            GUILayout.Buttons.Clear();
             Social.Reset();
             Purchasing.StandInBilling.Reset();
             Kongregate.KongregateAPI.Reset();

@@ -1,6 +1,7 @@
 // Stand-in for Unity's immediate-mode GUI (Unity engine): GUI, GUILayout, GUILayoutOption,
-// GUILayoutUtility, GUIStyle, TextAnchor and Gizmos. OnGUI and OnDrawGizmos are never called
-// here, so these only keep their colours; buttons are never pressed.
+// GUILayoutUtility, GUIStyle, TextAnchor and Gizmos. OnGUI runs once a frame, after LateUpdate
+// (EngineLoop); nothing is drawn, but the labels of the buttons it lays out are kept for the player's
+// show. Buttons are never pressed. OnDrawGizmos is never called.
 namespace UnityEngine
 {
     public class GUI
@@ -30,8 +31,12 @@ namespace UnityEngine
         public static GUILayoutOption ExpandWidth(bool expand) { return new GUILayoutOption(); }
         public static GUILayoutOption ExpandHeight(bool expand) { return new GUILayoutOption(); }
 
+        /// <summary>Stand-in member (not Unity API): the labels of the buttons laid out by the last OnGUI pass.</summary>
+        public static readonly System.Collections.Generic.List<string> Buttons = new System.Collections.Generic.List<string>();
+
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options)
         {
+            Buttons.Add(text);
             return false;
         }
     }

@@ -111,6 +111,12 @@ namespace UnityEngine
             RunMessage(_all.ToArray(), "LateUpdate");
         }
 
+        internal static void RunOnGUI()
+        {
+            GUILayout.Buttons.Clear();
+            RunMessage(_all.ToArray(), "OnGUI");
+        }
+
         static void RunMessage(MonoBehaviour[] all, string message)
         {
             foreach (MonoBehaviour behaviour in all)

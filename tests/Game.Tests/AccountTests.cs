@@ -161,5 +161,41 @@ namespace Game.Tests
                 game.AssertNoErrors();
             }
         }
+    
+
+        [Fact]
+        public void NotificationsShowAsBadgesAndToastsAndRemindersAreScheduledOnPauseAndQuit()
+        {
+            using (var game = new GameSession())
+            {
+                // The daily free gems can be claimed (the store polls every 2 s): the store tab has a
+                // badge; no new place to explore: the map tab has none.
+                const string storeBadge = "Tab 0: (button)\n    badge\n      indicator: \"!\"";
+                game.WaitFor(() => game.Show().Contains(storeBadge));
+                Assert.Contains("Tab 3: (button)\n    badge\n  Tab 5", game.Show());
+                Managers.Notification.ClearNotification("store");
+                Assert.DoesNotContain(storeBadge, game.Show());
+                game.WaitFor(() => game.Show().Contains(storeBadge), 3);
+
+                game.Run("tap GameNotifications TestSend");
+                game.Run("wait 0.1");
+                Assert.Contains("gui: \"Test Title 1 / Test message 1", game.Show());
+                game.Run("wait 3");
+                Assert.Contains("gui: \"Test Title 2 / Test message 2", game.Show());
+
+                EngineLoop.SendApplicationPause(true);
+                Assert.Equal(new[] { "day1", "day3" }, Reminders());
+                AndroidJavaClass.Calls.Clear();
+                EngineLoop.SendApplicationPause(false);
+                EngineLoop.SendApplicationQuit();
+                Assert.Equal(new[] { "ad_boost", "level_up", "day1", "day3" }, Reminders());
+                game.AssertNoErrors();
+            }
+        }
+
+        static string[] Reminders()
+        {
+            return AndroidJavaClass.Calls.Where(c => c.StartsWith("com.castaway.LocalNotifications.schedule(")).Select(c => c.Split('(', ',')[1]).ToArray();
+        }
     }
 }
