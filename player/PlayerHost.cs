@@ -167,6 +167,10 @@ namespace Player
             {
                 parts.Add(transform.GetComponent<Button>().interactable ? "(button)" : "(button, off)");
             }
+            if (transform.GetComponent<Toggle>() != null)
+            {
+                parts.Add(transform.GetComponent<Toggle>().isOn ? "(toggle, on)" : "(toggle, off)");
+            }
             if (parts.Count > 0 || transform.childCount > 0)
             {
                 text.AppendLine(new string(' ', depth * 2) + transform.name + (parts.Count > 0 ? ": " + string.Join(" ", parts) : ""));

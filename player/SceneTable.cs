@@ -77,7 +77,11 @@ namespace Player
                 }
                 Badge(navBar.transform.GetChild(0).gameObject, "store");
                 Badge(navBar.transform.GetChild(3).gameObject, "explore");
-                hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
+                // The map nav bar's buttons are cloned next to their template, in the bar's scroll view.
+                MapNavButton mapNavButton = UnityEngine.Object.Instantiate(Resources.Load<MapNavButton>("Prefabs/MapNavButton"), hud.Child("MapNav").Child("Viewport").Child("Content").transform);
+                mapNavButton.name = "MapNavButton";
+                mapNavButton.gameObject.SetActive(false);
+                hud.Set<MainHUDController>("mapNavButtonTemplate", mapNavButton)
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
                 // The menu drawer's Google Play Games button and its "rate us" button.
