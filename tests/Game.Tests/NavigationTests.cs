@@ -50,5 +50,75 @@ namespace Game.Tests
                 game.AssertNoErrors();
             }
         }
+    
+
+        static AudioSource[] Music()
+        {
+            return Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying && a.clip.name == "castaway_game_play").ToArray();
+        }
+
+        [Fact]
+        public void MenuMutesSoundAndMusicSettingsAndStatsShowThemAndMutingLastsToTheNextStart()
+        {
+            string dataPath;
+            using (var game = new GameSession())
+            {
+                dataPath = game.DataPath;
+                Assert.False(Music().Single().mute);
+                game.Run("tap MenuPopup ToggleMusic");
+                game.Run("tap MenuPopup ToggleSound");
+                string show = game.Show();
+                Assert.Contains("soundLabel: \"Sound Off\"", show);
+                Assert.Contains("musicLabel: \"Music Off\"", show);
+                Assert.True(Music().Single().mute);
+
+                game.Run("tap MenuPopup OnTapSettings");
+                show = game.Show();
+                Assert.Contains("soundToggle: (toggle, off)", show);
+                Assert.Contains("musicToggle: (toggle, off)", show);
+                game.Run("tap SettingsPopup OnSoundToggled True");
+                Assert.False(Managers.Audio.SoundMuted);
+                game.Run("key Escape");
+
+                game.Run("tap MenuPopup OnTapStats");
+                show = game.Show();
+                Assert.Contains("statTemplate(Clone): \"Highest level: 1\"", show);
+                Assert.Contains("statTemplate(Clone): \"Times sailed away: 0\"", show);
+                game.AssertNoErrors();
+            }
+
+            using (var game = new GameSession(dataPath))
+            {
+                Assert.True(Managers.Audio.MusicMuted);
+                Assert.False(Managers.Audio.SoundMuted);
+                Assert.True(Music().Single().mute);
+                Assert.Contains("musicLabel: \"Music Off\"", game.Show());
+            }
+        }
+    
+
+        [Fact]
+        public void RatingOffersTheStoreForFourStarsAndFeedbackBelow()
+        {
+            using (var game = new GameSession())
+            {
+                game.Run("tap GenericPopupButton OnTap");
+                Assert.Contains("description: \"How would you rate Castaway Cove so far?\"", game.Show());
+                game.Run("tap ReviewPopup OnRate3");
+                Assert.Contains("feedbackButton: \"Send feedback\" (button)", game.Show());
+                Assert.Equal(1, PlayerPrefs.GetInt("skipReview"));
+                game.Run("tap ReviewPopup OnLeaveFeedbackTapped");
+                Assert.Equal("https://support.example/feedback", Application.OpenedURLs.Last());
+                game.Run("wait 0.5");
+                Assert.False(Managers.Canvas.IsAnyPopupOpen());
+
+                game.Run("tap GenericPopupButton OnTap");
+                game.Run("tap ReviewPopup OnRate4");
+                Assert.Contains("reviewButton: \"Rate on Google Play\" (button)", game.Show());
+                game.Run("tap ReviewPopup OnReviewOnPlatformTapped");
+                Assert.Equal("https://play.google.com/store/apps/details?id=com.example.castaway", Application.OpenedURLs.Last());
+                game.AssertNoErrors();
+            }
+        }
     }
 }
