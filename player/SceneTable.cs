@@ -62,8 +62,8 @@ namespace Player
                 Root("WorldMap", typeof(WorldMapController))
                     .Set<WorldMapController>("workerInfoTemplate", Resources.Load<WorkerInfoBox>("Prefabs/WorkerInfoBox"));
             },
-            // The HUD, its UI camera, and the mission controller, which must be up whenever the
-            // back key asks whether a mission runs.
+            // The HUD, its UI camera, the debug cheats panel, and the mission controller, which must
+            // be up whenever the back key asks whether a mission runs.
             ["MainHUD"] = () =>
             {
                 Root("UI Camera", typeof(Camera))
@@ -89,6 +89,11 @@ namespace Player
                 GameObject gpg = menu.Child("GPGButton", typeof(Image), typeof(Button), typeof(GPGButton));
                 gpg.Set<GPGButton>("gpgImage", gpg.GetComponent<Image>());
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/RateButton"), menu.transform).name = "RateButton";
+                // The debug cheats panel: a toggle per cheat, cloned from its template.
+                GameObject cheats = Root("Cheats", typeof(GameCheats));
+                GameObject cheat = cheats.Child("Toggle", typeof(Image), typeof(Toggle));
+                cheat.Child("Label", typeof(Text));
+                cheats.Set<GameCheats>("toggleTemplate", cheat.GetComponent<Toggle>());
                 Root("MissionMap", typeof(MissionMapController))
                     .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },

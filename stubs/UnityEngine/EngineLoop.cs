@@ -30,11 +30,14 @@ namespace UnityEngine
             Object.RunDestroys();
         }
 
-        /// <summary>Runs frames in real time at FrameRate for that long, sleeping between frames.</summary>
+        /// <summary>
+        /// Runs frames in real time for that long, sleeping between frames: at FrameRate, or at
+        /// Application.targetFrameRate once the game sets one, as a device caps its frame rate.
+        /// </summary>
         public static void RunFor(float seconds)
         {
             Stopwatch clock = Stopwatch.StartNew();
-            double frame = 1.0 / FrameRate;
+            double frame = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : FrameRate);
             for (int i = 0; clock.Elapsed.TotalSeconds < seconds; i++)
             {
                 RunFrame();

@@ -9,6 +9,7 @@ using System.Text.Json.Nodes;
 using Kongregate;
 using Server;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -191,6 +192,74 @@ namespace Game.Tests
                 Assert.Equal(new[] { "ad_boost", "level_up", "day1", "day3" }, Reminders());
                 game.AssertNoErrors();
             }
+        }
+
+        [Fact]
+        public void AnalyticsEventsReachKongregateAndExperimentsReadTheServerVariables()
+        {
+            using (var game = new GameSession())
+            {
+                var events = KongregateAPI.GetAPI().Analytics.Events;
+                var install = events.Single(e => e.Key == "installs").Value;
+                Assert.Equal(Managers.Authentication.UserID, install["player_id"]);
+                Assert.Equal(AppInfo.CLIENT_VERSION, install["client_version"]);
+                Assert.Contains(events, e => e.Key == "nav_action" && (string)e.Value["name"] == "GetUserAccount");
+
+                EngineLoop.SendApplicationPause(true);
+                var sessionEnd = events.Last(e => e.Key == "session_end").Value;
+                Assert.Equal(Managers.Analytics.SessionID, sessionEnd["session_id"]);
+                Assert.False(string.IsNullOrEmpty(Managers.Analytics.SessionID));
+                EngineLoop.SendApplicationPause(false);
+
+                Assert.Equal(1, Managers.Experiments.getVariableInt("welcome_offer"));
+                Assert.Equal(7, Managers.Experiments.getVariableInt("no_such_variable", 7));
+                game.AssertNoErrors();
+            }
+        }
+
+        /// <summary>The cheats panel's toggle for the cheat of that name.</summary>
+        static Toggle Cheat(string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType<Toggle>().Single(t => t.GetComponentInChildren<Text>() != null && t.GetComponentInChildren<Text>().text == name);
+        }
+
+        [Fact]
+        public void CheatsFreeResetTutorialsFrameRateFreeBoatRepairAndWipingThePrefs()
+        {
+            string dataPath, first;
+            using (var game = new GameSession())
+            {
+                dataPath = game.DataPath;
+                first = Managers.Authentication.UserID;
+                Assert.Contains("Toggle(Clone): (toggle, off)\n    Label: \"AllowFreeReset\"", game.Show());
+
+                Cheat("AllowFreeReset").isOn = true;
+                game.Run("tap TownController OnTapBoat");
+                Assert.Contains("newResetCurrencyAmount: \"100\"", game.Show());
+                game.Run("tap BoatPopup OnTapRepairNoCost");
+                Assert.Equal(1, Managers.BuildingUpgrade.GetBuildingUpgrade(10).Level);
+
+                Cheat("DisableTutorials").isOn = true;
+                Assert.True(TutorialManager.disableTutorials);
+
+                Cheat("SimulatePoorFramerate").isOn = true;
+                int frame = Time.frameCount;
+                game.Run("wait 1");
+                Assert.InRange(Time.frameCount - frame, 2, 5);
+                Cheat("SimulatePoorFramerate").isOn = false;
+                Assert.Equal(-1, Application.targetFrameRate);
+                game.AssertNoErrors();
+
+                // The app quits with no PlayerPrefs left: its next start is a new player.
+                game.Run("tap GameCheats DeletePlayerPrefsAndRestart");
+                Assert.True(Application.QuitRequested);
+                Assert.False(Managers.Authentication.HasCredentials);
+                Assert.False(ResetBoatController.allowFreeReset);
+            }
+
+            // The quit saved the free repair.
+            var save = JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "server", "server-state.json")))["users"][first]["save"];
+            Assert.Equal(1, (int)save["building_upgrades_data"]["10"]);
         }
 
         static string[] Reminders()
