@@ -13,8 +13,8 @@ namespace DorvaDex
 	/// manager is the component of that type on this object (added when missing), or, with
 	/// CustomHookup, what the named method returns. Every property is set before any manager wakes.
 	/// Startup then runs stage by stage: the framework managers, stage 0, the platform login wait
-	/// (the first startup only), stage 1, stage 2, then the managers without a stage in declaration order; each stage waits
-	/// until its managers report Started. IsReady follows.
+	/// (the first startup only), stage 1, stage 2, then the managers without a stage in declaration
+	/// order; each stage waits until its managers report Started. IsReady follows.
 	/// </summary>
 	public abstract class AbstractManagers : MonoBehaviour
 	{
