@@ -136,7 +136,7 @@ namespace Player
 
         /// <summary>
         /// The screen: the current TScreen, the open popups, then the texts, images and buttons of the
-        /// active UI objects, indented by hierarchy.
+        /// active UI objects, indented by hierarchy, and the buttons that OnGUI laid out (toasts).
         /// </summary>
         public static string Show()
         {
@@ -156,6 +156,10 @@ namespace Player
             foreach (Component popup in popups.Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<TutorialPopup>()))
             {
                 ShowObject(popup.transform, 0, text);
+            }
+            foreach (string label in GUILayout.Buttons)
+            {
+                text.AppendLine("gui: \"" + label.Replace("\n", " / ") + "\"");
             }
             return text.ToString();
         }
@@ -182,6 +186,10 @@ namespace Player
             if (transform.GetComponent<Button>() != null)
             {
                 parts.Add(transform.GetComponent<Button>().interactable ? "(button)" : "(button, off)");
+            }
+            if (transform.GetComponent<Toggle>() != null)
+            {
+                parts.Add(transform.GetComponent<Toggle>().isOn ? "(toggle, on)" : "(toggle, off)");
             }
             if (parts.Count > 0 || transform.childCount > 0)
             {

@@ -62,8 +62,8 @@ namespace Player
                 Root("WorldMap", typeof(WorldMapController))
                     .Set<WorldMapController>("workerInfoTemplate", Resources.Load<WorkerInfoBox>("Prefabs/WorkerInfoBox"));
             },
-            // The HUD, its UI camera, and the mission controller, which must be up whenever the
-            // back key asks whether a mission runs.
+            // The HUD, its UI camera, the debug cheats panel, and the mission controller, which must
+            // be up whenever the back key asks whether a mission runs.
             ["MainHUD"] = () =>
             {
                 Root("UI Camera", typeof(Camera))
@@ -75,7 +75,13 @@ namespace Player
                 {
                     navBar.Child("Tab " + i, typeof(Image), typeof(Button), typeof(NavButton));
                 }
-                hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
+                Badge(navBar.transform.GetChild(0).gameObject, "store");
+                Badge(navBar.transform.GetChild(3).gameObject, "explore");
+                // The map nav bar's buttons are cloned next to their template, in the bar's scroll view.
+                MapNavButton mapNavButton = UnityEngine.Object.Instantiate(Resources.Load<MapNavButton>("Prefabs/MapNavButton"), hud.Child("MapNav").Child("Viewport").Child("Content").transform);
+                mapNavButton.name = "MapNavButton";
+                mapNavButton.gameObject.SetActive(false);
+                hud.Set<MainHUDController>("mapNavButtonTemplate", mapNavButton)
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
                 // The achievements button: a popup button naming the popup's resource.
@@ -83,6 +89,16 @@ namespace Player
                 // The level-up overlay, hidden until the XP bar fills.
                 hud.Placeholder<MainHUDController>("castawayLevelBar")
                     .Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), hud.transform));
+                // The menu drawer's Google Play Games button and its "rate us" button.
+                GameObject menu = hud.Placeholder<MenuPopup>("menuRoot");
+                GameObject gpg = menu.Child("GPGButton", typeof(Image), typeof(Button), typeof(GPGButton));
+                gpg.Set<GPGButton>("gpgImage", gpg.GetComponent<Image>());
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/RateButton"), menu.transform).name = "RateButton";
+                // The debug cheats panel: a toggle per cheat, cloned from its template.
+                GameObject cheats = Root("Cheats", typeof(GameCheats));
+                GameObject cheat = cheats.Child("Toggle", typeof(Image), typeof(Toggle));
+                cheat.Child("Label", typeof(Text));
+                cheats.Set<GameCheats>("toggleTemplate", cheat.GetComponent<Toggle>());
                 Root("MissionMap", typeof(MissionMapController))
                     .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },
@@ -119,6 +135,13 @@ namespace Player
         {
             return Root("Splash", typeof(Canvas), typeof(SplashScreenController), typeof(InitProgressBar))
                 .Set<InitProgressBar>("messages", new[] { "Gathering coconuts...", "Lighting the fire..." });
+        }
+
+        /// <summary>A notification badge on the object: shown while the key is set.</summary>
+        static void Badge(GameObject parent, string key)
+        {
+            GameObject badge = parent.Child("badge", typeof(NotificationIndicator)).Set<NotificationIndicator>("notificationKey", key);
+            badge.Placeholder<NotificationIndicator>("indicator").AddComponent<TMPro.TextMeshProUGUI>().text = "!";
         }
 
         /// <summary>An action node, named as its action's location_node, with its worker slots.</summary>

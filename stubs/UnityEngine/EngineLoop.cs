@@ -13,7 +13,7 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: time step, scene loads, Start, Update, Invoke timers, coroutines, LateUpdate,
-        /// destroys, end-of-frame coroutines, destroys.
+        /// OnGUI, destroys, end-of-frame coroutines, destroys.
         /// </summary>
         public static void RunFrame()
         {
@@ -24,16 +24,20 @@ namespace UnityEngine
             MonoBehaviour.RunInvokes();
             Coroutine.RunWaiting(false);
             MonoBehaviour.RunLateUpdates();
+            MonoBehaviour.RunOnGUI();
             Object.RunDestroys();
             Coroutine.RunWaiting(true);
             Object.RunDestroys();
         }
 
-        /// <summary>Runs frames in real time at FrameRate for that long, sleeping between frames.</summary>
+        /// <summary>
+        /// Runs frames in real time for that long, sleeping between frames: at FrameRate, or at
+        /// Application.targetFrameRate once the game sets one, as a device caps its frame rate.
+        /// </summary>
         public static void RunFor(float seconds)
         {
             Stopwatch clock = Stopwatch.StartNew();
-            double frame = 1.0 / FrameRate;
+            double frame = 1.0 / (Application.targetFrameRate > 0 ? Application.targetFrameRate : FrameRate);
             for (int i = 0; clock.Elapsed.TotalSeconds < seconds; i++)
             {
                 RunFrame();
@@ -77,6 +81,7 @@ namespace UnityEngine
             Application.QuitRequested = false;
             Application.targetFrameRate = -1;
             Debug.LoggedErrors.Clear();
+            GUILayout.Buttons.Clear();
             Social.Reset();
             Purchasing.StandInBilling.Reset();
             Kongregate.KongregateAPI.Reset();
