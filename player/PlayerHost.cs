@@ -87,20 +87,23 @@ namespace Player
 
         /// <summary>
         /// Calls the method on the active component of that type, the topmost open popup first, as a
-        /// button's persistent onClick does; arguments are converted to the parameter types.
+        /// button's persistent onClick does; "Type@Name" takes the one on the object of that name.
+        /// Arguments are converted to the parameter types.
         /// </summary>
         public static void Tap(string typeName, string methodName, params string[] args)
         {
-            Type type = FindType(typeName);
+            string[] typeAndName = typeName.Split('@');
+            Type type = FindType(typeAndName[0]);
+            Func<Component, bool> wanted = c => IsActive(c) && (typeAndName.Length == 1 || c.name == typeAndName[1]);
             Component target = null;
             GenericPopup top = Managers.Canvas != null ? Managers.Canvas.TopMostPopup : null;
             if (top != null)
             {
-                target = top.GetComponentsInChildren(type).FirstOrDefault(IsActive);
+                target = top.GetComponentsInChildren(type).FirstOrDefault(wanted);
             }
             if (target == null)
             {
-                target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(IsActive);
+                target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(wanted);
             }
             if (target == null)
             {

@@ -102,7 +102,7 @@ namespace Game.Tests
         {
             using (var game = new GameSession())
             {
-                game.Run("tap GenericPopupButton OnTap");
+                game.Run("tap GenericPopupButton@RateButton OnTap");
                 Assert.Contains("description: \"How would you rate Castaway Cove so far?\"", game.Show());
                 game.Run("tap ReviewPopup OnRate3");
                 Assert.Contains("feedbackButton: \"Send feedback\" (button)", game.Show());
@@ -112,7 +112,7 @@ namespace Game.Tests
                 game.Run("wait 0.5");
                 Assert.False(Managers.Canvas.IsAnyPopupOpen());
 
-                game.Run("tap GenericPopupButton OnTap");
+                game.Run("tap GenericPopupButton@RateButton OnTap");
                 game.Run("tap ReviewPopup OnRate4");
                 Assert.Contains("reviewButton: \"Rate on Google Play\" (button)", game.Show());
                 game.Run("tap ReviewPopup OnReviewOnPlatformTapped");

@@ -123,7 +123,7 @@ namespace Game.Tests
                 Managers.Player.UserData.LevelGained++;
                 Messenger.Broadcast("PLAYER_DATA_UPDATED");
 
-                game.Run("tap GenericPopupButton OnTap");
+                game.Run("tap GenericPopupButton@AchievementsButton OnTap");
                 game.Run("wait 0.5");
                 Assert.Contains("Achievement(Clone): [backgroundAvailable]", game.Show());
                 double gems = Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS);
