@@ -88,19 +88,25 @@ namespace Player
         /// <summary>
         /// Calls the method on the active component of that type, the topmost open popup first, as a
         /// button's persistent onClick does; arguments are converted to the parameter types.
+        /// For a list of like rows, "Type@Name:n" is the n-th (from 0) of those whose object or one of
+        /// its parents is so named; "@Name" and ":n" can each be left out.
         /// </summary>
         public static void Tap(string typeName, string methodName, params string[] args)
         {
-            Type type = FindType(typeName);
+            string[] parts = typeName.Split('@', ':');
+            Type type = FindType(parts[0]);
+            string name = typeName.Contains('@') ? parts[1] : null;
+            int index = typeName.Contains(':') ? int.Parse(parts[parts.Length - 1]) : 0;
+            Func<Component, bool> isTarget = c => IsActive(c) && (name == null || IsNamed(c.transform, name));
             Component target = null;
             GenericPopup top = Managers.Canvas != null ? Managers.Canvas.TopMostPopup : null;
             if (top != null)
             {
-                target = top.GetComponentsInChildren(type).FirstOrDefault(IsActive);
+                target = top.GetComponentsInChildren(type).Where(isTarget).ElementAtOrDefault(index);
             }
             if (target == null)
             {
-                target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(IsActive);
+                target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().Where(isTarget).ElementAtOrDefault(index);
             }
             if (target == null)
             {
@@ -113,6 +119,18 @@ namespace Player
                 .Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture))
                 .ToArray();
             method.Invoke(target, values);
+        }
+
+        static bool IsNamed(Transform transform, string name)
+        {
+            for (; transform != null; transform = transform.parent)
+            {
+                if (transform.name == name)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -131,6 +149,11 @@ namespace Player
                 {
                     ShowObject(root.transform, 0, text);
                 }
+            }
+            // The popups sit under the Managers object, which is kept across scenes.
+            foreach (GenericPopup popup in popups)
+            {
+                ShowObject(popup.transform, 0, text);
             }
             return text.ToString();
         }
