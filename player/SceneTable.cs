@@ -43,7 +43,9 @@ namespace Player
             {
                 Root("Main Camera", typeof(Camera)).tag = "MainCamera";
                 GameObject town = Root("Town", typeof(TownController))
-                    .Set<TownController>("buildingMenuPrefab", Resources.Load<BuildingMenu>("Prefabs/BuildingMenu"));
+                    .Set<TownController>("buildingMenuPrefab", Resources.Load<BuildingMenu>("Prefabs/BuildingMenu"))
+                    .Set<TownController>("adContext", "ad_chest")
+                    .Set<TownController>("ConfirmationPopup", Popup("Popups/AdConfirmPopup"));
                 foreach (int generatorID in new[] { 1, 2, 3, 4, 51, 52 })
                 {
                     GameObject generator = Root("Generator " + generatorID, typeof(VillageGenerator)).Set<VillageGenerator>("generatorID", generatorID);
@@ -78,6 +80,12 @@ namespace Player
                 hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
+                // The sand dollar and gem totals, the level bar under the root that hides it while
+                // a popup is open, and the Coconut TV button under its root.
+                hud.Placeholder<MainHUDController>("softCurrencyLabel").Set<GoldLabel>("isPlayerTotal", true);
+                hud.Placeholder<MainHUDController>("hardCurrencyRoot").AddWiredComponent<GemsLabel>();
+                hud.Placeholder<MainHUDController>("castawayLevelBar").transform.SetParent(hud.Placeholder<MainHUDController>("playerLevelRoot").transform, false);
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/AdsButton"), hud.Placeholder<MainHUDController>("adButtonRoot").transform);
                 Root("MissionMap", typeof(MissionMapController))
                     .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },
@@ -129,6 +137,14 @@ namespace Player
                     .GetComponent<InteractWorkerSlot>();
             }
             node.Set<ActionController>("workerSlots", slots);
+        }
+
+        /// <summary>A popup reference as a scene holds it: the popup's resource path.</summary>
+        static ResourcePopup Popup(string path)
+        {
+            var popup = new ResourcePopup();
+            typeof(ResourcePopup).GetField("resx", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup, path);
+            return popup;
         }
 
         static GameObject Root(string name, params Type[] components)
