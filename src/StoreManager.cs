@@ -134,6 +134,9 @@ public class StoreManager : GameManager
 		// the response arrives.
 		StartCoroutine(Service.BuyStoreItem(item_id, Managers.Save.GetSaveDataString(), response =>
 			{
+				// The client keeps its own count of sand dollars, so it pays their price itself.
+				if (response.Response.Result)
+					Managers.Item.RemoveUserItem(ServiceItemData.ITEM_GOLD, GetStoreItem(item_id).SoftCost);
 				OnBuyItem(response, callback);
 			}));
 
