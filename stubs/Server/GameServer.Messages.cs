@@ -24,6 +24,8 @@ namespace Server
                     AddGameData(reply, user);
                     break;
                 case "save_state":
+                    // The ad boost runs out by the server's clock; the client learns it here.
+                    reply["boost_data"] = Boosts(user);
                     break;
                 case "update_items":
                     reply["user_items"] = UserItems(user);
@@ -83,7 +85,8 @@ namespace Server
         /// Offline time is the time since the user was last seen (a save or the last init), split by
         /// the ad boost (boost 1, or for ever with item 102). The event variants are not sent: the
         /// regular ones already run the current event's generators (RewardsManager), so they would pay
-        /// them twice.
+        /// them twice. Only a minute or more away counts as offline (is_offline), which the game
+        /// welcomes back with its offline earnings popup.
         /// </summary>
         private static void Init(JsonObject reply, JsonObject user)
         {
@@ -96,7 +99,10 @@ namespace Server
                 long boosted = Count(user, 102) >= 1 ? away : Math.Clamp((long)Num(user["boost_end"]) - last, 0, away);
                 reply["boosted_offline_time"] = boosted;
                 reply["non_boosted_offline_time"] = away - boosted;
-                reply["is_offline"] = 1;
+                if (away >= 60)
+                {
+                    reply["is_offline"] = 1;
+                }
             }
             user["last_seen"] = now;
         }
