@@ -1,10 +1,12 @@
 using System.Collections;
+using System.Collections.Generic;
 using DorvaDex;
 using DorvaDex.Data;
 
 /// <summary>
 /// Holds the server's config values (config_data), tells which variant of the game runs, and enters
-/// the game once every manager is ready: it sets up the asset bundles and opens the Home screen.
+/// the game once every manager is ready: it sets up the asset bundles, opens the Home screen and
+/// welcomes the player back with the offline earnings.
 /// </summary>
 public class AppManager : GameManager
 {
@@ -55,6 +57,18 @@ public class AppManager : GameManager
 
         while (!Managers.ScreenMgr.NavigateTo(TScreen.Home))
             yield return null;
+
+        while (Managers.ScreenMgr.CurrentScreen != TScreen.Home)
+            yield return null;
+
+        // Welcome back: what the island made while the player was away (RewardsManager), handed
+        // over once; the popup offers to double it with an ad.
+        if (Managers.Rewards.OfflineRewards.Count > 0)
+        {
+            var rewards = new List<ServiceRewardItemData>(Managers.Rewards.OfflineRewards);
+            Managers.Rewards.OfflineRewards.Clear();
+            ResourcePopup.StaticLoadAndOpenPopup<DoubleUpPopup>().Initialize(rewards, Managers.Rewards.TotalOfflineTime);
+        }
     }
 
     public override void OnAPIResponse(JSONObject json)
