@@ -53,8 +53,20 @@ namespace Server
                 return;
             }
             _listener.Close();
-            _thread.Join();
+            // Close does not always wake a GetContext in progress, so the wait is short: the
+            // thread is a background one, and no request reaches a closed listener.
+            _thread.Join(1000);
             _listener = null;
+        }
+
+        /// <summary>
+        /// Stand-in member (not server API), for tests: changes a user's record as time passing would
+        /// (an earlier last visit, a boost or a claim longer ago). Call it with no request in flight.
+        /// </summary>
+        public static void EditUser(string userID, Action<JsonObject> edit)
+        {
+            edit(Obj(_state, "users")[userID].AsObject());
+            File.WriteAllText(_statePath, _state.ToJsonString());
         }
 
         /// <summary>
