@@ -2,7 +2,7 @@
 // player's taps. The store's sections list: Specials: Castaway Bundle (50 gems); Boosts: Energy
 // Drink (500 sand dollars), Sand Dollar Booster (20 gems); Gems: Daily Gems (free each day), Pile of
 // Gems (real money), Free Offers (offerwall). A new account holds 50 sand dollars, 20 gems, 1 refill.
-// Time passing is set up by moving the stand-in server's saved times back (EditServerState).
+// Time passing is set up by moving the stand-in server's saved times back (GameServer.EditUser).
 using System;
 using System.IO;
 using System.Linq;
@@ -38,19 +38,16 @@ namespace Game.Tests
             return state["users"][userID]["save"]["items"].AsObject();
         }
 
-        /// <summary>
-        /// Test setup: edits the player's record in the stand-in server's saved state, with the
-        /// server stopped, and starts it again on it.
-        /// </summary>
-        static void EditServerState(string dataPath, string userID, Action<JsonObject> edit)
+        /// <summary>What the fishing hut makes in a cycle, with the ad boost or without.</summary>
+        static double HutReward(bool boosted)
         {
-            string folder = Path.Combine(dataPath, "server"), path = Path.Combine(folder, "server-state.json");
-            Server.GameServer.Stop();
-            var state = JsonNode.Parse(File.ReadAllText(path));
-            edit(state["users"][userID].AsObject());
-            File.WriteAllText(path, state.ToJsonString());
-            Server.GameServer.Start(new Uri(AppInfo.SynapseServerUrl).Port, folder);
+            Managers.Boost.BoostOverride = boosted ? 1 : 0;
+            double reward = Hut.GetReward();
+            Managers.Boost.BoostOverride = null;
+            return reward;
         }
+
+        static ServiceGeneratorData Hut { get { return Managers.Generator.GeneratorList.Find(g => g.ID == 1); } }
 
         static long Now()
         {
@@ -153,7 +150,7 @@ namespace Game.Tests
                 Assert.Equal(25, Gems);
                 game.Run("tap MessagePopup OnClickExit");
 
-                EditServerState(game.DataPath, Managers.Authentication.UserID, user => user["claims"]["4"] = Now() - 86400);
+                Server.GameServer.EditUser(Managers.Authentication.UserID, user => user["claims"]["4"] = Now() - 86400);
                 game.Run("tap StoreListItem@Gems OnTap");
                 game.WaitFor(() => Gems == 30);
                 game.AssertNoErrors();
@@ -189,6 +186,108 @@ namespace Game.Tests
                 Assert.Equal(220, Gems);
                 game.AssertNoErrors();
             }
+        }
+
+        [Fact]
+        public void TheAdBoostDoublesProductionUntilItEndsAndForEverWithTheSubscription()
+        {
+            using (var game = new GameSession())
+            {
+                double reward = HutReward(false), boosted = HutReward(true);
+                Assert.True(boosted > reward);
+                // The HUD shows the Coconut TV button beside a popup; a quest's watch-ad task asks
+                // for it by message.
+                game.Run("tap MainHUDController OnTapNavStore");
+                Messenger.Broadcast("SHOW_AD_POPUP");
+                Assert.Contains("\"Watch the Coconut TV and gain 2X Sand Dollars and item production for 4 hours?\"", game.Show());
+                game.Run("tap AdConfirmPopup OnCancel");
+                game.Run("tap AdsButton OnTapAd");
+                game.Run("tap AdConfirmPopup OnOK");
+                game.WaitFor(() => Managers.Boost.GetBoostValue(Boosts.CASH_HEIST) == 1);
+                Assert.Equal(boosted, Hut.GetReward());
+                game.Run("wait 0.1");
+                Assert.Matches("timeLeftLabel: \"(4h|3h 59m)", game.Show());
+
+                Server.GameServer.EditUser(Managers.Authentication.UserID, user => user["boost_end"] = Now() - 1);
+                Managers.Save.SaveState();
+                game.WaitFor(() => Managers.Boost.GetBoostValue(Boosts.CASH_HEIST) == 0);
+                Assert.Equal(reward, Hut.GetReward());
+
+                Managers.Item.AddUserItem(102, 1);
+                Managers.Save.SaveState();
+                game.WaitFor(() => Managers.Boost.GetBoostValue(Boosts.CASH_HEIST) == 1);
+                Assert.Equal(boosted, Hut.GetReward());
+                game.Run("tap AdsButton OnTapAd");
+                Assert.Contains("\"You have a Cable Coconut Subscription and your 2X Boost is permanently active!\"", game.Show());
+                game.AssertNoErrors();
+            }
+        }
+
+        [Fact]
+        public void TheAdChestGrantsTheServersReward()
+        {
+            string dataPath, userID;
+            using (var game = new GameSession())
+            {
+                dataPath = game.DataPath;
+                userID = Managers.Authentication.UserID;
+                game.Run("tap TownController OnTapAd");
+                Assert.Contains("titleLabel: \"Ad Chest\"", game.Show());
+                game.Run("tap AdConfirmPopup OnOK");
+                game.WaitFor(() => Gems == 23);
+                Assert.Contains("Rewarded video ad_chest", IronSource.Shown);
+                game.AssertNoErrors();
+            }
+            Assert.Equal(23, (double)SavedItems(dataPath, userID)["2"]);
+        }
+
+        [Fact]
+        public void TheOfferwallOpensFromItsStoreItem()
+        {
+            using (var game = new GameSession())
+            {
+                game.Run("tap MainHUDController OnTapNavStore");
+                game.Run("tap StoreListItem@Gems:2 OnTap");
+                Assert.Equal(new[] { "Offerwall" }, IronSource.Shown);
+                game.AssertNoErrors();
+            }
+        }
+
+        [Fact]
+        public void OfflineEarningsAreSplitByTheAdBoostAndDoubledAfterAnAd()
+        {
+            string dataPath, userID;
+            using (var game = new GameSession())
+            {
+                dataPath = game.DataPath;
+                userID = Managers.Authentication.UserID;
+            }
+            double saved = (double)SavedItems(dataPath, userID)["1"], expected;
+            // Two hours away, the first under the ad boost.
+            Server.GameServer.EditUser(userID, user =>
+            {
+                user["last_seen"] = Now() - 7200;
+                user["boost_end"] = Now() - 3600;
+            });
+
+            using (var game = new GameSession(dataPath))
+            {
+                game.WaitFor(() => IsOpen<DoubleUpPopup>());
+                Assert.Contains("descript: \"Your island has been busy while you were gone!\"", game.Show());
+                double hour = 3600 / Hut.GetTime();
+                expected = hour * HutReward(true) + hour * HutReward(false);
+                double earned = SandDollars - saved;
+                Assert.InRange(earned, expected, expected * 1.01);
+
+                game.Run("tap DoubleUpPopup StartAd");
+                game.Run("wait 0.5");
+                Assert.Contains("descript: \"You got double the rewards!\"", game.Show());
+                game.Run("tap DoubleUpPopup OnThanks");
+                Assert.InRange(SandDollars - saved, 2 * earned, 2 * earned * 1.01);
+                Assert.False(IsOpen<DoubleUpPopup>());
+                game.AssertNoErrors();
+            }
+            Assert.True((double)SavedItems(dataPath, userID)["1"] >= saved + 2 * expected);
         }
     }
 }
