@@ -87,23 +87,26 @@ namespace Player
 
         /// <summary>
         /// Calls the method on the active component of that type, the topmost open popup first, as a
-        /// button's persistent onClick does; "Type@Name" takes the one on the object of that name.
-        /// Arguments are converted to the parameter types.
+        /// button's persistent onClick does; arguments are converted to the parameter types.
+        /// For a list of like rows, "Type@Name:n" is the n-th (from 0) of those whose object or one of
+        /// its parents is so named; "@Name" and ":n" can each be left out.
         /// </summary>
         public static void Tap(string typeName, string methodName, params string[] args)
         {
-            string[] typeAndName = typeName.Split('@');
-            Type type = FindType(typeAndName[0]);
-            Func<Component, bool> wanted = c => IsActive(c) && (typeAndName.Length == 1 || c.name == typeAndName[1]);
+            string[] parts = typeName.Split('@', ':');
+            Type type = FindType(parts[0]);
+            string name = typeName.Contains('@') ? parts[1] : null;
+            int index = typeName.Contains(':') ? int.Parse(parts[parts.Length - 1]) : 0;
+            Func<Component, bool> isTarget = c => IsActive(c) && (name == null || IsNamed(c.transform, name));
             Component target = null;
             GenericPopup top = Managers.Canvas != null ? Managers.Canvas.TopMostPopup : null;
             if (top != null)
             {
-                target = top.GetComponentsInChildren(type).FirstOrDefault(wanted);
+                target = top.GetComponentsInChildren(type).Where(isTarget).ElementAtOrDefault(index);
             }
             if (target == null)
             {
-                target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(wanted);
+                target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().Where(isTarget).ElementAtOrDefault(index);
             }
             if (target == null)
             {
@@ -114,6 +117,18 @@ namespace Player
                 .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
             object[] values = method.GetParameters().Select((p, i) => Argument(p.ParameterType, args[i], target)).ToArray();
             method.Invoke(target, values);
+        }
+
+        static bool IsNamed(Transform transform, string name)
+        {
+            for (; transform != null; transform = transform.parent)
+            {
+                if (transform.name == name)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>

@@ -43,7 +43,9 @@ namespace Player
             {
                 Root("Main Camera", typeof(Camera)).tag = "MainCamera";
                 GameObject town = Root("Town", typeof(TownController))
-                    .Set<TownController>("buildingMenuPrefab", Resources.Load<BuildingMenu>("Prefabs/BuildingMenu"));
+                    .Set<TownController>("buildingMenuPrefab", Resources.Load<BuildingMenu>("Prefabs/BuildingMenu"))
+                    .Set<TownController>("adContext", "ad_chest")
+                    .Set<TownController>("ConfirmationPopup", Popup("Popups/AdConfirmPopup"));
                 foreach (int generatorID in new[] { 1, 2, 3, 4, 51, 52 })
                 {
                     GameObject generator = Root("Generator " + generatorID, typeof(VillageGenerator)).Set<VillageGenerator>("generatorID", generatorID);
@@ -99,6 +101,12 @@ namespace Player
                 GameObject cheat = cheats.Child("Toggle", typeof(Image), typeof(Toggle));
                 cheat.Child("Label", typeof(Text));
                 cheats.Set<GameCheats>("toggleTemplate", cheat.GetComponent<Toggle>());
+                // The sand dollar and gem totals, the level bar under the root that hides it while
+                // a popup is open, and the Coconut TV button under its root.
+                hud.Placeholder<MainHUDController>("softCurrencyLabel").Set<GoldLabel>("isPlayerTotal", true);
+                hud.Placeholder<MainHUDController>("hardCurrencyRoot").AddWiredComponent<GemsLabel>();
+                hud.Placeholder<MainHUDController>("castawayLevelBar").transform.SetParent(hud.Placeholder<MainHUDController>("playerLevelRoot").transform, false);
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/AdsButton"), hud.Placeholder<MainHUDController>("adButtonRoot").transform);
                 Root("MissionMap", typeof(MissionMapController))
                     .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },
@@ -157,6 +165,14 @@ namespace Player
                     .GetComponent<InteractWorkerSlot>();
             }
             node.Set<ActionController>("workerSlots", slots);
+        }
+
+        /// <summary>A popup reference as a scene holds it: the popup's resource path.</summary>
+        static ResourcePopup Popup(string path)
+        {
+            var popup = new ResourcePopup();
+            typeof(ResourcePopup).GetField("resx", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(popup, path);
+            return popup;
         }
 
         static GameObject Root(string name, params Type[] components)

@@ -74,6 +74,16 @@ namespace Server
         }
 
         /// <summary>
+        /// Stand-in member (not server API), for tests: changes a user's record as time passing would
+        /// (an earlier last visit, a boost or a claim longer ago). Call it with no request in flight.
+        /// </summary>
+        public static void EditUser(string userID, Action<JsonObject> edit)
+        {
+            edit(Obj(_state, "users")[userID].AsObject());
+            File.WriteAllText(_statePath, _state.ToJsonString());
+        }
+
+        /// <summary>
         /// Requests are answered one at a time, in arrival order.
         /// </summary>
         private static void Serve(object listener)
