@@ -116,8 +116,8 @@ namespace Player
         }
 
         /// <summary>
-        /// The screen: the current TScreen, the open popups, then the texts, images and buttons of the
-        /// active UI objects, indented by hierarchy.
+        /// The screen: the current TScreen, the open popups and their contents, then the texts, images
+        /// and buttons of the active UI objects, indented by hierarchy.
         /// </summary>
         public static string Show()
         {
@@ -125,6 +125,11 @@ namespace Player
             text.AppendLine("screen: " + (Managers.ScreenMgr != null ? Managers.ScreenMgr.CurrentScreen.ToString() : "-"));
             var popups = UnityEngine.Object.FindObjectsOfType<GenericPopup>().Where(p => Managers.Canvas.IsPopupOpen(p));
             text.AppendLine("popups: " + string.Join(", ", popups.Select(p => p.GetType().Name)));
+            // The popups live under the canvas of the Managers object, which no loaded scene holds.
+            foreach (GenericPopup popup in popups)
+            {
+                ShowObject(popup.transform, 0, text);
+            }
             for (int i = 0; i < SceneManager.sceneCount; i++)
             {
                 foreach (GameObject root in SceneManager.GetSceneAt(i).GetRootGameObjects())
