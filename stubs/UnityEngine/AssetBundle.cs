@@ -2,7 +2,9 @@
 // data, so a stand-in bundle holds every asset asked of it as a blank placeholder of the type
 // asked: a GameObject is a new prefab-like object named after the asset (in no scene), a component
 // type such an object carrying that component (wired, see GameObject.AddWiredComponent), art a
-// blank asset. It holds no scenes: the player builds every scene through SceneManager.
+// blank asset. Where Assets/Resources/Bundles/<bundle name>.prefab exists, it is the shape that every
+// GameObject of that bundle shares (a copy named after the asset), as the unit models of one bundle
+// are rigged alike. It holds no scenes: the player builds every scene through SceneManager.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -31,13 +33,13 @@ namespace UnityEngine
             Object asset;
             if (!_assets.TryGetValue(name + "|" + type.FullName, out asset))
             {
-                asset = Placeholder(assetName, type);
+                asset = Placeholder(assetName, type, Resources.Load<GameObject>("Bundles/" + _name));
                 _assets[name + "|" + type.FullName] = asset;
             }
             return asset;
         }
 
-        static Object Placeholder(string name, Type type)
+        static Object Placeholder(string name, Type type, GameObject shape)
         {
             if (Resources.IsArt(type))
             {
@@ -47,7 +49,8 @@ namespace UnityEngine
             {
                 return null;
             }
-            GameObject go = new GameObject(name, null);
+            GameObject go = shape != null ? CopyTree(shape, new Dictionary<Object, Object>()) : new GameObject(name, null);
+            go._name = name;
             if (!typeof(Component).IsAssignableFrom(type))
             {
                 return go;

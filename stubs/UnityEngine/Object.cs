@@ -219,14 +219,7 @@ namespace UnityEngine
                 return copy;
             }
 
-            GameObject clone = CloneTree(source, map);
-            foreach (KeyValuePair<Object, Object> pair in map)
-            {
-                if (pair.Key is Component)
-                {
-                    CopyFields(pair.Key, pair.Value, map);
-                }
-            }
+            GameObject clone = CopyTree(source, map);
             clone._name = source._name + "(Clone)";
             if (parent != null)
             {
@@ -243,6 +236,23 @@ namespace UnityEngine
             }
             clone.Refresh();
             return map[original];
+        }
+
+        /// <summary>
+        /// A copy of the hierarchy with its serialized fields, in no scene: no script runs on it (an
+        /// asset, as AssetBundle gives). The map pairs each original with its copy.
+        /// </summary>
+        internal static GameObject CopyTree(GameObject source, Dictionary<Object, Object> map)
+        {
+            GameObject copy = CloneTree(source, map);
+            foreach (KeyValuePair<Object, Object> pair in map)
+            {
+                if (pair.Key is Component)
+                {
+                    CopyFields(pair.Key, pair.Value, map);
+                }
+            }
+            return copy;
         }
 
         static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
