@@ -44,15 +44,25 @@ namespace Player
                 Root("Main Camera", typeof(Camera)).tag = "MainCamera";
                 GameObject town = Root("Town", typeof(TownController))
                     .Set<TownController>("buildingMenuPrefab", Resources.Load<BuildingMenu>("Prefabs/BuildingMenu"));
+                // The reset's coin chest, a button with its count, waits hidden with its coins until
+                // the boat lands; the quest sign is a button.
+                GameObject coinChest = town.Placeholder<TownController>("coinChest");
+                coinChest.AddComponent<Button>();
+                town.Placeholder<TownController>("chestText").transform.SetParent(coinChest.transform, false);
+                coinChest.SetActive(false);
+                town.Placeholder<TownController>("coins").SetActive(false);
+                town.Placeholder<TownController>("questSign").AddComponent<Button>();
                 foreach (int generatorID in new[] { 1, 2, 3, 4, 51, 52 })
                 {
                     GameObject generator = Root("Generator " + generatorID, typeof(VillageGenerator)).Set<VillageGenerator>("generatorID", generatorID);
                     generator.Placeholder<VillageGenerator>("emptyArt").AddComponent<Animator>();
                 }
                 Root("Hut", typeof(BuildingController)).Set<BuildingController>("buildingID", 2);
-                Root("Boat", typeof(BuildingController), typeof(ResetBoatController))
+                // The boat lies at the town's shore; the survivors walk aboard from the beach path.
+                GameObject boat = town.Child("Boat", typeof(BuildingController), typeof(ResetBoatController))
                     .Set<BuildingController>("buildingID", 10)
                     .Set<ResetBoatController>("towncontroller", town.GetComponent<TownController>());
+                boat.Set<ResetBoatController>("pathPoints", new List<GameObject> { boat.Child("Beach Path") });
                 ActionNode("Beach", 2);
                 ActionNode("Quarry", 2);
                 foreach (int locationID in new[] { 1, 2, 3, 100 })

@@ -11,6 +11,8 @@ using System;
 /// </summary>
 public class BuildingUpgradeManager : GameManager
 {
+    private const int kBoatBuildingID = 10;
+
     // Server order, which the town keeps.
     private List<ServiceBuildingUpgradeData> allData = new List<ServiceBuildingUpgradeData>();
     // key: Building ID
@@ -28,7 +30,8 @@ public class BuildingUpgradeManager : GameManager
     }
 
     /// <summary>
-    /// The player level at which the boat can sail (the boat popup's progress bar).
+    /// The player level from which the boat can be repaired (the boat popup's progress bar fills
+    /// toward it).
     /// </summary>
     public float BoatPlayerLevelReq
     {
@@ -138,13 +141,17 @@ public class BuildingUpgradeManager : GameManager
 
     /// <summary>
     /// Each cost of the next level is its base count times CostMultiplier to the current level.
-    /// A building at its MaxLevel cannot be upgraded. Shortfalls are added to itemsNeeded as
-    /// negative counts, as GeneratorUpgradeManager does.
+    /// A building at its MaxLevel cannot be upgraded, nor the boat below BoatPlayerLevelReq.
+    /// Shortfalls are added to itemsNeeded as negative counts, as GeneratorUpgradeManager does.
     /// </summary>
     public bool CanPurchaseUpgrade(ServiceBuildingUpgradeData upgradeData, ref List<ServiceItemCost> itemsNeeded, out Action deductItems)
     {
         deductItems = null;
         if (upgradeData == null || upgradeData.Level >= upgradeData.MaxLevel)
+        {
+            return false;
+        }
+        if (upgradeData.ID == kBoatBuildingID && Managers.Player.Level < BoatPlayerLevelReq)
         {
             return false;
         }

@@ -84,9 +84,11 @@ public class PlayerLevelIndicator : MonoBehaviour
     /// </summary>
     public void SetItem (int itemID)
     {
-        this.itemID = itemID;
+        // An item without an XP track of its own (gems, while a purchase is confirmed) keeps the
+        // standard track.
+        this.itemID = Managers.Events.GetXPManager(itemID) != null ? itemID : 1;
         
-        if (itemID == 1)
+        if (this.itemID == 1)
         {
             xpManager = Managers.Progression;
 

@@ -50,11 +50,16 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 	}
 
 	/// <summary>
-	/// Action nodes are populated before their first Update, which reads their action.
+	/// Action nodes are populated before their first Update, which reads their action. The town's
+	/// ascension statue is put up once the map is in place.
 	/// </summary>
 	void Start()
 	{
 		RefreshNodes();
+		if (TownController.HasInstance)
+		{
+			TownController.Instance.CheckAscendUnlock();
+		}
 	}
 
 	#region Locations

@@ -168,6 +168,12 @@ public class WorldMapManager : GameManager
         }
         sailingWorkers = null;
         IsResetting = false;
+
+        // The doubloons of the landing may unlock the ascension statue.
+        if (TownController.HasInstance)
+        {
+            TownController.Instance.CheckAscendUnlock();
+        }
     }
 
     #endregion
