@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Player;
 using UnityEngine;
 
@@ -47,6 +48,13 @@ namespace Game.Tests
         public void AssertNoErrors()
         {
             Xunit.Assert.True(Debug.LoggedErrors.Count == 0, string.Join("\n", Debug.LoggedErrors.Take(1)));
+        }
+
+        /// <summary>The account as the stand-in server keeps it (its last save), read from the data folder.</summary>
+        public JsonNode SavedUser()
+        {
+            JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(DataPath, "server", "server-state.json")));
+            return state["users"].AsObject().First().Value;
         }
 
         public void Dispose()
