@@ -88,13 +88,13 @@ namespace Player
                 hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
-                // The level bar's level-up overlay, with its art and reward bubbles, waits hidden
-                // until a level is reached.
+                // The event button holds its label, which shows the event's time left.
+                GameObject eventLabelRoot = hud.Placeholder<MainHUDController>("eventButtonLabelRoot");
+                eventLabelRoot.transform.SetParent(hud.Placeholder<MainHUDController>("eventButtonRoot").transform, false);
+                hud.Placeholder<MainHUDController>("eventButtonLabel").transform.SetParent(eventLabelRoot.transform, false);
+                // The level bar's level-up overlay waits hidden until a level is reached.
                 GameObject levelBar = hud.Placeholder<MainHUDController>("castawayLevelBar");
-                GameObject levelUp = levelBar.Child("LevelUpOverlay", typeof(LevelUpRewards))
-                    .Set<LevelUpRewards>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
-                levelUp.Placeholder<LevelUpRewards>("root").SetActive(false);
-                levelBar.Set<PlayerLevelIndicator>("playerLevelUpOverlay", levelUp.GetComponent<LevelUpRewards>());
+                levelBar.Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), levelBar.transform));
                 Root("MissionMap", typeof(MissionMapController))
                     .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },
