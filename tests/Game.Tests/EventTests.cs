@@ -53,6 +53,9 @@ namespace Game.Tests
 
                 game.Run("tap MainHUDController OnTapEventOverview");
                 Assert.Contains("Total: \"1\"", game.Show());
+                game.Run("tap EventOverviewPopup OnTapChestInfo");
+                Assert.Contains("nameLabel: \"Captain Reed, the Navigator\"", game.Show());
+                game.Run("key Escape");
                 double gems = Gems();
                 game.Run("tap EventOverviewPopup OnTapOpen");
                 // The first chest of event_reward holds a gem.
