@@ -46,15 +46,25 @@ namespace Player
                     .Set<TownController>("buildingMenuPrefab", Resources.Load<BuildingMenu>("Prefabs/BuildingMenu"))
                     .Set<TownController>("adContext", "ad_chest")
                     .Set<TownController>("ConfirmationPopup", Popup("Popups/AdConfirmPopup"));
+                // The reset's coin chest, a button with its count, waits hidden with its coins until
+                // the boat lands; the quest sign is a button.
+                GameObject coinChest = town.Placeholder<TownController>("coinChest");
+                coinChest.AddComponent<Button>();
+                town.Placeholder<TownController>("chestText").transform.SetParent(coinChest.transform, false);
+                coinChest.SetActive(false);
+                town.Placeholder<TownController>("coins").SetActive(false);
+                town.Placeholder<TownController>("questSign").AddComponent<Button>();
                 foreach (int generatorID in new[] { 1, 2, 3, 4, 51, 52 })
                 {
                     GameObject generator = Root("Generator " + generatorID, typeof(VillageGenerator)).Set<VillageGenerator>("generatorID", generatorID);
                     generator.Placeholder<VillageGenerator>("emptyArt").AddComponent<Animator>();
                 }
                 Root("Hut", typeof(BuildingController)).Set<BuildingController>("buildingID", 2);
-                Root("Boat", typeof(BuildingController), typeof(ResetBoatController))
+                // The boat lies at the town's shore; the survivors walk aboard from the beach path.
+                GameObject boat = town.Child("Boat", typeof(BuildingController), typeof(ResetBoatController))
                     .Set<BuildingController>("buildingID", 10)
                     .Set<ResetBoatController>("towncontroller", town.GetComponent<TownController>());
+                boat.Set<ResetBoatController>("pathPoints", new List<GameObject> { boat.Child("Beach Path") });
                 ActionNode("Beach", 2);
                 ActionNode("Quarry", 2);
                 foreach (int locationID in new[] { 1, 2, 3, 100 })
@@ -88,9 +98,6 @@ namespace Player
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
                 // The achievements button: a popup button naming the popup's resource.
                 UnityEngine.Object.Instantiate(Resources.Load<GenericPopupButton>("Prefabs/AchievementsButton"), hud.transform).name = "AchievementsButton";
-                // The level-up overlay, hidden until the XP bar fills.
-                hud.Placeholder<MainHUDController>("castawayLevelBar")
-                    .Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), hud.transform));
                 // The menu drawer's Google Play Games button and its "rate us" button.
                 GameObject menu = hud.Placeholder<MenuPopup>("menuRoot");
                 GameObject gpg = menu.Child("GPGButton", typeof(Image), typeof(Button), typeof(GPGButton));
@@ -107,6 +114,13 @@ namespace Player
                 hud.Placeholder<MainHUDController>("hardCurrencyRoot").AddWiredComponent<GemsLabel>();
                 hud.Placeholder<MainHUDController>("castawayLevelBar").transform.SetParent(hud.Placeholder<MainHUDController>("playerLevelRoot").transform, false);
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/AdsButton"), hud.Placeholder<MainHUDController>("adButtonRoot").transform);
+                // The event button holds its label, which shows the event's time left.
+                GameObject eventLabelRoot = hud.Placeholder<MainHUDController>("eventButtonLabelRoot");
+                eventLabelRoot.transform.SetParent(hud.Placeholder<MainHUDController>("eventButtonRoot").transform, false);
+                hud.Placeholder<MainHUDController>("eventButtonLabel").transform.SetParent(eventLabelRoot.transform, false);
+                // The level bar's level-up overlay waits hidden until a level is reached.
+                GameObject levelBar = hud.Placeholder<MainHUDController>("castawayLevelBar");
+                levelBar.Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), levelBar.transform));
                 Root("MissionMap", typeof(MissionMapController))
                     .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
             },

@@ -235,9 +235,9 @@ namespace Game.Tests
 
                 Cheat("AllowFreeReset").isOn = true;
                 game.Run("tap TownController OnTapBoat");
-                Assert.Contains("newResetCurrencyAmount: \"100\"", game.Show());
                 game.Run("tap BoatPopup OnTapRepairNoCost");
                 Assert.Equal(1, Managers.BuildingUpgrade.GetBuildingUpgrade(10).Level);
+                Assert.Contains("NewDoubloons\n      Amount: \"100\"", game.Show());
 
                 Cheat("DisableTutorials").isOn = true;
                 Assert.True(TutorialManager.disableTutorials);
