@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -39,7 +40,8 @@ namespace Player
         /// </summary>
         public static bool Execute(string line)
         {
-            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // A quoted part keeps its spaces: tap ActionController@Beach OnSelectWorkerSlot "Slot 0".
+            string[] words = Regex.Matches(line, "(?:\"[^\"]*\"|\\S)+").Select(m => m.Value.Replace("\"", "")).ToArray();
             if (words.Length == 0)
             {
                 return true;
@@ -87,20 +89,25 @@ namespace Player
 
         /// <summary>
         /// Calls the method on the active component of that type, the topmost open popup first, as a
-        /// button's persistent onClick does; arguments are converted to the parameter types.
+        /// button's persistent onClick does; arguments are converted to the parameter types. The
+        /// type may name its object, "Type@Name" (the object or one of its parents is so named), and a
+        /// component argument names the object that carries it, in the target's hierarchy (as a scene
+        /// wires a button's argument).
         /// </summary>
         public static void Tap(string typeName, string methodName, params string[] args)
         {
-            Type type = FindType(typeName);
+            string[] typeAndObject = typeName.Split('@');
+            Type type = FindType(typeAndObject[0]);
+            Func<Component, bool> isTarget = c => IsActive(c) && (typeAndObject.Length == 1 || IsNamed(c.transform, typeAndObject[1]));
             Component target = null;
             GenericPopup top = Managers.Canvas != null ? Managers.Canvas.TopMostPopup : null;
             if (top != null)
             {
-                target = top.GetComponentsInChildren(type).FirstOrDefault(IsActive);
+                target = top.GetComponentsInChildren(type).FirstOrDefault(isTarget);
             }
             if (target == null)
             {
-                target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(IsActive);
+                target = UnityEngine.Object.FindObjectsOfType(type).OfType<Component>().FirstOrDefault(isTarget);
             }
             if (target == null)
             {
@@ -110,9 +117,23 @@ namespace Player
             MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
             object[] values = method.GetParameters()
-                .Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture))
+                .Select((p, i) => typeof(Component).IsAssignableFrom(p.ParameterType)
+                    ? target.GetComponentsInChildren(p.ParameterType).First(c => c.name == args[i])
+                    : p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture))
                 .ToArray();
             method.Invoke(target, values);
+        }
+
+        static bool IsNamed(Transform transform, string name)
+        {
+            for (; transform != null; transform = transform.parent)
+            {
+                if (transform.name == name)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         /// <summary>
@@ -131,6 +152,11 @@ namespace Player
                 {
                     ShowObject(root.transform, 0, text);
                 }
+            }
+            // The popups live under the canvas manager, which is kept across scenes.
+            foreach (GenericPopup popup in popups)
+            {
+                ShowObject(popup.transform, 0, text);
             }
             return text.ToString();
         }
