@@ -2,7 +2,9 @@
 // data, so a stand-in bundle holds every asset asked of it as a blank placeholder of the type
 // asked: a GameObject is a new prefab-like object named after the asset (in no scene), a component
 // type such an object carrying that component (wired, see GameObject.AddWiredComponent), art a
-// blank asset. It holds no scenes: the player builds every scene through SceneManager.
+// blank asset. A GameObject whose code walks its inside (a hero's model) is the prefab file
+// Assets/Resources/Bundles/<asset name>.prefab where there is one. It holds no scenes: the player
+// builds every scene through SceneManager.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -46,6 +48,10 @@ namespace UnityEngine
             if (type != typeof(GameObject) && type != typeof(Object) && !typeof(Component).IsAssignableFrom(type))
             {
                 return null;
+            }
+            if (!typeof(Component).IsAssignableFrom(type) && Resources.Load<GameObject>("Bundles/" + name) != null)
+            {
+                return Resources.Load<GameObject>("Bundles/" + name);
             }
             GameObject go = new GameObject(name, null);
             if (!typeof(Component).IsAssignableFrom(type))
