@@ -59,8 +59,10 @@ namespace Player
                 {
                     Root("Location " + locationID, typeof(WorldMapLocation)).Set<WorldMapLocation>("locationID", locationID);
                 }
-                Root("WorldMap", typeof(WorldMapController))
+                GameObject map = Root("WorldMap", typeof(WorldMapController))
                     .Set<WorldMapController>("workerInfoTemplate", Resources.Load<WorkerInfoBox>("Prefabs/WorkerInfoBox"));
+                // The action's info box heads the worker selection.
+                map.Set<WorldMapController>("actionInfoBox", UnityEngine.Object.Instantiate(Resources.Load<ActionInfoBox>("Prefabs/ActionInfoBox"), map.Placeholder<WorldMapController>("workerSelectionRoot").transform));
             },
             // The HUD, its UI camera, and the mission controller, which must be up whenever the
             // back key asks whether a mission runs.
@@ -120,7 +122,8 @@ namespace Player
         static void ActionNode(string locationNode, int slotCount)
         {
             GameObject node = Root(locationNode, typeof(ActionController))
-                .Set<ActionController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
+                .Set<ActionController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"))
+                .Set<ActionController>("audioClips", new List<AudioClip> { Resources.Load<AudioClip>("Audio/SFX/" + locationNode) });
             var slots = new InteractWorkerSlot[slotCount];
             for (int i = 0; i < slotCount; i++)
             {

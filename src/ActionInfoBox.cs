@@ -109,11 +109,11 @@ public class ActionInfoBox : MonoBehaviour
                                                                                         // appear in place.
                                                                                         if (worker == newWorker) {
                                                                                             location.ShowHeroModelRunIn(worker.WorkerActionSlot,
-                                                                                                                        Instantiate(x).transform);
+                                                                                                                        x.transform);
                                                                                         } else {
 
                                                                                             location.ShowHeroModel(worker.WorkerActionSlot,
-                                                                                                                   Instantiate(x).transform);
+                                                                                                                   x.transform);
                                                                                         }
                                                                                     });
             }

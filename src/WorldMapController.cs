@@ -20,6 +20,7 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 	[SerializeField] private ScrollRect scrollRect;
 	[SerializeField] private GameObject workerSelectionRoot;
 	[SerializeField] private WorkerInfoBox workerInfoTemplate;
+	[SerializeField] private ActionInfoBox actionInfoBox;
 
 	/// <summary>
 	/// True while the event location is shown.
@@ -156,7 +157,9 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 
 	#region Worker selection
 	/// <summary>
-	/// The picked survivor takes the action's slot, moving out of any other, and runs in.
+	/// The action's info box (its rewards, its workers or its unlock price, and its location with
+	/// the workers in their slots) heads the cards. The picked survivor takes the action's slot,
+	/// moving out of any other, and runs in.
 	/// </summary>
 	public void ShowWorkerSelection(ActionController actionController, int slot)
 	{
@@ -169,6 +172,7 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 			worker.WorkerActionSlot = slot;
 			RefreshNodes(worker);
 		});
+		actionInfoBox.Populate(action, actionInfoBox.GetComponentInChildren<ActionLocationController>());
 	}
 
 	/// <summary>
@@ -179,6 +183,7 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 	{
 		ServiceEventData eventData = Managers.Events.GetEventByID(Managers.Generator.GetGenerator(generatorID).EventID);
 		WorkerInfoBox.ActionModifier = false;
+		actionInfoBox.gameObject.SetActive(false);
 		ShowWorkerSelection(eventData, worker =>
 		{
 			eventData.RemoveWorker(generatorID, slot);
@@ -188,7 +193,7 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 	}
 
 	/// <summary>
-	/// One card per unlocked survivor; cards are reused across openings.
+	/// One card per unlocked survivor, named after it; cards are reused across openings.
 	/// </summary>
 	private void ShowWorkerSelection(ServiceEventData eventData, Action<ServiceHeroData> onSelect)
 	{
@@ -207,6 +212,7 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 				workerInfoBoxes.Add(box);
 			}
 
+			workerInfoBoxes[i].name = workers[i].Name;
 			workerInfoBoxes[i].Populate(workers[i]);
 			if (eventData != null)
 			{
