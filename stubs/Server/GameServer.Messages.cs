@@ -165,7 +165,8 @@ namespace Server
 
         /// <summary>
         /// Hero levels, fragments (ep) and energy are kept by the server; work assignments come from
-        /// the save's unit_data, whose elapsed time is the hero's action_time.
+        /// the save's unit_data, whose elapsed time is the hero's action_time. ep_req is what the next
+        /// level needs (hero_evolution_config), as Grant levels heroes up.
         /// </summary>
         private static JsonArray Units(JsonObject user)
         {
@@ -178,6 +179,7 @@ namespace Server
                     hero["action_time"] = Num(work["time"]);
                 }
                 hero["energy"] ??= hero["max_energy"].DeepClone();
+                hero["ep_req"] = Requirement(Num(hero["level"]) + 1);
             }
             return units;
         }
@@ -399,7 +401,13 @@ namespace Server
                 {
                     contents.Add(Reward(3, Math.Max(0, ResetCurrency(user) - Count(user, 3))));
                 }
-                Grant(reply, user, contents);
+                // A hero pack's fragments: {"fragment": [{id, number}]}.
+                var fragments = new JsonObject();
+                foreach (var fragment in Values(item["fragments"]?["fragment"]))
+                {
+                    fragments[Key(fragment)] = Num(fragment["number"]);
+                }
+                Grant(reply, user, contents, fragments);
                 reply["store_data"] = StoreData(user);
             }
         }
