@@ -124,6 +124,8 @@ namespace Player
             GameObject node = Root(locationNode, typeof(ActionController))
                 .Set<ActionController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"))
                 .Set<ActionController>("audioClips", new List<AudioClip> { Resources.Load<AudioClip>("Audio/SFX/" + locationNode) });
+            // The sign post calls for its tool by animation.
+            node.Placeholder<ActionController>("signPostRoot").AddComponent<Animator>();
             var slots = new InteractWorkerSlot[slotCount];
             for (int i = 0; i < slotCount; i++)
             {
