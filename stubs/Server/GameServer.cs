@@ -53,7 +53,9 @@ namespace Server
                 return;
             }
             _listener.Close();
-            _thread.Join();
+            // Close does not wake a GetContext that was just starting (managed HttpListener), so the
+            // serving thread, a background one, is given a second to finish its request and no more.
+            _thread.Join(1000);
             _listener = null;
         }
 
