@@ -132,6 +132,8 @@ namespace Game.Tests
 
                 game.Run("tap WorkerInfoBox@Gus OnTapWorker");
                 game.WaitFor(() => WorkerAt("Quarry", "Slot 0") != null);
+                game.Run("tap ActionController@Quarry OnSelectWorkerSlot \"Slot 1\"");
+                Assert.DoesNotContain("Cost: \"500\"", game.Show());
                 game.AssertNoErrors();
             }
 
