@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -39,7 +40,8 @@ namespace Player
         /// </summary>
         public static bool Execute(string line)
         {
-            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            // A quoted part keeps its spaces: tap ActionController@Beach OnSelectWorkerSlot "Slot 0".
+            string[] words = Regex.Matches(line, "(?:\"[^\"]*\"|\\S)+").Select(m => m.Value.Replace("\"", "")).ToArray();
             if (words.Length == 0)
             {
                 return true;

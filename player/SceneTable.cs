@@ -71,8 +71,10 @@ namespace Player
                 {
                     Root("Location " + locationID, typeof(WorldMapLocation)).Set<WorldMapLocation>("locationID", locationID);
                 }
-                Root("WorldMap", typeof(WorldMapController))
+                GameObject map = Root("WorldMap", typeof(WorldMapController))
                     .Set<WorldMapController>("workerInfoTemplate", Resources.Load<WorkerInfoBox>("Prefabs/WorkerInfoBox"));
+                // The action's info box heads the worker selection.
+                map.Set<WorldMapController>("actionInfoBox", UnityEngine.Object.Instantiate(Resources.Load<ActionInfoBox>("Prefabs/ActionInfoBox"), map.Placeholder<WorldMapController>("workerSelectionRoot").transform));
             },
             // The HUD, its UI camera, the debug cheats panel, and the mission controller, which must
             // be up whenever the back key asks whether a mission runs.
@@ -170,7 +172,10 @@ namespace Player
         static void ActionNode(string locationNode, int slotCount)
         {
             GameObject node = Root(locationNode, typeof(ActionController))
-                .Set<ActionController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
+                .Set<ActionController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"))
+                .Set<ActionController>("audioClips", new List<AudioClip> { Resources.Load<AudioClip>("Audio/SFX/" + locationNode) });
+            // The sign post calls for its tool by animation.
+            node.Placeholder<ActionController>("signPostRoot").AddComponent<Animator>();
             var slots = new InteractWorkerSlot[slotCount];
             for (int i = 0; i < slotCount; i++)
             {
