@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.Animator, AnimatorStateInfo, Animation and AnimationState (Unity
 // engine): they keep their parameters and the state or clip played; nothing is animated. An
 // Animator has every state; a legacy Animation's clips are blank, so a clip plays only during the
-// frame it was started in.
+// frame it was started in. The animation events of an Animator's clips are data that a prefab or
+// scene gives it (Animator.StateEvent); EngineLoop sends them to the Animator's object on time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +13,34 @@ namespace UnityEngine
     {
         [NonSerialized] Dictionary<string, object> _parameters = new Dictionary<string, object>();
         [NonSerialized] string _state = "";
+        [NonSerialized] float _stateTime;
+        [NonSerialized] int _tickedFrame = -1;
+        [NonSerialized] bool _entered;
+
+        /// <summary>
+        /// Stand-in type (not Unity API): an animation event of the clip that a state plays. State ""
+        /// is the default state, entered whenever the Animator comes on; a trigger enters the state of
+        /// its name. The event sends function (with parameter, if any) to the Animator's object time
+        /// seconds into the state, and again every repeat seconds (if above 0) while the state lasts.
+        /// </summary>
+        [Serializable]
+        public class StateEvent
+        {
+            public string state = "";
+            public float time;
+            public float repeat;
+            public string function;
+            public string parameter;
+
+            internal bool Due(float from, float to)
+            {
+                float at = repeat > 0f && from > time ? time + Mathf.Ceil((from - time) / repeat) * repeat : time;
+                return from <= at && at < to;
+            }
+        }
+
+        /// <summary>Stand-in member (not Unity API): the events of this Animator's clips.</summary>
+        public List<StateEvent> events = new List<StateEvent>();
 
         public float speed { get; set; } = 1f;
 
@@ -25,7 +54,15 @@ namespace UnityEngine
             return (int)hash;
         }
 
-        public void SetTrigger(string name) { _parameters[name] = true; }
+        public void SetTrigger(string name)
+        {
+            _parameters[name] = true;
+            if (events.Exists(e => e.state == name))
+            {
+                Enter(name);
+            }
+        }
+
         public void SetTrigger(int id) { _parameters["#" + id] = true; }
         public void SetBool(string name, bool value) { _parameters[name] = value; }
         public void SetFloat(string name, float value) { _parameters[name] = value; }
@@ -40,12 +77,58 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            _state = stateName;
+            Enter(stateName);
         }
 
         public void CrossFade(string stateName, float normalizedTransitionDuration)
         {
+            Enter(stateName);
+        }
+
+        void Enter(string stateName)
+        {
             _state = stateName;
+            _stateTime = 0f;
+            _entered = true;
+        }
+
+        /// <summary>Sends the animation events that are due this frame (EngineLoop).</summary>
+        internal static void RunEvents()
+        {
+            foreach (GameObject go in SceneManagement.SceneManager.ActiveObjects())
+            {
+                foreach (Animator animator in go.GetComponents<Animator>())
+                {
+                    if (animator.enabled && animator.events.Count > 0)
+                    {
+                        animator.Tick();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// An Animator that was not ticked last frame has just come on: it starts its default state,
+        /// unless a script already played one.
+        /// </summary>
+        void Tick()
+        {
+            if (_tickedFrame != Time.frameCount - 1 && !_entered)
+            {
+                Enter("");
+            }
+            _tickedFrame = Time.frameCount;
+            _entered = false;
+            string state = _state;
+            float from = _stateTime;
+            _stateTime += Time.deltaTime * speed;
+            foreach (StateEvent e in events.ToArray())
+            {
+                if (e.state == state && _state == state && !_entered && e.Due(from, _stateTime))
+                {
+                    gameObject.SendMessage(e.function, e.parameter);
+                }
+            }
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

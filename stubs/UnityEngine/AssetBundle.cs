@@ -2,7 +2,9 @@
 // data, so a stand-in bundle holds every asset asked of it as a blank placeholder of the type
 // asked: a GameObject is a new prefab-like object named after the asset (in no scene), a component
 // type such an object carrying that component (wired, see GameObject.AddWiredComponent), art a
-// blank asset. It holds no scenes: the player builds every scene through SceneManager.
+// blank asset. An asset that a job needs whole (a mission node, a unit model) is a prefab file,
+// Assets/Resources/Bundles/<asset name>.prefab, given as it is. It holds no scenes: the player
+// builds every scene through SceneManager.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +44,11 @@ namespace UnityEngine
             if (Resources.IsArt(type))
             {
                 return Resources.Blank(type, name);
+            }
+            Object content = Resources.Load("Bundles/" + name, type);
+            if (content != null)
+            {
+                return content;
             }
             if (type != typeof(GameObject) && type != typeof(Object) && !typeof(Component).IsAssignableFrom(type))
             {

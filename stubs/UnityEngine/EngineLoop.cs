@@ -12,8 +12,8 @@ namespace UnityEngine
         public static int FrameRate = 30;
 
         /// <summary>
-        /// One frame: time step, scene loads, Start, Update, Invoke timers, coroutines, LateUpdate,
-        /// destroys, end-of-frame coroutines, destroys.
+        /// One frame: time step, scene loads, Start, Update, Invoke timers, coroutines, animation
+        /// events, LateUpdate, destroys, end-of-frame coroutines, destroys.
         /// </summary>
         public static void RunFrame()
         {
@@ -23,6 +23,7 @@ namespace UnityEngine
             MonoBehaviour.RunUpdates();
             MonoBehaviour.RunInvokes();
             Coroutine.RunWaiting(false);
+            Animator.RunEvents();
             MonoBehaviour.RunLateUpdates();
             Object.RunDestroys();
             Coroutine.RunWaiting(true);

@@ -211,11 +211,11 @@ namespace UnityEngine
         }
 
         /// <summary>Fills the null serialized Object fields of owner with placeholders (see AddWiredComponent).</summary>
-        internal static void Wire(Object owner, GameObject go, int depth)
+        internal static void Wire(Object owner, GameObject go, int depth, ICollection<string> unset = null)
         {
             foreach (FieldInfo f in SerializedFields(owner.GetType(), false))
             {
-                if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(owner) as Object == null)
+                if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(owner) as Object == null && (unset == null || !unset.Contains(f.Name)))
                 {
                     Object placeholder = Placeholder(f.FieldType, f.Name, go, depth);
                     if (placeholder != null)
