@@ -109,10 +109,29 @@ namespace Player
 
             MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .First(m => m.Name == methodName && m.GetParameters().Length == args.Length);
-            object[] values = method.GetParameters()
-                .Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture))
-                .ToArray();
+            object[] values = method.GetParameters().Select((p, i) => Argument(p.ParameterType, args[i], target)).ToArray();
             method.Invoke(target, values);
+        }
+
+        /// <summary>
+        /// A component argument, as a list entry's button passes itself, is named by its object:
+        /// "name" is the first active one (under the tapped component first), "name:n" the n-th.
+        /// </summary>
+        static object Argument(Type type, string arg, Component target)
+        {
+            if (!typeof(Component).IsAssignableFrom(type))
+            {
+                return type.IsEnum ? Enum.Parse(type, arg) : Convert.ChangeType(arg, type, CultureInfo.InvariantCulture);
+            }
+            string[] parts = arg.Split(':');
+            Component[] found = target.GetComponentsInChildren(type).Concat(UnityEngine.Object.FindObjectsOfType(type).OfType<Component>())
+                .Where(c => c.name == parts[0] && IsActive(c)).Distinct().ToArray();
+            int index = parts.Length > 1 ? int.Parse(parts[1]) : 0;
+            if (index >= found.Length)
+            {
+                throw new InvalidOperationException("no active " + type.Name + " " + arg);
+            }
+            return found[index];
         }
 
         /// <summary>
@@ -125,12 +144,19 @@ namespace Player
             text.AppendLine("screen: " + (Managers.ScreenMgr != null ? Managers.ScreenMgr.CurrentScreen.ToString() : "-"));
             var popups = UnityEngine.Object.FindObjectsOfType<GenericPopup>().Where(p => Managers.Canvas.IsPopupOpen(p));
             text.AppendLine("popups: " + string.Join(", ", popups.Select(p => p.GetType().Name)));
+            var roots = new List<GameObject>();
             for (int i = 0; i < SceneManager.sceneCount; i++)
             {
-                foreach (GameObject root in SceneManager.GetSceneAt(i).GetRootGameObjects())
-                {
-                    ShowObject(root.transform, 0, text);
-                }
+                roots.AddRange(SceneManager.GetSceneAt(i).GetRootGameObjects());
+            }
+            foreach (GameObject root in roots)
+            {
+                ShowObject(root.transform, 0, text);
+            }
+            // Popups kept under the DontDestroyOnLoad managers are on screen too.
+            foreach (GenericPopup popup in popups.Where(p => !roots.Contains(p.transform.root.gameObject)))
+            {
+                ShowObject(popup.transform, 0, text);
             }
             return text.ToString();
         }
