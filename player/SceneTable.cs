@@ -62,8 +62,9 @@ namespace Player
                 Root("WorldMap", typeof(WorldMapController))
                     .Set<WorldMapController>("workerInfoTemplate", Resources.Load<WorkerInfoBox>("Prefabs/WorkerInfoBox"));
             },
-            // The HUD, its UI camera, and the mission controller, which must be up whenever the
-            // back key asks whether a mission runs.
+            // The HUD, its UI camera, the mission controller (with its HUD, countdown and quit
+            // confirmation), which must be up whenever the back key asks whether a mission runs,
+            // and the location transition, whose "in" animation ends by calling Transitioned.
             ["MainHUD"] = () =>
             {
                 Root("UI Camera", typeof(Camera))
@@ -78,10 +79,22 @@ namespace Player
                 hud.Set<MainHUDController>("mapNavButtonTemplate", Resources.Load<MapNavButton>("Prefabs/MapNavButton"))
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
-                Root("MissionMap", typeof(MissionMapController))
-                    .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/MissionMap")).name = "MissionMap";
+                GameObject transition = Root("Transition", typeof(Animator), typeof(TransitionListener));
+                transition.GetComponent<Animator>().events.Add(new Animator.StateEvent { state = "in", time = 0.5f, function = "Transitioned" });
+                transition.Set<TransitionListener>("animator", transition.GetComponent<Animator>());
             },
-            ["mission_beach"] = () => Root("Environment", typeof(EnvironmentController)),
+            // The beach and its node slots (tagged ActionSlot) along the track, one every 400 units.
+            ["mission_beach"] = () =>
+            {
+                GameObject environment = Root("Environment", typeof(EnvironmentController));
+                for (int i = 0; i < 6; i++)
+                {
+                    GameObject slot = environment.Child("Slot " + i);
+                    slot.tag = "ActionSlot";
+                    slot.transform.localPosition = new Vector3(400 * i, 0, 0);
+                }
+            },
         };
 
         /// <summary>Builds the root objects of the scene being loaded (SceneManager.SceneBuilder).</summary>

@@ -487,7 +487,9 @@ namespace Server
         /// <summary>
         /// Energy is spent on start and refilled by refills (item 5 first, then gems); a win marks the
         /// mission completed. The mission's rewards were already added by the client
-        /// (MissionMapController.AwardEarnedItems) and reach the server with its next save.
+        /// (MissionMapController.AwardEarnedItems) and reach the server with its next save, except
+        /// the server_only ones (gems), whose count the client takes from user_items: a win pays
+        /// those of its nodes here.
         /// </summary>
         private static void Mission(string message, JsonObject reply, JsonObject user, NameValueCollection form)
         {
@@ -531,6 +533,14 @@ namespace Server
             else if (form["results"] != null && Num(Parse(form["results"])["win"]) > 0)
             {
                 Obj(user, "missions")[form["mission_id"]] = 1;
+                foreach (var node in Values(Find(_data["mission_data"], form["mission_id"])?["node"]))
+                {
+                    if (Find(_data["item_data"], node["item_id"].ToString())?["server_only"] != null)
+                    {
+                        Give(user, (int)Num(node["item_id"]), Num(node["amount"]));
+                    }
+                }
+                reply["user_items"] = UserItems(user);
             }
             reply["user_units"] = Units(user);
             reply["mission_data"] = Missions(user);
