@@ -21,7 +21,8 @@ namespace UnityEngine
         /// Stand-in type (not Unity API): an animation event of the clip that a state plays. State ""
         /// is the default state, entered whenever the Animator comes on; a trigger enters the state of
         /// its name. The event sends function (with parameter, if any) to the Animator's object time
-        /// seconds into the state, and again every repeat seconds (if above 0) while the state lasts.
+        /// seconds into the state, and again every repeat seconds (if above 0) while the state lasts;
+        /// an event with a next state is the state's exit transition to it.
         /// </summary>
         [Serializable]
         public class StateEvent
@@ -31,6 +32,7 @@ namespace UnityEngine
             public float repeat;
             public string function;
             public string parameter;
+            public string next;
 
             internal bool Due(float from, float to)
             {
@@ -126,7 +128,14 @@ namespace UnityEngine
             {
                 if (e.state == state && _state == state && !_entered && e.Due(from, _stateTime))
                 {
-                    gameObject.SendMessage(e.function, e.parameter);
+                    if (e.function != null)
+                    {
+                        gameObject.SendMessage(e.function, e.parameter);
+                    }
+                    if (e.next != null)
+                    {
+                        Enter(e.next);
+                    }
                 }
             }
         }
