@@ -129,11 +129,12 @@ namespace Player
                 .Set<InitProgressBar>("messages", new[] { "Gathering coconuts...", "Lighting the fire..." });
         }
 
-        /// <summary>An action node, named as its action's location_node, with its worker slots.</summary>
+        /// <summary>An action node, named as its action's location_node, with its worker slots and the sound of its work.</summary>
         static void ActionNode(string locationNode, int slotCount)
         {
             GameObject node = Root(locationNode, typeof(ActionController))
-                .Set<ActionController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
+                .Set<ActionController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"))
+                .Set<ActionController>("audioClips", new List<AudioClip> { Resources.Load<AudioClip>("Audio/SFX/" + locationNode.ToLower()) });
             var slots = new InteractWorkerSlot[slotCount];
             for (int i = 0; i < slotCount; i++)
             {
