@@ -164,8 +164,9 @@ namespace Player
             text.AppendLine("screen: " + (Managers.ScreenMgr != null ? Managers.ScreenMgr.CurrentScreen.ToString() : "-"));
             var popups = UnityEngine.Object.FindObjectsOfType<GenericPopup>().Where(p => Managers.Canvas.IsPopupOpen(p));
             text.AppendLine("popups: " + string.Join(", ", popups.Select(p => p.GetType().Name)));
-            // The popups live under the canvas of the Managers object, which no loaded scene holds.
-            foreach (GenericPopup popup in popups)
+            // The popups and the tutorial and quest speech live under the Managers object, which is
+            // kept across scenes in no loaded scene.
+            foreach (Component popup in popups.Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<TutorialPopup>()))
             {
                 ShowObject(popup.transform, 0, text);
             }
@@ -175,12 +176,6 @@ namespace Player
                 {
                     ShowObject(root.transform, 0, text);
                 }
-            }
-            // The popups and the tutorial and quest speech live under the Managers object, which is
-            // kept across scenes.
-            foreach (Component popup in popups.Cast<Component>().Concat(UnityEngine.Object.FindObjectsOfType<TutorialPopup>()))
-            {
-                ShowObject(popup.transform, 0, text);
             }
             foreach (string label in GUILayout.Buttons)
             {

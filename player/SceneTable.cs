@@ -76,8 +76,9 @@ namespace Player
                 // The action's info box heads the worker selection.
                 map.Set<WorldMapController>("actionInfoBox", UnityEngine.Object.Instantiate(Resources.Load<ActionInfoBox>("Prefabs/ActionInfoBox"), map.Placeholder<WorldMapController>("workerSelectionRoot").transform));
             },
-            // The HUD, its UI camera, the debug cheats panel, and the mission controller, which must
-            // be up whenever the back key asks whether a mission runs.
+            // The HUD, its UI camera, the debug cheats panel, the mission controller (with its HUD,
+            // countdown and quit confirmation), which must be up whenever the back key asks whether a
+            // mission runs, and the location transition, whose "in" animation ends by calling Transitioned.
             ["MainHUD"] = () =>
             {
                 Root("UI Camera", typeof(Camera))
@@ -123,10 +124,22 @@ namespace Player
                 // The level bar's level-up overlay waits hidden until a level is reached.
                 GameObject levelBar = hud.Placeholder<MainHUDController>("castawayLevelBar");
                 levelBar.Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), levelBar.transform));
-                Root("MissionMap", typeof(MissionMapController))
-                    .Set<MissionMapController>("ItemTemplate", Resources.Load<LevelUpRewardItem>("Prefabs/LevelUpRewardItem"));
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/MissionMap")).name = "MissionMap";
+                GameObject transition = Root("Transition", typeof(Animator), typeof(TransitionListener));
+                transition.GetComponent<Animator>().events.Add(new Animator.StateEvent { state = "in", time = 0.5f, function = "Transitioned" });
+                transition.Set<TransitionListener>("animator", transition.GetComponent<Animator>());
             },
-            ["mission_beach"] = () => Root("Environment", typeof(EnvironmentController)),
+            // The beach and its node slots (tagged ActionSlot) along the track, one every 400 units.
+            ["mission_beach"] = () =>
+            {
+                GameObject environment = Root("Environment", typeof(EnvironmentController));
+                for (int i = 0; i < 6; i++)
+                {
+                    GameObject slot = environment.Child("Slot " + i);
+                    slot.tag = "ActionSlot";
+                    slot.transform.localPosition = new Vector3(400 * i, 0, 0);
+                }
+            },
         };
 
         /// <summary>Builds the root objects of the scene being loaded (SceneManager.SceneBuilder).</summary>
@@ -168,7 +181,7 @@ namespace Player
             badge.Placeholder<NotificationIndicator>("indicator").AddComponent<TMPro.TextMeshProUGUI>().text = "!";
         }
 
-        /// <summary>An action node, named as its action's location_node, with its worker slots.</summary>
+        /// <summary>An action node, named as its action's location_node, with its worker slots and the sound of its work.</summary>
         static void ActionNode(string locationNode, int slotCount)
         {
             GameObject node = Root(locationNode, typeof(ActionController))
