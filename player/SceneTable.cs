@@ -69,7 +69,8 @@ namespace Player
                 Root("UI Camera", typeof(Camera))
                     .Set<Camera>("orthographic", true)
                     .Set<Camera>("cullingMask", 1 << LayerMask.NameToLayer("UI"));
-                GameObject hud = Root("MainHUD", typeof(Canvas), typeof(MainHUDController), typeof(MenuPopup));
+                GameObject hud = Root("MainHUD", typeof(Canvas), typeof(MainHUDController), typeof(MenuPopup), typeof(GeneratorModeHUD));
+                hud.Placeholder<MainHUDController>("softCurrencyLabel").Set<GoldLabel>("isPlayerTotal", true);
                 GameObject navBar = Root("NavBar", typeof(NavBar));
                 for (int i = 0; i < 6; i++)
                 {
