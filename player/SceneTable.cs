@@ -36,9 +36,10 @@ namespace Player
             ["RestartLoader"] = () => Splash(),
             ["SplashScreen"] = () => Splash(),
             ["intro"] = () => Root("Intro", typeof(IntroController)),
-            // The village (location 1) with the data's generators, buildings (named as their
-            // building_node) and action nodes (named as their location_node), the event location's
-            // generators, one WorldMapLocation per location, and the map controller last.
+            // The village (location 1) with the data's generators, the Fishing Hut's town building,
+            // buildings (named as their building_node) and action nodes (named as their
+            // location_node), the event location's generators, one WorldMapLocation per location,
+            // and the map controller last.
             ["WorldMap"] = () =>
             {
                 Root("Main Camera", typeof(Camera)).tag = "MainCamera";
@@ -49,6 +50,7 @@ namespace Player
                     GameObject generator = Root("Generator " + generatorID, typeof(VillageGenerator)).Set<VillageGenerator>("generatorID", generatorID);
                     generator.Placeholder<VillageGenerator>("emptyArt").AddComponent<Animator>();
                 }
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/TownBuilding")).name = "Fishing Hut";
                 Root("Hut", typeof(BuildingController)).Set<BuildingController>("buildingID", 2);
                 Root("Boat", typeof(BuildingController), typeof(ResetBoatController))
                     .Set<BuildingController>("buildingID", 10)
