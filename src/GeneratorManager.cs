@@ -69,6 +69,9 @@ public class GeneratorManager : GameManager
         // higher requiredLevel marks where the current rank ends.
         response.Path("config_data").FieldValue("generator_rank", ref generatorRankInfo);
         response.Path("config_data").FieldValue("generator_tap_multiplier", out _tapMultiplier, 1f);
+        // The multiplier comes back as it was saved, and PlayerPrefs keeps that same value.
+        if (response.FieldValue("generator_buy_multiplier", out buyCountIndex, buyCountIndex))
+            SaveBuyCount();
     }
 
     public override void AppendSaveData (JSONObject saveData)

@@ -89,6 +89,7 @@ namespace Server
         {
             AddGameData(reply, user);
             reply["session_id"] = Guid.NewGuid().ToString("N");
+            reply["generator_buy_multiplier"] = Num(Save(user)["generator_buy_multiplier"]);
 
             long now = Now(), last = (long)Num(user["last_seen"], now), away = Math.Max(0, now - last);
             if (away > 0)
