@@ -2,6 +2,8 @@
 // (the messages GameService sends, answered in GameServer.Messages.cs) and GET assets/<file>. It listens
 // on 127.0.0.1 only, reads the game's static data from data.json (embedded in this assembly) and keeps
 // accounts and saves in <dataFolder>/server-state.json, so a second start on the same folder finds them.
+// A <dataFolder>/data.json is this server's setting: its keys override the embedded data's (objects
+// key by key), e.g. {"config_data": {"explore_mission_version": 1}} runs the explore-mission variant.
 using System;
 using System.Collections.Specialized;
 using System.Globalization;
@@ -36,6 +38,11 @@ namespace Server
                 _data = JsonNode.Parse(stream).AsObject();
             }
             Directory.CreateDirectory(dataFolder);
+            string settings = Path.Combine(dataFolder, "data.json");
+            if (File.Exists(settings))
+            {
+                Merge(_data, JsonNode.Parse(File.ReadAllText(settings)).AsObject());
+            }
             _statePath = Path.Combine(dataFolder, "server-state.json");
             _state = File.Exists(_statePath) ? JsonNode.Parse(File.ReadAllText(_statePath)).AsObject() : new JsonObject();
 
