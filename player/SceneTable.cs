@@ -39,7 +39,7 @@ namespace Player
             // The village (location 1) with the data's generators, the Fishing Hut's town building,
             // buildings (named as their building_node) and action nodes (named as their
             // location_node), the event location's generators, one WorldMapLocation per location,
-            // and the map controller last.
+            // the dashboard in the dashboard variant, and the map controller last.
             ["WorldMap"] = () =>
             {
                 Root("Main Camera", typeof(Camera)).tag = "MainCamera";
@@ -60,6 +60,10 @@ namespace Player
                 foreach (int locationID in new[] { 1, 2, 3, 100 })
                 {
                     Root("Location " + locationID, typeof(WorldMapLocation)).Set<WorldMapLocation>("locationID", locationID);
+                }
+                if (Managers.App.IsDashboardVersion)
+                {
+                    UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Popups/DashboardPopup")).name = "Dashboard";
                 }
                 Root("WorldMap", typeof(WorldMapController))
                     .Set<WorldMapController>("workerInfoTemplate", Resources.Load<WorkerInfoBox>("Prefabs/WorkerInfoBox"));
