@@ -36,9 +36,10 @@ namespace Player
             ["RestartLoader"] = () => Splash(),
             ["SplashScreen"] = () => Splash(),
             ["intro"] = () => Root("Intro", typeof(IntroController)),
-            // The village (location 1) with the data's generators, buildings (named as their
-            // building_node) and action nodes (named as their location_node), the event location's
-            // generators, one WorldMapLocation per location, and the map controller last.
+            // The village (location 1) with the data's generators, the Fishing Hut's town building,
+            // buildings (named as their building_node) and action nodes (named as their
+            // location_node), the event location's generators, one WorldMapLocation per location,
+            // the dashboard in the dashboard variant, and the map controller last.
             ["WorldMap"] = () =>
             {
                 Root("Main Camera", typeof(Camera)).tag = "MainCamera";
@@ -59,6 +60,7 @@ namespace Player
                     GameObject generator = Root("Generator " + generatorID, typeof(VillageGenerator)).Set<VillageGenerator>("generatorID", generatorID);
                     generator.Placeholder<VillageGenerator>("emptyArt").AddComponent<Animator>();
                 }
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/TownBuilding")).name = "Fishing Hut";
                 Root("Hut", typeof(BuildingController)).Set<BuildingController>("buildingID", 2);
                 // The boat lies at the town's shore; the survivors walk aboard from the beach path.
                 GameObject boat = town.Child("Boat", typeof(BuildingController), typeof(ResetBoatController))
@@ -70,6 +72,10 @@ namespace Player
                 foreach (int locationID in new[] { 1, 2, 3, 100 })
                 {
                     Root("Location " + locationID, typeof(WorldMapLocation)).Set<WorldMapLocation>("locationID", locationID);
+                }
+                if (Managers.App.IsDashboardVersion)
+                {
+                    UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Popups/DashboardPopup")).name = "Dashboard";
                 }
                 GameObject map = Root("WorldMap", typeof(WorldMapController))
                     .Set<WorldMapController>("workerInfoTemplate", Resources.Load<WorkerInfoBox>("Prefabs/WorkerInfoBox"));
@@ -84,7 +90,8 @@ namespace Player
                 Root("UI Camera", typeof(Camera))
                     .Set<Camera>("orthographic", true)
                     .Set<Camera>("cullingMask", 1 << LayerMask.NameToLayer("UI"));
-                GameObject hud = Root("MainHUD", typeof(Canvas), typeof(MainHUDController), typeof(MenuPopup));
+                GameObject hud = Root("MainHUD", typeof(Canvas), typeof(MainHUDController), typeof(MenuPopup), typeof(GeneratorModeHUD));
+                hud.Placeholder<MainHUDController>("softCurrencyLabel").Set<GoldLabel>("isPlayerTotal", true);
                 GameObject navBar = Root("NavBar", typeof(NavBar));
                 for (int i = 0; i < 6; i++)
                 {

@@ -16,8 +16,13 @@ namespace Game.Tests
         public GameSession(string dataPath = null)
         {
             DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "castaway-test-" + Guid.NewGuid().ToString("N"));
+            // A new process would start with no listeners; the games booted before in this one leave
+            // theirs behind where their objects' OnDisable failed.
+            MessengerInternal.eventTable.Clear();
             PlayerHost.Boot(DataPath);
             WaitFor(() => DorvaDex.AbstractManagers.IsReady && Managers.ScreenMgr.CurrentScreen == TScreen.Home && MainHUDController.HasInstance, 20f);
+            // One more frame, so that what the Home screen showed has started before a test taps it.
+            EngineLoop.RunFrame();
         }
 
         /// <summary>Runs frames until the condition holds; fails after the timeout.</summary>
