@@ -258,7 +258,7 @@ namespace Game.Tests
             }
 
             // The quit saved the free repair.
-            var save = JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "server", "server-state.json")))["users"][first]["save"];
+            var save = GameSession.SavedUser(dataPath, first)["save"];
             Assert.Equal(1, (int)save["building_upgrades_data"]["10"]);
         }
 

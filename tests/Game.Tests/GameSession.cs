@@ -15,7 +15,7 @@ namespace Game.Tests
 
         public GameSession(string dataPath = null)
         {
-            DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "castaway-test-" + Guid.NewGuid().ToString("N"));
+            DataPath = dataPath ?? NewDataPath();
             // A new process would start with no listeners; the games booted before in this one leave
             // theirs behind where their objects' OnDisable failed.
             MessengerInternal.eventTable.Clear();
@@ -55,11 +55,34 @@ namespace Game.Tests
             Xunit.Assert.True(Debug.LoggedErrors.Count == 0, string.Join("\n", Debug.LoggedErrors.Take(1)));
         }
 
+        static string NewDataPath()
+        {
+            return Path.Combine(Path.GetTempPath(), "castaway-test-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>
+        /// A game on a new data folder whose stand-in server takes this setting (server/data.json,
+        /// keys over its built-in data).
+        /// </summary>
+        public static GameSession WithServerData(string json)
+        {
+            string path = NewDataPath();
+            Directory.CreateDirectory(Path.Combine(path, "server"));
+            File.WriteAllText(Path.Combine(path, "server", "data.json"), json);
+            return new GameSession(path);
+        }
+
         /// <summary>The account as the stand-in server keeps it (its last save), read from the data folder.</summary>
         public JsonNode SavedUser()
         {
-            JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(DataPath, "server", "server-state.json")));
-            return state["users"].AsObject().First().Value;
+            return SavedUser(DataPath);
+        }
+
+        /// <summary>The account of that id (or the first) as the server of that data folder keeps it.</summary>
+        public static JsonNode SavedUser(string dataPath, string userID = null)
+        {
+            JsonNode users = JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "server", "server-state.json")))["users"];
+            return userID != null ? users[userID] : users.AsObject().First().Value;
         }
 
         public void Dispose()

@@ -1,7 +1,5 @@
 // Generators, forge and town buildings (issue 5): each job through the player's code on the stand-in
 // server's data, its result on the screen and in the next save; then the rules they rest on.
-using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Player;
@@ -21,18 +19,13 @@ namespace Game.Tests
         /// <summary>A game on a new data folder whose server setting (data.json) gives the new account's save.</summary>
         static GameSession Start(string save, string config = "")
         {
-            string path = Path.Combine(Path.GetTempPath(), "castaway-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(path, "server"));
-            File.WriteAllText(Path.Combine(path, "server", "data.json"),
-                "{ \"new_account\": { \"save\": { " + save + " } }, \"config_data\": { " + config + " } }");
-            return new GameSession(path);
+            return GameSession.WithServerData("{ \"new_account\": { \"save\": { " + save + " } }, \"config_data\": { " + config + " } }");
         }
 
         /// <summary>The save the server holds for the game's account, after the game quit.</summary>
         static JsonNode SavedState(GameSession game)
         {
-            string state = File.ReadAllText(Path.Combine(game.DataPath, "server", "server-state.json"));
-            return JsonNode.Parse(state)["users"][Managers.Authentication.UserID]["save"];
+            return game.SavedUser()["save"];
         }
 
         static T Named<T>(string name) where T : Component

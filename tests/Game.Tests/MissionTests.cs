@@ -1,8 +1,6 @@
 // Explore missions (the explore-mission variant, which the stand-in server runs for a data folder
 // whose server setting sets config explore_mission_version): a mission won from the map to its
 // rewards, then quitting, the lost outcome, and the energy it spends and that refills buy.
-using System;
-using System.IO;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -14,11 +12,7 @@ namespace Game.Tests
         /// <summary>A game of the explore variant whose new account starts with these items.</summary>
         static GameSession ExploreGame(string startItems)
         {
-            string path = Path.Combine(Path.GetTempPath(), "castaway-test-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(path, "server"));
-            File.WriteAllText(Path.Combine(path, "server", "data.json"),
-                "{ \"config_data\": { \"explore_mission_version\": 1 }, \"new_account\": { \"save\": { \"items\": " + startItems + " } } }");
-            return new GameSession(path);
+            return GameSession.WithServerData("{ \"config_data\": { \"explore_mission_version\": 1 }, \"new_account\": { \"save\": { \"items\": " + startItems + " } } }");
         }
 
         /// <summary>Explores the chosen mission with the chosen heroes; back once its countdown is over.</summary>
@@ -41,11 +35,6 @@ namespace Game.Tests
             game.Run("wait 2.5");
             game.Run("tap MissionOutcomePopup OnClickExit");
             game.WaitFor(() => game.Show().Contains("popups: ExploreMissionsPopup"));
-        }
-
-        static JsonNode SavedUser(string dataPath)
-        {
-            return JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "server", "server-state.json")))["users"]["1001"];
         }
 
         [Fact]
@@ -93,7 +82,7 @@ namespace Game.Tests
                 Close(game, "ExploreMissionsPopup");
             }
 
-            JsonNode user = SavedUser(dataPath);
+            JsonNode user = GameSession.SavedUser(dataPath);
             Assert.Equal(1, (int)user["missions"]["1"]);
             Assert.Equal(5, (double)user["save"]["items"]["11"]);
             Assert.Equal(22, (double)user["save"]["items"]["2"]);
@@ -126,24 +115,23 @@ namespace Game.Tests
                 game.WaitFor(() => Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS) == 0);
                 Assert.Equal(0, Managers.Item.GetNumUserItem(ServiceItemData.ITEM_ENERGY_REFILL));
                 Assert.Equal(5, Managers.Hero.GetHero(1).Energy);
-                Assert.Equal(5, (double)SavedUser(game.DataPath)["units"]["2"]["energy"]);
-                Assert.Null(SavedUser(game.DataPath)["missions"]?["1"]);
+                Assert.Equal(5, (double)game.SavedUser()["units"]["2"]["energy"]);
+                Assert.Null(game.SavedUser()["missions"]?["1"]);
                 game.AssertNoErrors();
 
-                // Spent again, with neither gems nor canisters left: the refill sends to the store.
+                // Spent again and left by the debug cheat (back on the map, no outcome), with neither
+                // gems nor canisters left: the refill sends to the store.
                 ChooseMissionAndHeroes(game);
                 StartMission(game);
-                game.Run("key Escape");
-                game.Run("key Escape");
-                game.WaitFor(() => game.Show().Contains("popups: MissionOutcomePopup"));
-                CloseOutcome(game);
+                game.Run("tap MissionHUDController CheatCompleteMission");
+                game.WaitFor(() => !Managers.Missions.IsMissionActive() && game.Show().Contains("popups: ExploreMissionsPopup"));
                 ChooseMissionAndHeroes(game);
                 game.Run("tap ExploreMissionsPopup OnTapRefillEnergy");
                 game.Run("tap EnergyConfirmPopup OnOK");
                 game.Run("wait 0.5");
                 Assert.Contains("StorePopup", Line(game.Show(), "popups:"));
                 Assert.Equal(2, Managers.Hero.GetHero(1).Energy);
-                Assert.Equal(2, (double)SavedUser(game.DataPath)["units"]["2"]["energy"]);
+                Assert.Equal(2, (double)game.SavedUser()["units"]["2"]["energy"]);
                 Close(game, "StorePopup", "EnergyConfirmPopup", "ExploreMissionsPopup", "ExploreMissionsPopup");
             }
         }

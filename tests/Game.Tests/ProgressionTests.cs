@@ -1,7 +1,5 @@
 // Level-ups, quests, tiered achievements, the tutorial and the intro, driven as the player's typed
 // commands drive them; then the rules they rest on.
-using System.Collections.Generic;
-using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -14,12 +12,7 @@ namespace Game.Tests
         /// <summary>The user's save as the stand-in server keeps it.</summary>
         static JsonNode SavedState(string dataPath)
         {
-            JsonNode users = JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "server", "server-state.json")))["users"];
-            foreach (KeyValuePair<string, JsonNode> user in users.AsObject())
-            {
-                return user.Value["save"];
-            }
-            return null;
+            return GameSession.SavedUser(dataPath)["save"];
         }
 
         /// <summary>The save the game sends, as JSON.</summary>

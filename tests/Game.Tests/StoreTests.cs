@@ -4,7 +4,6 @@
 // Gems (real money), Free Offers (offerwall). A new account holds 50 sand dollars, 20 gems, 1 refill.
 // Time passing is set up by moving the stand-in server's saved times back (GameServer.EditUser).
 using System;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Player;
@@ -34,8 +33,7 @@ namespace Game.Tests
 
         static JsonObject SavedItems(string dataPath, string userID)
         {
-            var state = JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "server", "server-state.json")));
-            return state["users"][userID]["save"]["items"].AsObject();
+            return GameSession.SavedUser(dataPath, userID)["save"]["items"].AsObject();
         }
 
         /// <summary>What the fishing hut makes in a cycle, with the ad boost or without.</summary>

@@ -1,7 +1,6 @@
 // Issue 6: survivors work the village's actions (picked for a slot or auto-assigned), produce items
 // that pop out as bubbles, need a tool or an unlock; the hero roster; the inventory. Then the rules
 // they rest on: production over time, slot limits, refusing what the player cannot pay.
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
@@ -40,8 +39,7 @@ namespace Game.Tests
         /// <summary>The save the server holds for the session's user (after the session quit).</summary>
         static JsonNode SavedState(string dataPath)
         {
-            JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "server", "server-state.json")));
-            return state["users"].AsObject().Single().Value["save"];
+            return GameSession.SavedUser(dataPath)["save"];
         }
 
         [Fact]
