@@ -72,7 +72,7 @@ public class LostConnectionController : GenericPopup
             Managers.Canvas.FlushAllPopups();
             
             // Restart
-            Managers.RestartGame();
+            Startup.RestartGame();
         }
         else
         {
