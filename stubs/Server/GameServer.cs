@@ -166,13 +166,15 @@ namespace Server
                 ["request"] = new JsonObject { ["message"] = message },
             };
             JsonObject user = KnownUser(userID, form["password"]);
-            if (message == "get_user_account")
+            if (message == "get_user_account" && (user != null || string.IsNullOrEmpty(userID)))
             {
                 GetUserAccount(reply, user, form["gc_id"]);
             }
             else if (user == null)
             {
                 Refuse(reply, "Unknown user or wrong password.");
+                // The game reads a player's profile from every account reply: a new player's.
+                reply["user_data"] = new JsonObject { ["user_id"] = userID, ["level"] = _data["new_account"]["level"].DeepClone(), ["xp"] = 0, ["flags"] = new JsonObject() };
             }
             else
             {
@@ -202,9 +204,10 @@ namespace Server
         }
 
         /// <summary>
-        /// A caller without valid credentials gets a new account (new_install), or the account its
+        /// A caller without credentials gets a new account (new_install), or the account its
         /// sign-in id (gc_id) was linked to. A known caller whose sign-in id belongs to another account
         /// is offered that one too (new_user_data), which makes the game open the ProfileSyncPopup.
+        /// A caller whose credentials are wrong is refused, as every other message is.
         /// </summary>
         private static void GetUserAccount(JsonObject reply, JsonObject user, string gcID)
         {
