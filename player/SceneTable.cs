@@ -35,7 +35,11 @@ namespace Player
             // loads this while the managers start again.
             ["RestartLoader"] = () => Splash(),
             ["SplashScreen"] = () => Splash(),
-            ["intro"] = () => Root("Intro", typeof(IntroController)),
+            ["intro"] = () =>
+            {
+                Root("Intro", typeof(IntroController));
+                MissionMap();
+            },
             // The village (location 1) with the data's generators, the Fishing Hut's town building,
             // buildings (named as their building_node) and action nodes (named as their
             // location_node), the event location's generators, one WorldMapLocation per location,
@@ -82,9 +86,8 @@ namespace Player
                 // The action's info box heads the worker selection.
                 map.Set<WorldMapController>("actionInfoBox", UnityEngine.Object.Instantiate(Resources.Load<ActionInfoBox>("Prefabs/ActionInfoBox"), map.Placeholder<WorldMapController>("workerSelectionRoot").transform));
             },
-            // The HUD, its UI camera, the debug cheats panel, the mission controller (with its HUD,
-            // countdown and quit confirmation), which must be up whenever the back key asks whether a
-            // mission runs, and the location transition, whose "in" animation ends by calling Transitioned.
+            // The HUD, its UI camera, the debug cheats panel, the mission controller, and the location
+            // transition, whose "in" animation ends by calling Transitioned.
             ["MainHUD"] = () =>
             {
                 Root("UI Camera", typeof(Camera))
@@ -124,6 +127,13 @@ namespace Player
                 hud.Placeholder<MainHUDController>("hardCurrencyRoot").AddWiredComponent<GemsLabel>();
                 hud.Placeholder<MainHUDController>("castawayLevelBar").transform.SetParent(hud.Placeholder<MainHUDController>("playerLevelRoot").transform, false);
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/AdsButton"), hud.Placeholder<MainHUDController>("adButtonRoot").transform);
+                // The currency tier hint: the old and the new tier icon on a display that waits hidden.
+                GameObject conversion = hud.Child("CurrencyConversionPopup", typeof(CurrencyConversionPopup));
+                GameObject display = conversion.Placeholder<CurrencyConversionPopup>("displayObject");
+                display.AddComponent<Animator>();
+                conversion.Placeholder<CurrencyConversionPopup>("oldCurrency").transform.SetParent(display.transform, false);
+                conversion.Placeholder<CurrencyConversionPopup>("newCurrency").transform.SetParent(display.transform, false);
+                display.SetActive(false);
                 // The event button holds its label, which shows the event's time left.
                 GameObject eventLabelRoot = hud.Placeholder<MainHUDController>("eventButtonLabelRoot");
                 eventLabelRoot.transform.SetParent(hud.Placeholder<MainHUDController>("eventButtonRoot").transform, false);
@@ -131,7 +141,7 @@ namespace Player
                 // The level bar's level-up overlay waits hidden until a level is reached.
                 GameObject levelBar = hud.Placeholder<MainHUDController>("castawayLevelBar");
                 levelBar.Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), levelBar.transform));
-                UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/MissionMap")).name = "MissionMap";
+                MissionMap();
                 GameObject transition = Root("Transition", typeof(Animator), typeof(TransitionListener));
                 transition.GetComponent<Animator>().events.Add(new Animator.StateEvent { state = "in", time = 0.5f, function = "Transitioned" });
                 transition.Set<TransitionListener>("animator", transition.GetComponent<Animator>());
@@ -174,11 +184,29 @@ namespace Player
                 .ToArray();
         }
 
-        /// <summary>The splash and init progress, shown while the managers start.</summary>
-        static GameObject Splash()
+        /// <summary>
+        /// The splash and init progress, shown while the managers start, and the HUD that the popups
+        /// the boot may open (a refused login's message) push their currency to: asleep, as it has
+        /// nothing to show before the game's data, until the village's HUD replaces it.
+        /// </summary>
+        static void Splash()
         {
-            return Root("Splash", typeof(Canvas), typeof(SplashScreenController), typeof(InitProgressBar))
+            Root("Splash", typeof(Canvas), typeof(SplashScreenController), typeof(InitProgressBar))
                 .Set<InitProgressBar>("messages", new[] { "Gathering coconuts...", "Lighting the fire..." });
+            foreach (MonoBehaviour part in Root("MainHUD", typeof(MainHUDController)).GetComponentsInChildren<MonoBehaviour>())
+            {
+                part.enabled = false;
+            }
+            MissionMap();
+        }
+
+        /// <summary>
+        /// The mission controller (with its HUD, countdown and quit confirmation): every scene holds
+        /// one, as the back key asks it whether a mission runs wherever the managers run.
+        /// </summary>
+        static void MissionMap()
+        {
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/MissionMap")).name = "MissionMap";
         }
 
         /// <summary>A notification badge on the object: shown while the key is set.</summary>

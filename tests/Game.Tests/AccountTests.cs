@@ -114,6 +114,45 @@ namespace Game.Tests
     
 
         [Fact]
+        public void RetryAfterAFirstStartThatNeverReachedTheServerStartsTheGame()
+        {
+            using (var game = new GameSession(toHome: false))
+            {
+                GameServer.Stop();
+                game.WaitFor(() => Managers.Canvas.TopMostPopup is LostConnectionController);
+                game.Run("wait 0.1");
+                Assert.Contains("MessageText: \"We were unable to locate the cove.", game.Show());
+
+                GameServer.Start(new Uri(AppInfo.SynapseServerUrl).Port, Path.Combine(game.DataPath, "server"));
+                game.Run("tap LostConnectionController OnRetry");
+                game.WaitFor(() => DorvaDex.AbstractManagers.IsReady && Managers.ScreenMgr.CurrentScreen == TScreen.Home);
+                Assert.False(Managers.Canvas.IsAnyPopupOpen());
+                game.AssertNoErrors();
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordIsRefusedWithTheServersMessageAndMakesNoAccount()
+        {
+            string dataPath;
+            using (var game = new GameSession())
+            {
+                dataPath = game.DataPath;
+            }
+            PlayerPrefs.SetString("passwordFalse", "wrong");
+
+            using (var game = new GameSession(dataPath, false))
+            {
+                game.WaitFor(() => Managers.Canvas.TopMostPopup is MessagePopup);
+                game.Run("wait 0.1");
+                Assert.Contains("descriptionLabel: \"Unknown user or wrong password.\"", game.Show());
+                Assert.Single(JsonNode.Parse(File.ReadAllText(Path.Combine(dataPath, "server", "server-state.json")))["users"].AsObject());
+                // The refusal is the only error the game logs.
+                Assert.Equal("API error: Unknown user or wrong password.", Assert.Single(Debug.LoggedErrors));
+            }
+        }
+
+        [Fact]
         public void GooglePlaySignInReportsAchievementsAndProfileSyncKeepsOrSwitchesToTheLinkedAccount()
         {
             using (var game = new GameSession())

@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using Player;
 using UnityEngine;
@@ -13,13 +14,20 @@ namespace Game.Tests
     {
         public readonly string DataPath;
 
-        public GameSession(string dataPath = null)
+        /// <summary>Boots the game; with toHome, runs frames until the Home screen is up.</summary>
+        public GameSession(string dataPath = null, bool toHome = true)
         {
             DataPath = dataPath ?? NewDataPath();
-            // A new process would start with no listeners; the games booted before in this one leave
-            // theirs behind where their objects' OnDisable failed.
+            // A new process would start with no listeners and no server connection; the games booted
+            // before in this one leave their listeners behind where their objects' OnDisable failed,
+            // and the managers' shared connection with its credentials.
             MessengerInternal.eventTable.Clear();
+            typeof(GameManager).GetField("_service", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             PlayerHost.Boot(DataPath);
+            if (!toHome)
+            {
+                return;
+            }
             WaitFor(() => DorvaDex.AbstractManagers.IsReady && Managers.ScreenMgr.CurrentScreen == TScreen.Home && MainHUDController.HasInstance, 20f);
             // One more frame, so that what the Home screen showed has started before a test taps it.
             EngineLoop.RunFrame();

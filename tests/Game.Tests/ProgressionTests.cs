@@ -191,6 +191,31 @@ namespace Game.Tests
                 Animator fire = (Animator)typeof(IntroController).GetField("fireAnimator", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                     .GetValue(IntroController.Instance);
                 Assert.Equal(2, fire.GetInteger("taps"));
+
+                // The back key asks whether a mission runs, then navigates back: there is no screen
+                // before the intro, so it asks to quit.
+                game.Run("key Escape");
+                game.Run("wait 0.5");
+                Assert.Contains("descriptionLabel: \"Do you want to quit?\"", game.Show());
+                game.AssertNoErrors();
+            }
+        }
+
+        [Fact]
+        public void SandDollarsPastATierShowTheTierHintOnce()
+        {
+            using (var game = new GameSession())
+            {
+                // Above 10^10 the sand dollars count in their second tier icon, and the hint shows the
+                // old tier turning into the new one, then hides.
+                Managers.Item.AddUserItem(ServiceItemData.ITEM_GOLD, 2e10);
+                game.Run("wait 1");
+                string show = game.Show();
+                Assert.Contains("goldIcon: [sand_dollar_icon_2]", show);
+                Assert.Contains("displayObject\n      oldCurrency: [sand_dollar_icon]\n      newCurrency: [sand_dollar_icon_2]", show);
+                game.Run("wait 6");
+                Assert.DoesNotContain("displayObject", game.Show());
+                Assert.Equal(1, PlayerPrefs.GetInt("currencyTutorial:1"));
                 game.AssertNoErrors();
             }
         }
