@@ -214,6 +214,19 @@ namespace Game.Tests
                 Assert.Equal(9, count);
                 generators.MultiBuyCountToggle();
                 Assert.Equal(1, generators.MultiBuyCount);
+
+                // Past level 100 the ranks go on, up to the last level whose cost is a number: the
+                // hut there keeps its rank and Rank Up buys levels towards the next one.
+                int top = Enumerable.Range(100, 20000).Last(level => !double.IsInfinity(hut.GetCostAtLevel(level)));
+                generators.AddGeneratorLevel(1, top - hut.Level);
+                Assert.Equal(generators.GetRankForLevel(100), generators.GetRankForLevel(199));
+                Assert.True(generators.GetRankForLevel(top) > generators.GetRankForLevel(100));
+                while (generators.MultiBuyCount != -1)
+                {
+                    generators.MultiBuyCountToggle();
+                }
+                generators.GetMultiBuyCountAndCost(hut, out count, out cost);
+                Assert.True(count > 0);
             }
         }
     }
