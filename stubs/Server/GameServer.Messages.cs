@@ -63,10 +63,17 @@ namespace Server
                     Event(message, reply, user, form);
                     break;
                 case "bought_hc_upgrades":
-                    // The client already took the gems off its own count (EventUpgradeBox).
+                    // The client took the gems off its own count at each buy (EventUpgradeBox), and a
+                    // save taken since carries that count with the upgrade's new level; on quit that
+                    // save comes before this batch. So a buy (its upgrade_id is the upgrade's boost id)
+                    // is charged only while no saved upgrade has reached its level.
+                    var upgrades = Events(user).SelectMany(ev => Values(ev["upgrade"])).ToList();
                     foreach (var purchase in Values(Parse(FromBase64(form["purchases"]))))
                     {
-                        Give(user, 2, -Num(purchase["hc"]));
+                        if (!upgrades.Any(u => Num(u["boost"]["id"]) == Num(purchase["upgrade_id"]) && Num(u["level"]) >= Num(purchase["level"])))
+                        {
+                            Give(user, 2, -Num(purchase["hc"]));
+                        }
                     }
                     reply["user_items"] = UserItems(user);
                     break;

@@ -90,7 +90,7 @@ namespace Game.Tests
         /// <summary>
         /// An upgrade costs its leveled cost (cost * growth^level) in event currency, or in gems
         /// 5 * ceil(base * cost^growth / 5); gem buys go to the server in one batch when the popup is
-        /// closed, once.
+        /// closed, once, and a save that already counts them is not charged again.
         /// </summary>
         [Fact]
         public void UpgradesCostEventCurrencyOrGemsAndTheGemBuysAreSentOnce()
@@ -123,11 +123,22 @@ namespace Game.Tests
                 Assert.Null(Managers.Canvas.TopMostPopup);
                 game.Run("wait 0.5");
                 Assert.Equal(5, (double)game.SavedUser()["save"]["items"]["2"]);
+
+                // Quitting with the popup open sends the save, which already counts the next buy,
+                // before its batch: the batch takes nothing more.
+                game.Run("tap MainHUDController OnTapEventBoosts");
+                game.Run("tap EventUpgradesPopup SetHCMode True");
+                Managers.Item.AddUserItem(ServiceItemData.ITEM_GEMS, 20);
+                game.Run("tap EventUpgradeBox OnTapItem");
+                Assert.Equal(10, Gems());
                 game.AssertNoErrors();
             }
             JsonNode user = game.SavedUser();
-            Assert.Equal(5, (double)user["save"]["items"]["2"]);
-            Assert.Equal(2, (int)user["save"]["event_data"]["1"]["upgrade_data"][0]["level"]);
+            Assert.Equal(3, (int)user["save"]["event_data"]["1"]["upgrade_data"][0]["level"]);
+            using (game = new GameSession(game.DataPath))
+            {
+                Assert.Equal(10, Gems());
+            }
         }
 
         /// <summary>
