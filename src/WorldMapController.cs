@@ -164,7 +164,8 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 	/// <summary>
 	/// The action's info box (its rewards, its workers or its unlock price, and its location with
 	/// the workers in their slots) heads the cards. The picked survivor takes the action's slot,
-	/// moving out of any other, and runs in.
+	/// moving out of any other, and runs in; while the info box asks for the unlock (its price or an
+	/// upgrade), a pick places no one.
 	/// </summary>
 	public void ShowWorkerSelection(ActionController actionController, int slot)
 	{
@@ -172,6 +173,10 @@ public class WorldMapController : SynapseBehaviourSingleton<WorldMapController>
 		WorkerInfoBox.ActionModifier = true;
 		ShowWorkerSelection(null, worker =>
 		{
+			if ((action.unlockCost > 0 && action.Level == 0) || Managers.Action.IsLockedByUpgrade(action))
+			{
+				return;
+			}
 			Managers.Action.RemoveWorker(action.ID, slot);
 			worker.WorkerActionID = action.ID;
 			worker.WorkerActionSlot = slot;

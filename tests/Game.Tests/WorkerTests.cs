@@ -270,6 +270,9 @@ namespace Game.Tests
                 Assert.Equal(0, Managers.Action.GetActionByID(Quarry).Level);
                 Assert.True(Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GOLD) >= gold);
                 Assert.Contains("Cost: \"500\"", game.Show());
+                // Nor does a survivor picked for the locked quarry go to work there.
+                game.Run("tap WorkerInfoBox@Gus OnTapWorker");
+                Assert.DoesNotContain(Managers.Hero.GetUnlockedHeroes(), hero => hero.WorkerActionID == Quarry);
                 game.AssertNoErrors();
             }
         }
