@@ -11,7 +11,7 @@ namespace Player
     {
         public static int Main(string[] args)
         {
-            string dataPath = args.Length > 0 ? args[0] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".castaway");
+            string dataPath = args.Length > 0 ? args[0] : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".islandgame");
             PlayerHost.Boot(dataPath);
 
             // Standard input is read on its own thread, as the touch screen and keys would deliver

@@ -249,7 +249,7 @@ namespace Server
             {
                 ["user_id"] = id,
                 ["password"] = Guid.NewGuid().ToString("N"),
-                ["name"] = "Castaway " + id,
+                ["name"] = "Islander " + id,
                 ["gc_id"] = gcID,
                 ["level"] = start["level"].DeepClone(),
                 ["last_seen"] = Now(),

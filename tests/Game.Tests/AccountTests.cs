@@ -58,7 +58,7 @@ namespace Game.Tests
 
                 town = TownController.Instance;
                 game.Run("tap ConfirmationPopup OnOK");
-                Assert.Contains("https://play.google.com/store/apps/details?id=com.example.castaway", Application.OpenedURLs);
+                Assert.Contains("https://play.google.com/store/apps/details?id=com.example.islandgame", Application.OpenedURLs);
                 WaitForRestart(game, town);
                 // Still too old: the prompt is back.
                 game.WaitFor(() => Managers.Canvas.TopMostPopup is ConfirmationPopup);
@@ -134,8 +134,8 @@ namespace Game.Tests
                 KongregateAPI.GetAPI().SimulateUserChange(7, "kong_player", "token");
                 game.WaitFor(() => Managers.Canvas.TopMostPopup is ProfileSyncPopup);
                 string show = game.Show();
-                Assert.Contains("nameLabel: \"Castaway " + mine + "\"", show);
-                Assert.Contains("nameLabel: \"Castaway " + other + "\"", show);
+                Assert.Contains("nameLabel: \"Islander " + mine + "\"", show);
+                Assert.Contains("nameLabel: \"Islander " + other + "\"", show);
                 // The village level went to Google Play with the account's user data.
                 Assert.Equal(20, Social.Progress["CgkIt8SPytwCEAIQDA"]);
 

@@ -57,7 +57,7 @@ namespace Game.Tests
 
         static string NewDataPath()
         {
-            return Path.Combine(Path.GetTempPath(), "castaway-test-" + Guid.NewGuid().ToString("N"));
+            return Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         }
 
         /// <summary>

@@ -103,7 +103,7 @@ namespace Game.Tests
             using (var game = new GameSession())
             {
                 game.Run("tap GenericPopupButton@RateButton OnTap");
-                Assert.Contains("description: \"How would you rate Castaway Cove so far?\"", game.Show());
+                Assert.Matches("description: \"How would you rate .+ so far\\?\"", game.Show());
                 game.Run("tap ReviewPopup OnRate3");
                 Assert.Contains("feedbackButton: \"Send feedback\" (button)", game.Show());
                 Assert.Equal(1, PlayerPrefs.GetInt("skipReview"));
@@ -116,7 +116,7 @@ namespace Game.Tests
                 game.Run("tap ReviewPopup OnRate4");
                 Assert.Contains("reviewButton: \"Rate on Google Play\" (button)", game.Show());
                 game.Run("tap ReviewPopup OnReviewOnPlatformTapped");
-                Assert.Equal("https://play.google.com/store/apps/details?id=com.example.castaway", Application.OpenedURLs.Last());
+                Assert.Equal("https://play.google.com/store/apps/details?id=com.example.islandgame", Application.OpenedURLs.Last());
                 game.AssertNoErrors();
             }
         }

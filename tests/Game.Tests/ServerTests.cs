@@ -112,7 +112,7 @@ namespace Game.Tests
         {
             var account = Post("get_user_account", null);
             string order = "GPA." + Guid.NewGuid().ToString("N");
-            string receipt = @"{""orderId"":""" + order + @""",""productId"":""com.example.castaway.gems100""}";
+            string receipt = @"{""orderId"":""" + order + @""",""productId"":""com.example.islandgame.gems100""}";
 
             Assert.False((bool)Post("verify_purchase", account, "platform", "Droid", "receipt", receipt, "signature", "sig")["result"]);
 
