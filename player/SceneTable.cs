@@ -110,7 +110,15 @@ namespace Player
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
                     .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Animator)));
                 // The achievements button: a popup button naming the popup's resource.
-                UnityEngine.Object.Instantiate(Resources.Load<GenericPopupButton>("Prefabs/AchievementsButton"), hud.transform).name = "AchievementsButton";
+                GenericPopupButton achievements = UnityEngine.Object.Instantiate(Resources.Load<GenericPopupButton>("Prefabs/AchievementsButton"), hud.transform);
+                achievements.name = "AchievementsButton";
+                // Badges: a quest done (the achievements button), a forge upgrade affordable (the
+                // forge mode button), a level reached (the level bar), an event upgrade affordable
+                // (the event's upgrades button).
+                Badge(achievements.gameObject, "achievements");
+                Badge(hud.Placeholder<GeneratorModeHUD>("forgeModeButton"), "forge");
+                Badge(hud.Placeholder<MainHUDController>("castawayLevelBar"), "village");
+                Badge(hud.Placeholder<MainHUDController>("eventBoostButton"), "village_upgrades");
                 // The menu drawer's Google Play Games button and its "rate us" button.
                 GameObject menu = hud.Placeholder<MenuPopup>("menuRoot");
                 GameObject gpg = menu.Child("GPGButton", typeof(Image), typeof(Button), typeof(GPGButton));

@@ -217,6 +217,14 @@ namespace Game.Tests
                 Assert.DoesNotContain(storeBadge, game.Show());
                 game.WaitFor(() => game.Show().Contains(storeBadge), 3);
 
+                // A level reached: the level bar has a badge until the level is claimed.
+                const string levelBadge = "levelStar: [levelUpStarSmall]\n      badge\n        indicator: \"!\"";
+                Managers.Item.AddUserItem(ServiceItemData.ITEM_GOLD, 150);
+                game.WaitFor(() => game.Show().Contains(levelBadge));
+                game.Run("wait 1");
+                game.Run("tap LevelUpRewards OnTap");
+                Assert.DoesNotContain(levelBadge, game.Show());
+
                 game.Run("tap GameNotifications TestSend");
                 game.Run("wait 0.1");
                 Assert.Contains("gui: \"Test Title 1 / Test message 1", game.Show());
