@@ -56,6 +56,7 @@ namespace Game.Tests
                 game.Run("tap EventOverviewPopup OnTapChestInfo");
                 Assert.Contains("nameLabel: \"Captain Reed, the Navigator\"", game.Show());
                 game.Run("key Escape");
+                game.Run("wait 0.5");
                 double gems = Gems();
                 game.Run("tap EventOverviewPopup OnTapOpen");
                 // The first chest of event_reward holds a gem.
@@ -120,8 +121,8 @@ namespace Game.Tests
 
                 // Closed with the back key, the batch pays the server; quitting does not send it again.
                 game.Run("key Escape");
-                Assert.Null(Managers.Canvas.TopMostPopup);
                 game.Run("wait 0.5");
+                Assert.Null(Managers.Canvas.TopMostPopup);
                 Assert.Equal(5, (double)game.SavedUser()["save"]["items"]["2"]);
                 game.AssertNoErrors();
             }

@@ -52,6 +52,11 @@ namespace Game.Tests
                     Assert.True(Gold >= gold + 3, tap);
                 }
                 Assert.True(Managers.Canvas.IsPopupOpen(GeneratorIndicatorPopup.GenPopup));
+
+                // The back key slides the popup away.
+                game.Run("key Escape");
+                game.Run("wait 0.5");
+                Assert.False(Managers.Canvas.IsPopupOpen(GeneratorIndicatorPopup.GenPopup));
                 game.AssertNoErrors();
             }
         }

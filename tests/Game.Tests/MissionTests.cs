@@ -112,6 +112,7 @@ namespace Game.Tests
                 game.Run("tap ExploreMissionsPopup OnTapRefillEnergy");
                 Assert.Contains("gemLabel: \"5\"", game.Show());
                 game.Run("tap EnergyConfirmPopup OnOK");
+                game.Run("wait 0.5");
                 game.WaitFor(() => Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS) == 0);
                 Assert.Equal(0, Managers.Item.GetNumUserItem(ServiceItemData.ITEM_ENERGY_REFILL));
                 Assert.Equal(5, Managers.Hero.GetHero(1).Energy);
@@ -145,6 +146,7 @@ namespace Game.Tests
             foreach (string popup in popups)
             {
                 game.Run("tap " + popup + " OnClickExit");
+                game.Run("wait 0.5");
             }
             Assert.Equal("popups: ", Line(game.Show(), "popups:"));
         }

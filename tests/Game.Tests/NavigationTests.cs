@@ -32,6 +32,7 @@ namespace Game.Tests
                 game.Run("tap MenuPopup OnTapStats");
                 Assert.IsType<StatsPopup>(Managers.Canvas.TopMostPopup);
                 game.Run("key Escape");
+                game.Run("wait 0.5");
                 Assert.IsType<SettingsPopup>(Managers.Canvas.TopMostPopup);
                 game.Run("tap MainHUDController OnTapClosePopups");
                 game.Run("wait 0.5");

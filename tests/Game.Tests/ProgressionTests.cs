@@ -70,6 +70,11 @@ namespace Game.Tests
                 // The opening unlocks the generator features.
                 game.WaitFor(() => !Managers.Quests.IsFeatureLocked("generator_ui"));
 
+                // A popup closed with the back key gives the HUD back, with its quest button.
+                game.Run("tap GenericPopupButton@AchievementsButton OnTap");
+                game.Run("key Escape");
+                game.Run("wait 0.5");
+                Assert.Contains("QuestButton: (button)", game.Show());
                 game.Run("tap MainHUDController OnTapQuests");
                 game.Run("wait 1");
                 Assert.Contains("textLabel: \"Sand dollars buy everything on this island.\"", game.Show());
@@ -234,6 +239,7 @@ namespace Game.Tests
                 // A triggered tutorial waits for its begin requirement (the boat screen open), and
                 // its skip requirement (doubloons held) records it completed without showing it.
                 game.Run("tap RewardsPopup OnClickExit");
+                game.Run("wait 0.5");
                 game.Run("tap QuestPopup OnClickExit");
                 Managers.Tutorial.ManuallyTriggerTutorial("boat_details");
                 game.Run("wait 0.5");

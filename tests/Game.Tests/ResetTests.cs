@@ -145,6 +145,7 @@ namespace Game.Tests
                 Assert.False(Managers.World.IsResetting);
                 Assert.Equal(0, Managers.Stats.GetStatistic("total_resets"));
                 game.Run("tap NoCoinsPopup OnOK");
+                game.Run("wait 0.5");
 
                 ReadyToRepair();
                 Managers.Player.UserData.LevelGained--;

@@ -65,6 +65,7 @@ namespace Game.Tests
                     game.Run("tap " + entry);
                     Assert.True(IsOpen<StorePopup>(), entry);
                     game.Run("tap StorePopup OnClickExit");
+                    game.Run("wait 0.5");
                 }
                 game.Run("tap MainHUDController OnTapNavStore");
                 Assert.Contains("nameLabel: \"Energy Drink\"", game.Show());
@@ -80,6 +81,9 @@ namespace Game.Tests
                 game.WaitFor(() => Count(Refill) == 3);
                 Assert.InRange(SandDollars, sandDollars - 1000, sandDollars - 960);
                 game.Run("wait 1");
+                // Bought again, the chest opened over the first one: each closes in turn.
+                game.Run("tap RewardsPopup OnClickExit");
+                game.Run("wait 0.5");
                 game.Run("tap RewardsPopup OnClickExit");
 
                 game.Run("wait 1");
@@ -109,6 +113,7 @@ namespace Game.Tests
                 game.WaitFor(() => IsOpen<MessagePopup>());
                 Assert.Contains("\"Not enough sand dollars!\"", game.Show());
                 game.Run("tap MessagePopup OnClickExit");
+                game.Run("wait 0.5");
 
                 game.Run("tap StoreListItem@Specials OnTap");
                 game.Run("tap BundlePopup OnTap");
@@ -117,6 +122,7 @@ namespace Game.Tests
                 Assert.Equal(20, Gems);
                 Assert.InRange(SandDollars, 50, 80);
                 game.Run("tap MessagePopup OnClickExit");
+                game.Run("wait 0.5");
 
                 // With the gems for it the bundle goes through.
                 Managers.Item.AddUserItem(ServiceItemData.ITEM_GEMS, 30);
@@ -140,6 +146,7 @@ namespace Game.Tests
                 game.WaitFor(() => IsOpen<RewardsPopup>());
                 Assert.Equal(25, Gems);
                 game.Run("tap RewardsPopup OnClickExit");
+                game.Run("wait 0.5");
                 Assert.DoesNotContain("iapCostLabel: \"Open\"", game.Show());
 
                 game.Run("tap StoreListItem@Gems OnTap");
@@ -147,6 +154,7 @@ namespace Game.Tests
                 Assert.Contains("\"Come back later for this one!\"", game.Show());
                 Assert.Equal(25, Gems);
                 game.Run("tap MessagePopup OnClickExit");
+                game.Run("wait 0.5");
 
                 Server.GameServer.EditUser(Managers.Authentication.UserID, user => user["claims"]["4"] = Now() - 86400);
                 game.Run("tap StoreListItem@Gems OnTap");
@@ -167,12 +175,14 @@ namespace Game.Tests
                 game.Run("wait 1");
                 Assert.Equal(20, Gems);
                 game.Run("tap ConfirmationPopup OnOK");
+                game.Run("wait 0.5");
 
                 StandInBilling.PayNextPurchase();
                 game.Run("tap StoreListItem@Gems:1 OnTap");
                 game.WaitFor(() => IsOpen<RewardsPopup>());
                 Assert.Equal(120, Gems);
                 game.Run("tap RewardsPopup OnClickExit");
+                game.Run("wait 0.5");
 
                 // A second tap in the same frame, before the store answers the first, is too soon.
                 StandInBilling.PayNextPurchase();
@@ -282,6 +292,7 @@ namespace Game.Tests
                 Assert.Contains("descript: \"You got double the rewards!\"", game.Show());
                 game.Run("tap DoubleUpPopup OnThanks");
                 Assert.InRange(SandDollars - saved, 2 * earned, 2 * earned * 1.01);
+                game.Run("wait 0.5");
                 Assert.False(IsOpen<DoubleUpPopup>());
                 game.AssertNoErrors();
             }

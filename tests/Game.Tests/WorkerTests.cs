@@ -156,6 +156,7 @@ namespace Game.Tests
                 Assert.Matches("nameLabel: \"Mara, the Diver\"[^$]*?levelExpLabel: \"0/5\"\\s+levelLabel: \"1\"", roster);
 
                 game.Run("key Escape");
+                game.Run("wait 0.5");
                 Assert.DoesNotContain("popups: HeroWallPopup", game.Show());
                 game.Run("tap MenuPopup OnTapHeroes");
                 Assert.Contains("popups: HeroWallPopup", game.Show());
@@ -261,6 +262,7 @@ namespace Game.Tests
                 game.Run("tap ActionController@Quarry OnTapSign");
                 Assert.Contains("buyButton: (button, off)", game.Show());
                 game.Run("tap BuyItemPopup OnBuyItem");
+                game.Run("wait 0.5");
                 Assert.Equal(0, Managers.Item.GetNumUserItem(Pickaxe));
                 Assert.DoesNotContain("popups: BuyItemPopup", game.Show());
 
