@@ -105,7 +105,8 @@ namespace Player
                 mapNavButton.gameObject.SetActive(false);
                 hud.Set<MainHUDController>("mapNavButtonTemplate", mapNavButton)
                     .Set<MainHUDController>("navBar", navBar.GetComponent<NavBar>())
-                    .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Image), typeof(Button), typeof(Animator)));
+                    .Set<MainHUDController>("questButtonRoot", hud.Child("QuestButton", typeof(Image), typeof(Button), typeof(Animator)))
+                    .Set<MainHUDController>("tapRewardPrefab", Resources.Load<FloatingTextGenericIcon>("Prefabs/TapReward"));
                 // The achievements button: a popup button naming the popup's resource.
                 UnityEngine.Object.Instantiate(Resources.Load<GenericPopupButton>("Prefabs/AchievementsButton"), hud.transform).name = "AchievementsButton";
                 // The menu drawer's Google Play Games button and its "rate us" button.

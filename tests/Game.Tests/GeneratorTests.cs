@@ -2,6 +2,7 @@
 // server's data, its result on the screen and in the next save; then the rules they rest on.
 using System.Linq;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Player;
 using UnityEngine;
 using Xunit;
@@ -52,6 +53,13 @@ namespace Game.Tests
                     Assert.True(Gold >= gold + 3, tap);
                 }
                 Assert.True(Managers.Canvas.IsPopupOpen(GeneratorIndicatorPopup.GenPopup));
+
+                // Quick taps, more than the HUD keeps ready, each fly their coin to the total.
+                for (int i = 0; i < 8; i++)
+                {
+                    game.Run("tap VillageGenerator OnTapGenerator");
+                }
+                Assert.InRange(Regex.Matches(game.Show(), "TapReward\\(Clone\\)").Count, 8, 10);
 
                 // The back key slides the popup away.
                 game.Run("key Escape");
