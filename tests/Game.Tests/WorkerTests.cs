@@ -175,7 +175,10 @@ namespace Game.Tests
                 Assert.Contains("popups: StorePopup", store);
                 Assert.Matches("Survivors\\s+nameLabel: \"Survivors\"[^$]*?nameLabel: \"Survivor Crate\"", store);
 
-                Managers.Store.BuyItem(8);
+                // The crate lists its survivor's fragments.
+                game.Run("tap StoreListItem@Survivors OnTap");
+                Assert.Contains("title: \"Captain Reed\"", game.Show());
+                game.Run("tap BundlePopup OnTap");
                 game.WaitFor(() => Managers.Hero.GetHero(3).Level == 1);
                 game.Run("tap MenuPopup OnTapHeroes");
                 Assert.Matches("nameLabel: \"Captain Reed, the Navigator\"[^$]*?levelExpLabel: \"0/5\"\\s+levelLabel: \"1\"", game.Show());
