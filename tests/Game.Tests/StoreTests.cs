@@ -76,6 +76,12 @@ namespace Game.Tests
                 game.WaitFor(() => IsOpen<RewardsPopup>());
                 Assert.Equal(2, Count(Refill));
                 Assert.InRange(SandDollars, sandDollars - 500, sandDollars - 480);
+                // A tap on the chest reveals the reward, then the buttons to close or buy again.
+                game.Run("tap RewardsPopup OnPointerDown");
+                game.Run("tap RewardsPopup OnPointerUp");
+                game.Run("wait 1");
+                Assert.Matches("Reward\\(Clone\\)\\s+Item\\(Clone\\)\\s+itemIcon: \\[energy_refill_icon\\]", game.Show());
+                Assert.Contains("BuyAgain: (button)", game.Show());
 
                 game.Run("tap RewardsPopup OnBuyAgainTapped");
                 game.WaitFor(() => Count(Refill) == 3);

@@ -175,11 +175,15 @@ namespace Game.Tests
                 Assert.Contains("popups: StorePopup", store);
                 Assert.Matches("Survivors\\s+nameLabel: \"Survivors\"[^$]*?nameLabel: \"Survivor Crate\"", store);
 
-                // The crate lists its survivor's fragments.
+                // The crate lists its survivor's fragments; bought, its chest reveals the new survivor.
                 game.Run("tap StoreListItem@Survivors OnTap");
                 Assert.Contains("title: \"Captain Reed\"", game.Show());
                 game.Run("tap BundlePopup OnTap");
-                game.WaitFor(() => Managers.Hero.GetHero(3).Level == 1);
+                game.WaitFor(() => Managers.Canvas.TopMostPopup is RewardsPopup);
+                game.Run("tap RewardsPopup OnPointerDown");
+                game.Run("tap RewardsPopup OnPointerUp");
+                game.Run("wait 1");
+                Assert.Matches("Hero\\(Clone\\)\\s+Unlocked: \"New!\"[^$]*?title: \"Captain Reed\"", game.Show());
                 game.Run("tap MenuPopup OnTapHeroes");
                 Assert.Matches("nameLabel: \"Captain Reed, the Navigator\"[^$]*?levelExpLabel: \"0/5\"\\s+levelLabel: \"1\"", game.Show());
                 game.AssertNoErrors();
