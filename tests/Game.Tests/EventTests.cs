@@ -67,6 +67,9 @@ namespace Game.Tests
                 game.WaitFor(() => Managers.Events.currentPlayerRank != null && Managers.Events.currentPlayerRank[0].level == 2);
                 game.Run("tap EventOverviewPopup ToggleCategory 1");
                 Assert.Contains("Name: \"3. " + Managers.Player.UserData.Name + "\"", game.Show());
+                // Rank 1 pays a hero's fragments, shown with the hero's level bar.
+                game.Run("tap EventOverviewPopup ToggleCategory 2");
+                Assert.Matches("LevelBar\\s+Label: \"0/1\"\\s+portrait: \\[coral_portrait\\]", game.Show());
                 game.AssertNoErrors();
             }
             Assert.Equal(2, (int)game.SavedUser()["events"]["1"]["level"]);
