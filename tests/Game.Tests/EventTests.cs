@@ -70,6 +70,15 @@ namespace Game.Tests
                 // Rank 1 pays a hero's fragments, shown with the hero's level bar.
                 game.Run("tap EventOverviewPopup ToggleCategory 2");
                 Assert.Matches("LevelBar\\s+Label: \"0/1\"\\s+portrait: \\[coral_portrait\\]", game.Show());
+
+                // An event generator's popup holds its worker slots: the survivor picked for one works there.
+                game.Run("key Escape");
+                game.Run("wait 0.5");
+                game.Run("tap VillageGenerator@\"Generator 51\" OnTapGenerator");
+                game.Run("tap WorkerSlotsBox OnTapWorkerSlot slot(Clone)");
+                game.Run("tap WorkerInfoBox@Gus OnTapWorker");
+                Assert.Equal(1, reef.GetWorkersForGenerator(51).Count);
+                Assert.Contains("portrait: [gus_portrait]", game.Show());
                 game.AssertNoErrors();
             }
             Assert.Equal(2, (int)game.SavedUser()["events"]["1"]["level"]);
