@@ -56,6 +56,7 @@ namespace Game.Tests
                 game.Run("tap EventOverviewPopup OnTapChestInfo");
                 Assert.Contains("nameLabel: \"Captain Reed, the Navigator\"", game.Show());
                 game.Run("key Escape");
+                game.Run("wait 0.5");
                 double gems = Gems();
                 game.Run("tap EventOverviewPopup OnTapOpen");
                 // The first chest of event_reward holds a gem.
@@ -66,6 +67,18 @@ namespace Game.Tests
                 game.WaitFor(() => Managers.Events.currentPlayerRank != null && Managers.Events.currentPlayerRank[0].level == 2);
                 game.Run("tap EventOverviewPopup ToggleCategory 1");
                 Assert.Contains("Name: \"3. " + Managers.Player.UserData.Name + "\"", game.Show());
+                // Rank 1 pays a hero's fragments, shown with the hero's level bar.
+                game.Run("tap EventOverviewPopup ToggleCategory 2");
+                Assert.Matches("LevelBar\\s+Label: \"0/1\"\\s+portrait: \\[coral_portrait\\]", game.Show());
+
+                // An event generator's popup holds its worker slots: the survivor picked for one works there.
+                game.Run("key Escape");
+                game.Run("wait 0.5");
+                game.Run("tap VillageGenerator@\"Generator 51\" OnTapGenerator");
+                game.Run("tap WorkerSlotsBox OnTapWorkerSlot slot(Clone)");
+                game.Run("tap WorkerInfoBox@Gus OnTapWorker");
+                Assert.Equal(1, reef.GetWorkersForGenerator(51).Count);
+                Assert.Contains("portrait: [gus_portrait]", game.Show());
                 game.AssertNoErrors();
             }
             Assert.Equal(2, (int)game.SavedUser()["events"]["1"]["level"]);
@@ -120,8 +133,8 @@ namespace Game.Tests
 
                 // Closed with the back key, the batch pays the server; quitting does not send it again.
                 game.Run("key Escape");
-                Assert.Null(Managers.Canvas.TopMostPopup);
                 game.Run("wait 0.5");
+                Assert.Null(Managers.Canvas.TopMostPopup);
                 Assert.Equal(5, (double)game.SavedUser()["save"]["items"]["2"]);
 
                 // Quitting with the popup open sends the save, which already counts the next buy,

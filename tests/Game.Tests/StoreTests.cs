@@ -65,6 +65,7 @@ namespace Game.Tests
                     game.Run("tap " + entry);
                     Assert.True(IsOpen<StorePopup>(), entry);
                     game.Run("tap StorePopup OnClickExit");
+                    game.Run("wait 0.5");
                 }
                 game.Run("tap MainHUDController OnTapNavStore");
                 Assert.Contains("nameLabel: \"Energy Drink\"", game.Show());
@@ -75,11 +76,20 @@ namespace Game.Tests
                 game.WaitFor(() => IsOpen<RewardsPopup>());
                 Assert.Equal(2, Count(Refill));
                 Assert.InRange(SandDollars, sandDollars - 500, sandDollars - 480);
+                // A tap on the chest reveals the reward, then the buttons to close or buy again.
+                game.Run("tap RewardsPopup OnPointerDown");
+                game.Run("tap RewardsPopup OnPointerUp");
+                game.Run("wait 1");
+                Assert.Matches("Reward\\(Clone\\)\\s+Item\\(Clone\\)\\s+itemIcon: \\[energy_refill_icon\\]", game.Show());
+                Assert.Contains("BuyAgain: (button)", game.Show());
 
                 game.Run("tap RewardsPopup OnBuyAgainTapped");
                 game.WaitFor(() => Count(Refill) == 3);
                 Assert.InRange(SandDollars, sandDollars - 1000, sandDollars - 960);
                 game.Run("wait 1");
+                // Bought again, the chest opened over the first one: each closes in turn.
+                game.Run("tap RewardsPopup OnClickExit");
+                game.Run("wait 0.5");
                 game.Run("tap RewardsPopup OnClickExit");
 
                 game.Run("wait 1");
@@ -109,6 +119,7 @@ namespace Game.Tests
                 game.WaitFor(() => IsOpen<MessagePopup>());
                 Assert.Contains("\"Not enough sand dollars!\"", game.Show());
                 game.Run("tap MessagePopup OnClickExit");
+                game.Run("wait 0.5");
 
                 game.Run("tap StoreListItem@Specials OnTap");
                 game.Run("tap BundlePopup OnTap");
@@ -117,6 +128,7 @@ namespace Game.Tests
                 Assert.Equal(20, Gems);
                 Assert.InRange(SandDollars, 50, 80);
                 game.Run("tap MessagePopup OnClickExit");
+                game.Run("wait 0.5");
 
                 // With the gems for it the bundle goes through.
                 Managers.Item.AddUserItem(ServiceItemData.ITEM_GEMS, 30);
@@ -140,6 +152,7 @@ namespace Game.Tests
                 game.WaitFor(() => IsOpen<RewardsPopup>());
                 Assert.Equal(25, Gems);
                 game.Run("tap RewardsPopup OnClickExit");
+                game.Run("wait 0.5");
                 Assert.DoesNotContain("iapCostLabel: \"Open\"", game.Show());
 
                 game.Run("tap StoreListItem@Gems OnTap");
@@ -147,6 +160,7 @@ namespace Game.Tests
                 Assert.Contains("\"Come back later for this one!\"", game.Show());
                 Assert.Equal(25, Gems);
                 game.Run("tap MessagePopup OnClickExit");
+                game.Run("wait 0.5");
 
                 Server.GameServer.EditUser(Managers.Authentication.UserID, user => user["claims"]["4"] = Now() - 86400);
                 game.Run("tap StoreListItem@Gems OnTap");
@@ -167,12 +181,14 @@ namespace Game.Tests
                 game.Run("wait 1");
                 Assert.Equal(20, Gems);
                 game.Run("tap ConfirmationPopup OnOK");
+                game.Run("wait 0.5");
 
                 StandInBilling.PayNextPurchase();
                 game.Run("tap StoreListItem@Gems:1 OnTap");
                 game.WaitFor(() => IsOpen<RewardsPopup>());
                 Assert.Equal(120, Gems);
                 game.Run("tap RewardsPopup OnClickExit");
+                game.Run("wait 0.5");
 
                 // A second tap in the same frame, before the store answers the first, is too soon.
                 StandInBilling.PayNextPurchase();
@@ -282,6 +298,7 @@ namespace Game.Tests
                 Assert.Contains("descript: \"You got double the rewards!\"", game.Show());
                 game.Run("tap DoubleUpPopup OnThanks");
                 Assert.InRange(SandDollars - saved, 2 * earned, 2 * earned * 1.01);
+                game.Run("wait 0.5");
                 Assert.False(IsOpen<DoubleUpPopup>());
                 game.AssertNoErrors();
             }

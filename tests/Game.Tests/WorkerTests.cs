@@ -156,6 +156,7 @@ namespace Game.Tests
                 Assert.Matches("nameLabel: \"Mara, the Diver\"[^$]*?levelExpLabel: \"0/5\"\\s+levelLabel: \"1\"", roster);
 
                 game.Run("key Escape");
+                game.Run("wait 0.5");
                 Assert.DoesNotContain("popups: HeroWallPopup", game.Show());
                 game.Run("tap MenuPopup OnTapHeroes");
                 Assert.Contains("popups: HeroWallPopup", game.Show());
@@ -174,8 +175,15 @@ namespace Game.Tests
                 Assert.Contains("popups: StorePopup", store);
                 Assert.Matches("Survivors\\s+nameLabel: \"Survivors\"[^$]*?nameLabel: \"Survivor Crate\"", store);
 
-                Managers.Store.BuyItem(8);
-                game.WaitFor(() => Managers.Hero.GetHero(3).Level == 1);
+                // The crate lists its survivor's fragments; bought, its chest reveals the new survivor.
+                game.Run("tap StoreListItem@Survivors OnTap");
+                Assert.Contains("title: \"Captain Reed\"", game.Show());
+                game.Run("tap BundlePopup OnTap");
+                game.WaitFor(() => Managers.Canvas.TopMostPopup is RewardsPopup);
+                game.Run("tap RewardsPopup OnPointerDown");
+                game.Run("tap RewardsPopup OnPointerUp");
+                game.Run("wait 1");
+                Assert.Matches("Hero\\(Clone\\)\\s+Unlocked: \"New!\"[^$]*?title: \"Captain Reed\"", game.Show());
                 game.Run("tap MenuPopup OnTapHeroes");
                 Assert.Matches("nameLabel: \"Captain Reed, the Navigator\"[^$]*?levelExpLabel: \"0/5\"\\s+levelLabel: \"1\"", game.Show());
                 game.AssertNoErrors();
@@ -261,6 +269,7 @@ namespace Game.Tests
                 game.Run("tap ActionController@Quarry OnTapSign");
                 Assert.Contains("buyButton: (button, off)", game.Show());
                 game.Run("tap BuyItemPopup OnBuyItem");
+                game.Run("wait 0.5");
                 Assert.Equal(0, Managers.Item.GetNumUserItem(Pickaxe));
                 Assert.DoesNotContain("popups: BuyItemPopup", game.Show());
 
