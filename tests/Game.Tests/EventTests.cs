@@ -77,7 +77,7 @@ namespace Game.Tests
                 game.Run("tap VillageGenerator@\"Generator 51\" OnTapGenerator");
                 game.Run("tap WorkerSlotsBox OnTapWorkerSlot slot(Clone)");
                 game.Run("tap WorkerInfoBox@Gus OnTapWorker");
-                Assert.Equal(1, reef.GetWorkersForGenerator(51).Count);
+                Assert.Single(reef.GetWorkersForGenerator(51));
                 Assert.Contains("portrait: [gus_portrait]", game.Show());
                 game.AssertNoErrors();
             }
