@@ -57,11 +57,23 @@ namespace Game.Tests
                 Assert.Contains("nameLabel: \"Captain Reed, the Navigator\"", game.Show());
                 game.Run("key Escape");
                 game.Run("wait 0.5");
-                double gems = Gems();
-                game.Run("tap EventOverviewPopup OnTapOpen");
-                // The first chest of event_reward holds a gem.
-                game.WaitFor(() => Gems() == gems + 1);
-                Assert.Equal(0, Managers.Item.GetNumUserItem(kKey));
+                // The first chest of event_reward holds a gem. Once its reward display is closed,
+                // the next key opens the next chest.
+                for (int chest = 1; chest <= 2; chest++)
+                {
+                    double gems = Gems();
+                    game.Run("tap EventOverviewPopup OnTapOpen");
+                    Assert.Equal(0, Managers.Item.GetNumUserItem(kKey));
+                    game.WaitFor(() => Managers.Canvas.TopMostPopup is RewardsPopup);
+                    if (chest == 1)
+                        game.WaitFor(() => Gems() == gems + 1);
+                    game.Run("tap RewardsPopup OnPointerDown");
+                    game.Run("tap RewardsPopup OnPointerUp");
+                    game.Run("wait 1");
+                    game.Run("key Escape");
+                    game.Run("wait 1");
+                    Managers.Item.AddUserItem(kKey, 2 - chest);
+                }
 
                 game.Run("tap EventOverviewPopup ToggleCategory 1");
                 game.WaitFor(() => Managers.Events.currentPlayerRank != null && Managers.Events.currentPlayerRank[0].level == 2);
@@ -82,6 +94,7 @@ namespace Game.Tests
                 game.AssertNoErrors();
             }
             Assert.Equal(2, (int)game.SavedUser()["events"]["1"]["level"]);
+            Assert.Equal(2, (int)game.SavedUser()["events"]["1"]["opened"]);
 
             // The tracking ended a minute ago: the rewards of rank 3 ("Rank 2 to 10", 20 gems) are
             // claimed once the overview opens.

@@ -184,6 +184,10 @@ namespace Game.Tests
                 game.Run("tap RewardsPopup OnPointerUp");
                 game.Run("wait 1");
                 Assert.Matches("Hero\\(Clone\\)\\s+Unlocked: \"New!\"[^$]*?title: \"Captain Reed\"", game.Show());
+                // Closing the reward leaves the store, the bought bundle's popup closed.
+                game.Run("tap RewardsPopup OnClickExit");
+                game.Run("wait 1");
+                Assert.Contains("popups: StorePopup\n", game.Show());
                 game.Run("tap MenuPopup OnTapHeroes");
                 Assert.Matches("nameLabel: \"Captain Reed, the Navigator\"[^$]*?levelExpLabel: \"0/5\"\\s+levelLabel: \"1\"", game.Show());
                 game.AssertNoErrors();
