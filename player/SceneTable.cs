@@ -94,7 +94,6 @@ namespace Player
                     .Set<Camera>("orthographic", true)
                     .Set<Camera>("cullingMask", 1 << LayerMask.NameToLayer("UI"));
                 GameObject hud = Root("MainHUD", typeof(Canvas), typeof(MainHUDController), typeof(MenuPopup), typeof(GeneratorModeHUD));
-                hud.Placeholder<MainHUDController>("softCurrencyLabel").Set<GoldLabel>("isPlayerTotal", true);
                 GameObject navBar = Root("NavBar", typeof(NavBar));
                 for (int i = 0; i < 6; i++)
                 {
@@ -116,9 +115,10 @@ namespace Player
                 // Badges: a quest done (the achievements button), a forge upgrade affordable (the
                 // forge mode button), a level reached (the level bar), an event upgrade affordable
                 // (the event's upgrades button).
+                GameObject levelBar = hud.Placeholder<MainHUDController>("castawayLevelBar");
                 Badge(achievements.gameObject, "achievements");
                 Badge(hud.Placeholder<GeneratorModeHUD>("forgeModeButton"), "forge");
-                Badge(hud.Placeholder<MainHUDController>("castawayLevelBar"), "village");
+                Badge(levelBar, "village");
                 Badge(hud.Placeholder<MainHUDController>("eventBoostButton"), "village_upgrades");
                 // The menu drawer's Google Play Games button and its "rate us" button.
                 GameObject menu = hud.Placeholder<MenuPopup>("menuRoot");
@@ -134,7 +134,7 @@ namespace Player
                 // a popup is open, and the Coconut TV button under its root.
                 hud.Placeholder<MainHUDController>("softCurrencyLabel").Set<GoldLabel>("isPlayerTotal", true);
                 hud.Placeholder<MainHUDController>("hardCurrencyRoot").AddWiredComponent<GemsLabel>();
-                hud.Placeholder<MainHUDController>("castawayLevelBar").transform.SetParent(hud.Placeholder<MainHUDController>("playerLevelRoot").transform, false);
+                levelBar.transform.SetParent(hud.Placeholder<MainHUDController>("playerLevelRoot").transform, false);
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/AdsButton"), hud.Placeholder<MainHUDController>("adButtonRoot").transform);
                 // The currency tier hint: the old and the new tier icon on a display that waits hidden.
                 GameObject conversion = hud.Child("CurrencyConversionPopup", typeof(CurrencyConversionPopup));
@@ -148,7 +148,6 @@ namespace Player
                 eventLabelRoot.transform.SetParent(hud.Placeholder<MainHUDController>("eventButtonRoot").transform, false);
                 hud.Placeholder<MainHUDController>("eventButtonLabel").transform.SetParent(eventLabelRoot.transform, false);
                 // The level bar's level-up overlay waits hidden until a level is reached.
-                GameObject levelBar = hud.Placeholder<MainHUDController>("castawayLevelBar");
                 levelBar.Set<PlayerLevelIndicator>("playerLevelUpOverlay", UnityEngine.Object.Instantiate(Resources.Load<LevelUpRewards>("Prefabs/LevelUpOverlay"), levelBar.transform));
                 MissionMap();
                 GameObject transition = Root("Transition", typeof(Animator), typeof(TransitionListener));

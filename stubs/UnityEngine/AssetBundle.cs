@@ -54,10 +54,6 @@ namespace UnityEngine
             {
                 return null;
             }
-            if (!typeof(Component).IsAssignableFrom(type) && Resources.Load<GameObject>("Bundles/" + name) != null)
-            {
-                return Resources.Load<GameObject>("Bundles/" + name);
-            }
             GameObject go = new GameObject(name, null);
             if (!typeof(Component).IsAssignableFrom(type))
             {

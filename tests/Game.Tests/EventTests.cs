@@ -57,23 +57,25 @@ namespace Game.Tests
                 Assert.Contains("nameLabel: \"Captain Reed, the Navigator\"", game.Show());
                 game.Run("key Escape");
                 game.Run("wait 0.5");
-                // The first chest of event_reward holds a gem. Once its reward display is closed,
-                // the next key opens the next chest.
-                for (int chest = 1; chest <= 2; chest++)
+                // A chest is opened with the last key, and its reward display revealed and closed.
+                void OpenTheChest()
                 {
-                    double gems = Gems();
                     game.Run("tap EventOverviewPopup OnTapOpen");
                     Assert.Equal(0, Managers.Item.GetNumUserItem(kKey));
                     game.WaitFor(() => Managers.Canvas.TopMostPopup is RewardsPopup);
-                    if (chest == 1)
-                        game.WaitFor(() => Gems() == gems + 1);
                     game.Run("tap RewardsPopup OnPointerDown");
                     game.Run("tap RewardsPopup OnPointerUp");
                     game.Run("wait 1");
                     game.Run("key Escape");
                     game.Run("wait 1");
-                    Managers.Item.AddUserItem(kKey, 2 - chest);
                 }
+                double gems = Gems();
+                OpenTheChest();
+                // The first chest of event_reward holds a gem.
+                game.WaitFor(() => Gems() == gems + 1);
+                // Once its reward display is closed, the next key opens the next chest.
+                Managers.Item.AddUserItem(kKey, 1);
+                OpenTheChest();
 
                 game.Run("tap EventOverviewPopup ToggleCategory 1");
                 game.WaitFor(() => Managers.Events.currentPlayerRank != null && Managers.Events.currentPlayerRank[0].level == 2);
