@@ -63,6 +63,7 @@ public class ActionController : MonoBehaviour {
     private InteractWorkerSlot lastActionSlot;
 
     private float actionContTimer = 5;
+    private Dictionary<int, float> workerContTimers = new Dictionary<int, float>();
     
     private List<ServiceHeroData> workers = new List<ServiceHeroData>();
     private List<int> workerids = new List<int>();
@@ -185,10 +186,15 @@ public class ActionController : MonoBehaviour {
                     // actionContTimer runs out, labelled with five seconds of output; for example
                     // a rate of 2.6 per second gives a bubble of 13.
                     if (worker.CheckProductionRatePerSec() >= 1) {
-                        // actionContTimer is shared by every worker and is never reset here, so
-                        // once it goes below zero every later frame with rewards spawns a bubble.
-                        actionContTimer -= Time.deltaTime;
-                        if (actionContTimer < 0) {
+                        // Each worker keeps its own timer, restarted from actionContTimer once it
+                        // goes below zero.
+                        float contTimer;
+                        if (!workerContTimers.TryGetValue(worker.ID, out contTimer)) {
+                            contTimer = actionContTimer;
+                        }
+                        contTimer -= Time.deltaTime;
+                        workerContTimers[worker.ID] = contTimer < 0 ? actionContTimer : contTimer;
+                        if (contTimer < 0) {
                             LevelUpRewardItem item = Instantiate(ItemTemplate);
                             item.transform.SetParent(transform);
                             item.transform.Identity();
