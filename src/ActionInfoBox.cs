@@ -19,6 +19,7 @@ public class ActionInfoBox : MonoBehaviour
 
     private ServiceActionData actionData;
     private List<WorkerButton> workerPortraits = new List<WorkerButton>();
+    private List<GameObject> rewardIcons = new List<GameObject>();
 
     public void Populate(ServiceActionData action, ActionLocationController location, ServiceHeroData newWorker = null) {
         gameObject.SetActive(true);
@@ -53,6 +54,10 @@ public class ActionInfoBox : MonoBehaviour
             }
         }
 
+        foreach (GameObject oldIcon in rewardIcons) {
+            Destroy(oldIcon);
+        }
+        rewardIcons.Clear();
         foreach (ServiceActionReward reward in action.rewards) {
             ServiceItemData item = Managers.Item.GetItemData(reward.itemID);
             DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(item.ImageAsset.assetName, 3000, s =>
@@ -61,6 +66,7 @@ public class ActionInfoBox : MonoBehaviour
                 // layout.
                 Image icon = new GameObject(item.Name + "Icon").AddComponent<Image>();
                 icon.sprite = s;
+                rewardIcons.Add(icon.gameObject);
             });
         }
 
@@ -122,10 +128,17 @@ public class ActionInfoBox : MonoBehaviour
     public void OnTapWorkerSlot(WorkerButton button) {
     }
 
+    private void OnDestroy() {
+        foreach (GameObject oldIcon in rewardIcons) {
+            Destroy(oldIcon);
+        }
+        rewardIcons.Clear();
+    }
+
     public void OnTapUnlockAction()
     {
         // is the player buying this action?
-        if (Managers.Item.GetNumUserItem(1) >= actionData.unlockCost) {
+        if (!Managers.Action.IsLockedByUpgrade(actionData) && Managers.Item.GetNumUserItem(1) >= actionData.unlockCost) {
             Managers.Item.RemoveUserItem(1, actionData.unlockCost);
             actionData.LevelsGained++;
         }
