@@ -256,9 +256,9 @@ public class ActionManager : GameManager {
 		Dictionary<int, double> itemNeedLookup = new Dictionary<int, double>();
 		// Only upgrades already owned contribute item needs.
 		upgradeDatas.RemoveAll(gen => gen.Level <= 0);
-		// Drops actions whose required item the player lacks, whose location is unknown, or whose
-		// location needs a higher player level.
-		availableActions.RemoveAll(action => action.requireItem > 0 && Managers.Item.GetNumUserItem(action.requireItem) == 0 || Managers.World.GetLocationByID(action.locationID) == null || Managers.Player.Level < Managers.World.GetLocationByID(action.locationID).requiredPlayerLevel);
+		// Drops actions whose required item the player lacks, whose location is unknown, locked or
+		// needs a higher player level, or whose required upgrade is not owned.
+		availableActions.RemoveAll(action => action.requireItem > 0 && Managers.Item.GetNumUserItem(action.requireItem) == 0 || Managers.World.GetLocationByID(action.locationID) == null || Managers.Player.Level < Managers.World.GetLocationByID(action.locationID).requiredPlayerLevel || IsLocationLocked(action.locationID) || IsLockedByUpgrade(action));
 		availableActions.ForEach(action => {
 			actionRatingLookup.Add(action, double.MaxValue);
 			actionProductionLookup.Add(action, 0);
