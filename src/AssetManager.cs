@@ -186,7 +186,7 @@ public class AssetManager : SynapseBehaviourSingleton<AssetManager>
 	
 	public void LoadSprite(string name, int bundleID, Action<Sprite> OnLoaded)
 	{
-		// Sprites have no placeholder, so a missing sprite is cached as null and passed to the
+		// Sprites have no placeholder, so a missing sprite is not cached and is passed to the
 		// callback as null.
 		GetOrLoadAsset(null, loadedSprites, name, bundleID, OnLoaded);
 	}
@@ -221,7 +221,11 @@ public class AssetManager : SynapseBehaviourSingleton<AssetManager>
 				}else{
 					asset = x;
 				}
-				dictionary[key] = asset;
+				if (asset == null) {
+					dictionary.Remove (key);
+				} else {
+					dictionary[key] = asset;
+				}
 				OnLoaded(asset);
 			});
 		}
@@ -254,14 +258,15 @@ public class AssetManager : SynapseBehaviourSingleton<AssetManager>
     }
 
 	/// <summary>
-	/// Polls once per frame until the in-flight load fills the entry. If that load stored null
-	/// because the asset and placeholder were both missing, this waits indefinitely.
+	/// Polls once per frame until the in-flight load fills the entry. If that load removed the
+	/// entry because the asset and placeholder were both missing, this passes null.
 	/// </summary>
 	private IEnumerator WaitForOtherLoadCallToComplete<TKey, TValue>(Dictionary<TKey, TValue> dictionary, TKey key, Action<TValue> OnLoaded)
 	{
-		while (dictionary [key] == null) {
+		TValue value;
+		while (dictionary.TryGetValue (key, out value) && value == null) {
 			yield return null;
 		}
-		OnLoaded (dictionary [key]);
+		OnLoaded (value);
 	}
 }
