@@ -145,8 +145,8 @@ public class AuthenticationManager : GameManager
 				return;
 			}
             
-            // If no server profile was returned, authentication does not finish on this path and
-            // no popup is shown.
+            // If no server profile was returned, the stored credentials are kept and authentication
+            // finishes without a popup.
             if (serverUser != null) {
                 ResourcePopup.StaticLoadAndOpenPopup<ProfileSyncPopup>().ShowAccountSync(
                     serverUser,
@@ -164,6 +164,8 @@ public class AuthenticationManager : GameManager
                         Password = newPassword;
                         FinishAuthentication();
                     });
+            } else {
+                FinishAuthentication();
             }
         } else {
             // Stored credentials are kept; only a first launch adopts the server-issued ones.
