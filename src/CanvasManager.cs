@@ -734,9 +734,12 @@ public class CanvasManager : GameManager
                 if (_transitionHistory.Count > 0 && _transitionHistory.Last().Popup)
                 {
                     var lastPopup = _transitionHistory.Last().Popup;
-                    // One index below the newest popup, so the shadow sits just behind it. It is
-                    // clamped to 0 for the first child.
-                    var shadowSibling = Mathf.Max(lastPopup.transform.GetSiblingIndex() - 1, 0); // place it in front of the other popup by one
+                    // The index the newest popup has once the shadow is taken out, so the shadow
+                    // sits just behind it. It is clamped to 0 for the first child.
+                    var shadowSibling = lastPopup.transform.GetSiblingIndex();
+                    if (_popupShadow.transform.GetSiblingIndex() < shadowSibling)
+                        shadowSibling--;
+                    shadowSibling = Mathf.Max(shadowSibling, 0); // place it in front of the other popup by one
                     _popupShadow.transform.SetSiblingIndex(shadowSibling);
                 }
 
@@ -754,6 +757,7 @@ public class CanvasManager : GameManager
                     ht.Add("oncomplete", "FadeCallBackComplete");
                     // iTween calls FadeCallBack and FadeCallBackComplete by name on this
                     // GameObject, so those method names must not change.
+                    iTween.Stop(gameObject, "value");
                     iTween.ValueTo(gameObject, ht);
 
                     _shadowFadeState = FadeDirection.Showing;
@@ -769,6 +773,7 @@ public class CanvasManager : GameManager
                     ht.Add("time", 0.25f);
                     ht.Add("onupdate", "FadeCallBack");
                     ht.Add("oncomplete", "FadeCallBackComplete");
+                    iTween.Stop(gameObject, "value");
                     iTween.ValueTo(gameObject, ht);
 
                     _shadowFadeState = FadeDirection.Hiding;

@@ -131,6 +131,18 @@ public class iTween : MonoBehaviour
         }
     }
 
+    /// <summary>Ends the object's tweens of one type ("value", "move", "scale", "punch"), as Stop does.</summary>
+    public static void Stop(GameObject target, string type)
+    {
+        foreach (iTween tween in target.GetComponents<iTween>())
+        {
+            if (tween._kind.ToString().StartsWith(type, StringComparison.OrdinalIgnoreCase))
+            {
+                tween.End();
+            }
+        }
+    }
+
     public static void Pause()
     {
         foreach (iTween tween in FindObjectsOfType<iTween>())
