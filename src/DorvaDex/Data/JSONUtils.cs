@@ -51,7 +51,7 @@ namespace DorvaDex.Data
 			// A non-empty string wins over the number, so "3.5" parses to 3.5; a string that is
 			// not numeric throws a FormatException.
 			if ( !string.IsNullOrEmpty( fnJson.str ) )
-				return (float)System.Convert.ToDouble( fnJson.str );
+				return (float)System.Convert.ToDouble( fnJson.str, System.Globalization.CultureInfo.InvariantCulture );
 
 			return (float)System.Convert.ToDouble( fnJson.n );
 		}
@@ -71,7 +71,7 @@ namespace DorvaDex.Data
 				return defaultValue;
 
 			if ( !string.IsNullOrEmpty( fnJson.str ) )
-				return System.Convert.ToDouble( fnJson.str );
+				return System.Convert.ToDouble( fnJson.str, System.Globalization.CultureInfo.InvariantCulture );
 
 
 			return System.Convert.ToDouble( fnJson.n );
