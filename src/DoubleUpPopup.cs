@@ -32,7 +32,7 @@ public class DoubleUpPopup : GenericPopup {
         ClearBoxes();
 
         descript.text = message;
-        okButton.gameObject.SetActive(false);
+        okButton.gameObject.SetActive(offlineTime < 15.0f * 60.0f);
         // Doubling is offered only after at least 15 minutes away, 15 * 60 = 900 seconds.
         doubleButton.gameObject.SetActive(offlineTime >= 15.0f * 60.0f);
 

@@ -304,5 +304,28 @@ namespace Game.Tests
             }
             Assert.True((double)SavedItems(dataPath, userID)["1"] >= saved + 2 * expected);
         }
+
+        [Fact]
+        public void OfflineEarningsUnderFifteenMinutesAreTakenWithOk()
+        {
+            string dataPath, userID;
+            using (var game = new GameSession())
+            {
+                dataPath = game.DataPath;
+                userID = Managers.Authentication.UserID;
+            }
+            double saved = (double)SavedItems(dataPath, userID)["1"];
+            Server.GameServer.EditUser(userID, user => user["last_seen"] = Now() - 600);
+
+            using (var game = new GameSession(dataPath))
+            {
+                game.WaitFor(() => IsOpen<DoubleUpPopup>());
+                double earned = SandDollars - saved;
+                Assert.Contains("okButton: (button)", game.Show());
+                game.Run("tap DoubleUpPopup OnThanks");
+                Assert.InRange(SandDollars - saved, 2 * earned, 2 * earned * 1.01);
+                game.AssertNoErrors();
+            }
+        }
     }
 }
