@@ -33,6 +33,10 @@ public class EventChestRewardsPopup : GenericPopup
 		
 		tip.text = "Spend " + Managers.Item.GetItemData(myData.rewardItem).Name + "s for amazing event rewards!";
 		Transform trans = rewardTemplate.transform.parent;
+		foreach (EventRewardBox oldItem in listItems)
+			Destroy(oldItem.gameObject);
+		foreach (HeroDetails oldHero in listHeroes)
+			Destroy(oldHero.gameObject);
 		listItems.Clear();
 		listHeroes.Clear();
 		
@@ -40,9 +44,9 @@ public class EventChestRewardsPopup : GenericPopup
 		{
 			if (rewardData.itemID != 0)
 			{
-				// Entries are instantiated on every call and the lists are only cleared, so
-				// repeated Populate calls add further copies under the same parent.
+				// Entries are instantiated on every call; earlier copies are destroyed above.
 				EventRewardBox newItem = Instantiate<EventRewardBox>(rewardTemplate);
+				newItem.gameObject.SetActive(true);
 				newItem.transform.SetParent(trans);
 				newItem.transform.Identity();
 				newItem.Populate(rewardData);
@@ -51,14 +55,14 @@ public class EventChestRewardsPopup : GenericPopup
 			else if (rewardData.unitID != 0)
 			{
 				HeroDetails newItem = Instantiate<HeroDetails>(heroTemplate);
+				newItem.gameObject.SetActive(true);
 				newItem.transform.SetParent(trans);
 				newItem.transform.Identity();
 				newItem.SetData(Managers.Hero.GetHero(rewardData.unitID));
 				listHeroes.Add(newItem);
 			}
 		}
-		// Templates are hidden after cloning because the clones are made from the active template
-		// and must start active.
+		// Templates are hidden after cloning; the clones are activated explicitly when created.
 		heroTemplate.gameObject.SetActive(false);
 		rewardTemplate.gameObject.SetActive(false);
 	}
