@@ -36,6 +36,7 @@ public class EventOverviewPopup : GenericPopup {
 	private int _eventID;
 	private ServiceEventData data;
 	private bool rewarded;
+	private GameObject chestInstance;
 	private List<EventRankingRewardTemplate> listItems = new List<EventRankingRewardTemplate>();
 	private List<RankListItem> rankingList = new List<RankListItem>();
 	private List<Image> pips = new List<Image>();	
@@ -116,13 +117,16 @@ public class EventOverviewPopup : GenericPopup {
 				eventDescription.text = data.description;
 				double coinTotal = Managers.Item.GetNumUserItem(data.rewardItem);
 				eventCoinTotal.SetCharArray (AppUtil.FormatLargeNumberNoAlloc (coinTotal));
-				// Each call adds another chest instance under the chest object; earlier instances
-				// are not removed.
+				// Each call replaces the chest instance under the chest object; the earlier instance
+				// is removed.
 				DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadAsset<GameObject>(data.chestImageAssets.assetName, data.chestImageAssets.assetBundleID, g => {
 					if (g != null)
 					{
 						GameObject bj = chest.gameObject; 
+						if (chestInstance != null)
+							Destroy(chestInstance);
 						bj = Instantiate<GameObject>(g);
+						chestInstance = bj;
 						bj.transform.SetParent (chest.transform);
 						bj.transform.Identity ();
 						chest.gameObject.SetActive (true);
