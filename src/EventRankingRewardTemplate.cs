@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using System.Collections.Generic;
 
 public class EventRankingRewardTemplate : MonoBehaviour
 {
@@ -13,12 +14,12 @@ public class EventRankingRewardTemplate : MonoBehaviour
 	[SerializeField] private ScrollRect rewardsScrollRect;
 	
 	ServiceEventRankingRewardData data;
+	private readonly List<GameObject> spawnedWidgets = new List<GameObject>();
 	
 	public void Populate(ServiceEventRankingRewardData data)
 	{
 		// If the reward data matches the previous data, the method returns early. This prevents
-		// widgets from being cloned again, since each call adds new ones and never removes the old
-		// ones.
+		// widgets from being destroyed and cloned again needlessly.
 		if (this.data != null 
 		    &&data.heroID == this.data.heroID 
 		    && data.heroAmount == this.data.heroAmount
@@ -49,19 +50,26 @@ public class EventRankingRewardTemplate : MonoBehaviour
 			bg.sprite = bgOff;
 		
 		Transform trans = itemTemplate.transform.parent;
+		foreach (GameObject old in spawnedWidgets)
+			if (old != null) Destroy(old);
+		spawnedWidgets.Clear();
 		foreach (ServiceRankingRewardItemData item in data.RewardItems)
 		{
 			if (item.Type == ServiceRankingRewardItemData.ERewardType.Item && item.ID != 0)
 			{
 				ItemWidget newItem = Instantiate<ItemWidget> (itemTemplate);
+				newItem.gameObject.SetActive(true);
 				newItem.transform.SetParent (trans);
+				spawnedWidgets.Add(newItem.gameObject);
 				newItem.Populate(item.ID, item.Number);
 				newItem.MakeTooltip(Managers.Item.GetItemData(item.ID));
 			}
 			else if (item.Type == ServiceRankingRewardItemData.ERewardType.Fragment && item.ID != 0)
 			{
 				FragmentWidget newItem = Instantiate<FragmentWidget>(heroTemplate);
+				newItem.gameObject.SetActive(true);
 				newItem.transform.SetParent(trans);
+				spawnedWidgets.Add(newItem.gameObject);
 				newItem.Populate(item.ID, item.Number);
 				newItem.MakeTooltip(Managers.Hero.GetHero(item.ID));
 			}
