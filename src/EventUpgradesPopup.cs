@@ -72,6 +72,8 @@ public class EventUpgradesPopup : GenericPopup
         scButton.gameObject.SetActive(hcMode);
 
         ServiceEventData eData = Managers.Events.GetEventByID(eventID);
+        if (eData == null)
+            return;
 
         // The template stays active while rows are built so the parent layout can size itself, and
         // is hidden again at the end.
