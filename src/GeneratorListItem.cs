@@ -210,7 +210,8 @@ public class GeneratorListItem : MonoBehaviour
         {
             // The prefab path uses the title text, so it only resolves when the title label exists
             // and a prefab has the same name as the generator.
-            GameObject spawnedImage =  UnityEngine.Object.Instantiate(Resources.Load("UI/HutGenerators/" + title.text, typeof(GameObject))) as GameObject;
+            UnityEngine.Object imagePrefab = Resources.Load("UI/HutGenerators/" + title.text, typeof(GameObject));
+            GameObject spawnedImage = imagePrefab != null ? UnityEngine.Object.Instantiate(imagePrefab) as GameObject : null;
             if (spawnedImage != null)
             {
                 spawnedImage.transform.SetParent(image.transform);
