@@ -166,18 +166,18 @@ public class GeneratorManager : GameManager
         }
         
         // Returns the rank of the last entry whose requiredLevel is at most level. If the very
-        // first entry's requirement already exceeds level, i - 1 is -1 and indexing throws. A
-        // level at or past the last entry falls out of the loop and returns 0.
+        // first entry's requirement already exceeds level, the rank is 0. A level at or past the
+        // last entry falls out of the loop and returns the last entry's rank.
         for (int i = 0; i < generatorRankInfo.Count; ++i)
         {
              if (generatorRankInfo[i].requiredLevel > level)
              {
-                return generatorRankInfo[i - 1].rank;
+                return i == 0 ? 0 : generatorRankInfo[i - 1].rank;
              }
 
         }
         
-        return 0;
+        return generatorRankInfo.Count > 0 ? generatorRankInfo[generatorRankInfo.Count - 1].rank : 0;
     }
 
     public void GetProgressTowardsNextRank(int level, out int levels, out float normalized)
@@ -189,7 +189,7 @@ public class GeneratorManager : GameManager
             return;
         }
         
-        // When no entry exceeds level, start and end stay 0 and normalized divides zero by zero.
+        // When no entry exceeds level, end stays 0, start becomes the last threshold and progress is full.
         int start = 0, end = 0;
         
         for (int i = 0; i < generatorRankInfo.Count; ++i)
@@ -197,16 +197,18 @@ public class GeneratorManager : GameManager
              if (generatorRankInfo[i].requiredLevel > level)
              {
                 end = generatorRankInfo[i].requiredLevel;
-                start = generatorRankInfo[i-1].requiredLevel;
+                start = i == 0 ? 0 : generatorRankInfo[i-1].requiredLevel;
                 break;
             }
         }
         
         
+        if (end == 0 && generatorRankInfo.Count > 0)
+            start = generatorRankInfo[generatorRankInfo.Count - 1].requiredLevel;
         levels = level - start;
         // Example: ranks at levels 25 and 50 with level 30 give levels 5 and normalized 5/25 =
         // 0.2.
-        normalized = ((float)(level - start) / (float)((end - start)));
+        normalized = end == 0 ? 1f : ((float)(level - start) / (float)((end - start)));
     }
     
     public float GetPreviewProgressTowardsNextRank(int level, int previewLevels)
@@ -238,7 +240,7 @@ public class GeneratorManager : GameManager
     
     /// <summary>
     /// Returns how many levels are still missing before the next rank threshold, or 1 for an
-    /// unowned generator.
+    /// unowned generator or one past the last threshold.
     /// </summary>
     private int GetLevelsRequiredForNextRank(int level)
     {
@@ -254,13 +256,13 @@ public class GeneratorManager : GameManager
              if (generatorRankInfo[i].requiredLevel > level)
              {
                 end = generatorRankInfo[i].requiredLevel;
-                start = generatorRankInfo[i-1].requiredLevel;
+                start = i == 0 ? 0 : generatorRankInfo[i-1].requiredLevel;
                 break;
             }
         }
 
-        // Past the last threshold end stays 0, so the result is negative.
-        return(end - level);
+        // Past the last threshold end stays 0, so a single level is returned.
+        return end == 0 ? 1 : (end - level);
     }
 
     public int MultiBuyCount

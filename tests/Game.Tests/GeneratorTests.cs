@@ -234,6 +234,13 @@ namespace Game.Tests
                 generators.AddGeneratorLevel(1, top - hut.Level);
                 Assert.Equal(generators.GetRankForLevel(100), generators.GetRankForLevel(199));
                 Assert.True(generators.GetRankForLevel(top) > generators.GetRankForLevel(100));
+                // Past the last threshold (rank 12 at level 12800) the rank stays the last one and its
+                // bar is full.
+                Assert.Equal(12, generators.GetRankForLevel(20000));
+                int levels;
+                float progress;
+                generators.GetProgressTowardsNextRank(20000, out levels, out progress);
+                Assert.Equal((7200, 1f), (levels, progress));
                 while (generators.MultiBuyCount != -1)
                 {
                     generators.MultiBuyCountToggle();
