@@ -109,7 +109,14 @@ public class GenericAsset : MonoBehaviour
                             image.sprite = s;
                             image.enabled = true;
                             image.preserveAspect = true;
-                            OnLoadAsset(assetName, image.transform);
+                            if (assetName == expectedAssetName)
+                            {
+                                currentAsset = assetName;
+                                if (callback != null)
+                                {
+                                    callback();
+                                }
+                            }
                         }
                         else
                         {
