@@ -154,9 +154,9 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
     }
     if ((bool) (Object) taskIcon && actionById != null)
     {
-      // Only the first reward is used for the icon; an empty non-null rewards list would throw
-      // here. Without rewards the action's own image is used.
-      ServiceItemData serviceItemData = actionById.rewards != null ? Managers.Item.GetItemData(actionById.rewards[0].itemID) : (ServiceItemData) null;
+      // Only the first reward is used for the icon. Without rewards the action's own image is
+      // used.
+      ServiceItemData serviceItemData = actionById.rewards != null && actionById.rewards.Count > 0 ? Managers.Item.GetItemData(actionById.rewards[0].itemID) : (ServiceItemData) null;
       if (serviceItemData != null)
         DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(serviceItemData.ImageAsset.assetName, serviceItemData.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.taskIcon.sprite = s));
       else
