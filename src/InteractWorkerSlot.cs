@@ -9,7 +9,7 @@ public class InteractWorkerSlot : InteractSpriteRenderer {
 
 	private void Awake() {
 		// With no explicit item slot, items attach at the animated object's transform.
-		if (itemSlot == null) itemSlot = activeObject.transform;
+		if (itemSlot == null && activeObject != null) itemSlot = activeObject.transform;
 	}
 
 	public bool WorkerShouldFaceRight {
