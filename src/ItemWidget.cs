@@ -74,10 +74,10 @@ public class ItemWidget : MonoBehaviour {
     
     void UpdateSoftCurrencyCost(double count) {
         int tier = Managers.Item.GetItemTier(count, itemData.NumTiers);
-        // itemCountValue is stored already scaled by tier, so the progress ratio in Update
-        // compares an unscaled owned count against it.
-        itemCountValue = Managers.Item.ConvertItemTierValue(count, tier);
-        RefreshCount(itemCountValue, (tier > 0));
+        // itemCountValue stays unscaled so the progress ratio in Update compares like counts;
+        // only the displayed count is scaled by tier.
+        itemCountValue = count;
+        RefreshCount(Managers.Item.ConvertItemTierValue(count, tier), (tier > 0));
         Managers.Item.AssignItemTierSprite(itemData.ID, tier, s => {
             SetItemIcon(itemData.Name, s);
         });
