@@ -85,8 +85,13 @@ public class MissionListItem : MonoBehaviour
             if (i < itemIDs.Count)
             {
                 var itemData = Managers.Item.GetItemData(itemIDs[i]);
+                var requestedMissionID = missionID;
                 SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(itemData.ImageAsset.assetName, 3000, (sprite) => 
                 {
+                    if (missionID != requestedMissionID)
+                    {
+                        return;
+                    }
                     image.gameObject.SetActive(true);
                     if (sprite != null)
                     {
