@@ -160,7 +160,7 @@ public class MissionManager : GameManager
 		
 		foreach( ServiceMissionData eachMission in missionList )
 		{
-			if( eachMission.Requirement == 0 || missionMap[eachMission.Requirement].Completed )
+			if( MeetsRequirement( eachMission ) )
 			{
 				foreach( ServiceMissionNodeData eachNode in eachMission.Nodes )
 				{
