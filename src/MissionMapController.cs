@@ -743,10 +743,11 @@ public class MissionMapController : SynapseBehaviourSingleton<MissionMapControll
 		obj.gameObject.SetActive(true);
 
 		ServiceItemData data = Managers.Item.GetItemData(CurrentNode.ItemID);
+		var itemAmount = CurrentNode.ItemAmount;
 
 		AssetManager.Instance.LoadSprite(data.ImageAsset.assetName, data.ImageAsset.assetBundleID, s =>
 			{
-				obj.PopulateAction(s, CurrentNode.ItemAmount, null);
+				obj.PopulateAction(s, itemAmount, null);
 				iTween.MoveTo(obj.gameObject, iTween.Hash("position", new Vector3(UnityEngine.Random.Range(-400, 400), UnityEngine.Random.Range(1000, 1650), 0), "time", UnityEngine.Random.Range(0.4f, 0.5f), "easetype", iTween.EaseType.linear, "oncomplete", "Float", "oncompletetarget", obj.gameObject));
 
 			});
