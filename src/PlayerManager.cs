@@ -85,7 +85,7 @@ public class PlayerManager : GameManager
     {
         // Throws if no feature_locks field has been received yet, since the table stays null until
         // then.
-        featureLocks[feature] = locked;
+        featureLocks[feature] = !locked;
     }
 
 
