@@ -27,30 +27,41 @@ public class PopupEffectAnimation : PopupEffectBase
 
         //Kick off animation finished monitor 
         StopMonitorCoroutine();
-        _monitorCoroutine = StartCoroutine(ExecuteCallbackAfterAnimation_Coroutine(inCallback, _clip.name));
+        _monitorCoroutine = StartCoroutine(ExecuteCallbackAfterAnimation_Coroutine(inCallback, _clip.name, true));
     }
 
     public override void StartDisappear(Action inCallback = null)
     {
         base.StartDisappear(inCallback);
         _animation[_clip.name].speed = -1f;
+        if(_animation[_clip.name].time <= 0f)
+        {
+            _animation[_clip.name].time = _clip.length;
+        }
         _animation.Play(_clip.name);
 
         //Kick off animation finished monitor 
         StopMonitorCoroutine();
-        _monitorCoroutine = StartCoroutine(ExecuteCallbackAfterAnimation_Coroutine(inCallback, _clip.name));
+        _monitorCoroutine = StartCoroutine(ExecuteCallbackAfterAnimation_Coroutine(inCallback, _clip.name, false));
     }
     #endregion
 
     #region Private Methods
-    private IEnumerator ExecuteCallbackAfterAnimation_Coroutine(Action inCallback, string inName)
+    private IEnumerator ExecuteCallbackAfterAnimation_Coroutine(Action inCallback, string inName, bool inAppear)
     {
         // Polls each frame until the clip stops, then runs the callback once.
         while(_animation.IsPlaying(inName))
         {
             yield return null;
         }
-        EndDisappear(inCallback);
+        if(inAppear)
+        {
+            EndAppear(inCallback);
+        }
+        else
+        {
+            EndDisappear(inCallback);
+        }
         _monitorCoroutine = null;
         yield break;
     }

@@ -45,6 +45,7 @@ namespace UnityEngine
         public List<StateEvent> events = new List<StateEvent>();
 
         public float speed { get; set; } = 1f;
+        public float time { get; set; }
 
         public static int StringToHash(string name)
         {
@@ -203,5 +204,6 @@ namespace UnityEngine
     public sealed class AnimationState : Object
     {
         public float speed { get; set; } = 1f;
+        public float time { get; set; }
     }
 }

@@ -79,6 +79,7 @@ namespace UnityEngine
 
     public sealed class AnimationClip : Object
     {
+        public float length { get; set; }
     }
 
     public sealed class Mesh : Object
