@@ -28,8 +28,8 @@ public class PushColor : IDisposable
 				GUI.backgroundColor = inColor;
 				break;
 			case ColorTarget.Content:
-				// The saved value comes from GUI.color but is restored into GUI.contentColor.
-				_oldColor = GUI.color;
+				// The saved value comes from GUI.contentColor and is restored into GUI.contentColor.
+				_oldColor = GUI.contentColor;
 				GUI.contentColor = inColor;
 				break;
 			case ColorTarget.All:
