@@ -494,7 +494,7 @@ public class QuestManager : GameManager
 		var bit = questProgressStatus[questID];
 
 		// Check the completion bit, or the completion requirement
-		var val = bit == questData.TaskBits;
+		var val = (bit & questData.TaskBits) == questData.TaskBits;
 		if (val)
 		{
 			speechPopup.TryClear(questData.id.ToString());

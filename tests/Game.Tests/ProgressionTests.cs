@@ -87,6 +87,7 @@ namespace Game.Tests
                 game.WaitFor(() => Managers.Quests.IsQuestCompleted(2));
                 game.Run("tap QuestPopup OnTapClaim Quest(Clone):1");
                 game.WaitFor(() => Managers.Item.GetNumUserItem(5) == 2);
+                Assert.True(Managers.Quests.IsQuestCompleted(2));
                 game.Run("wait 1");
                 game.Run("tap RewardsPopup OnClickExit");
                 game.Run("wait 1");
