@@ -180,11 +180,11 @@ public class ScreenManager : GameManager
 
     public bool NavigateTo(TScreen inScreen, ScreenLoadOptions inOptions)
     {
-        // _nextScreen is assigned before the guards, so a refused call still overwrites it.
-        _nextScreen = inScreen;
-
         if ( _isLoading || !AbstractManagers.IsReady )
             return false;
+
+        // _nextScreen is assigned only after the loading/ready guard passes.
+        _nextScreen = inScreen;
         
         if ( !inOptions.LoadSelf )
         {
@@ -220,6 +220,7 @@ public class ScreenManager : GameManager
     {
         // Time.time is scaled, so the logged duration follows the game's time scale.
         float startTime = Time.time;
+        _isLoading = true;
         Messenger.Broadcast("SCREEN_NAVIGATING_AWAY");
         if ( inOptions.ShowFade )
         {
@@ -255,9 +256,10 @@ public class ScreenManager : GameManager
         Managers.Initialization.Refresh();
         Resources.UnloadUnusedAssets();
         // The current screen changes only after loading and the fade-out finish, and _isLoading is
-        // not set during this coroutine.
+        // set for the duration of this coroutine.
         _curScreen = _nextScreen;
         _nextScreen = TScreen.None;
+        _isLoading = false;
         Messenger.Broadcast("SCREEN_LOADED");
         Debug.Log("Loading screen " + inSceneName + " took " + (Time.time - startTime) + " seconds");
     }
