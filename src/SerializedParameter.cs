@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -88,7 +89,7 @@ public class SerializedParameter : ISerializationCallbackReceiver {
 				_int = int.Parse(rawValue);
 				break;
 			case type.float_:
-				_float = float.Parse(rawValue);
+				_float = float.Parse(rawValue, CultureInfo.InvariantCulture);
 				break;
 			case type.string_:
 				break;
@@ -109,9 +110,9 @@ public class SerializedParameter : ISerializationCallbackReceiver {
 				rawValue = _int.ToString();
 				break;
 			case type.float_:
-				// float.ToString and float.Parse use the current culture, so a value saved under
-				// one culture may fail to read back under another.
-				rawValue = _float.ToString();
+				// float.ToString and float.Parse use the invariant culture, so a value saved under
+				// one culture reads back the same under another.
+				rawValue = _float.ToString(CultureInfo.InvariantCulture);
 				break;
 			case type.string_:
 				break;
