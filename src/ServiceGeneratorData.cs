@@ -267,8 +267,8 @@ public class ServiceGeneratorData : ServiceData, ITooltipSource
 			return 0;
 		}
 
-        // Adds the clock start timestamp, not the time elapsed since then.
-        timeElapsed += (float)prevGeneratorRewardTime;
+        // Adds the time already elapsed since the clock start.
+        timeElapsed += TimeElapsed;
 		float rewardTime = GetTime ();
 
         double numRewardsOwed = System.Math.Floor(timeElapsed / rewardTime);
