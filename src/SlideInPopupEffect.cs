@@ -48,13 +48,13 @@ public class SlideInPopupEffect : PopupEffectBase
     {
         // Both positions keep the current z so only x and y are animated and draw order stays
         // unchanged.
-        startPosition.z = transform.localPosition.z;
-        endPosition.z = transform.localPosition.z;
+        startPosition.z = effectGameObject.transform.localPosition.z;
+        endPosition.z = effectGameObject.transform.localPosition.z;
 
 
         // Snaps to the start first, so each show plays the full slide even if the last hide was
         // cut short.
-        transform.localPosition = startPosition;      
+        effectGameObject.transform.localPosition = startPosition;      
 
         Hashtable args = new Hashtable();
         args.Add("position" , endPosition);
@@ -77,7 +77,7 @@ public class SlideInPopupEffect : PopupEffectBase
         Managers.Audio.PlaySound("SFX/close_menu" );
         // The hide slides back to startPosition, so the same serialized value sets where it enters
         // from and leaves to.
-        startPosition.z = transform.localPosition.z;
+        startPosition.z = effectGameObject.transform.localPosition.z;
 
         Hashtable args = new Hashtable();
         args.Add("position" , startPosition);
