@@ -114,9 +114,12 @@ public class StoreListItem : MonoBehaviour, IOptimizedScrollingElement
         // last.
         if(data.IsOfferwall)
         {
-            // iapCostLabel is used here without the null check the other branches make.
-            iapCostLabel.gameObject.SetActive(true);
-            iapCostLabel.text = "Free!";
+            // iapCostLabel gets the same null check the other branches make.
+            if(iapCostLabel != null)
+            {
+                iapCostLabel.gameObject.SetActive(true);
+                iapCostLabel.text = "Free!";
+            }
         }
         else if(data.ClaimDuration > 0 && iapCostLabel != null)
         {
