@@ -52,11 +52,11 @@ public class StoreSectionItem : MonoBehaviour {
         gameObject.SetActive( dataList != null && dataList.Count > 0 );
 
         // display items belonging to this section
-        for ( int i = 0; i < dataList.Count; i++ ) {
+        for ( int i = 0; dataList != null && i < dataList.Count; i++ ) {
             StoreListItem li = null;
 
             // List items are reused by index and new ones are made only when needed. When the list
-            // shrinks, the extra items stay active showing their old data.
+            // shrinks, the extra items are hidden.
             if ( i >= itemList.Count ) {
                 // The template is turned on only while it is being cloned, so the clones start
                 // active and line 261 turns the template back off.
@@ -67,9 +67,13 @@ public class StoreSectionItem : MonoBehaviour {
                 itemList.Add( li );
             } else {
                 li = itemList[ i ];
+                li.gameObject.SetActive( true );
             }
 
             li.LoadData( dataList[i].ID );
+        }
+        for ( int i = dataList != null ? dataList.Count : 0; i < itemList.Count; i++ ) {
+            itemList[ i ].gameObject.SetActive( false );
         }
         listItemTemplate.gameObject.SetActive( false );
     }
