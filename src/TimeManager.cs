@@ -32,6 +32,7 @@ public class TimeManager : AbstractManager {
 
 	void Awake() {
 		_clientStartTime = DateTime.UtcNow;
+		_refDateTime = DateTime.Now;
 	}
 		
     public override void PreInit() {
