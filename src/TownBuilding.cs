@@ -71,7 +71,9 @@ public class TownBuilding : MonoBehaviour {
         // the scene.
         if ( buildingID > 0 ) {
             ServiceGeneratorData gen = Managers.Generator.GetGenerator( buildingID );
-            SetBuildingArt( Managers.Generator.GetRankForLevel( gen.Level ) );
+            if ( gen != null ) {
+                SetBuildingArt( Managers.Generator.GetRankForLevel( gen.Level ) );
+            }
         }
     }
 
@@ -83,7 +85,7 @@ public class TownBuilding : MonoBehaviour {
 
         // The dark overlay appears only while the info panel is shown and the building is still at
         // RANK_0.
-        blackout.SetActive(Managers.Generator.GetRankForLevel(gen.Level) == ServiceGeneratorModule.RANK_0 && show);
+        blackout.SetActive(gen != null && Managers.Generator.GetRankForLevel(gen.Level) == ServiceGeneratorModule.RANK_0 && show);
     }
 
     // called from the upgrade button on the building itself
