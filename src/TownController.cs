@@ -129,6 +129,7 @@ public class TownController : SynapseBehaviourSingleton<TownController>
         Messenger.RemoveListener("ITEM_DATA_UPDATED", RefreshDoubloonCount);
         coins.gameObject.SetActive(false);
         coinChest.gameObject.SetActive(false);
+        questSign.GetComponentInChildren<Button>().enabled = true;
     }
 
 
