@@ -197,9 +197,9 @@ public class TutorialManager : GameManager
         // later are not watched.
         while (pendingTutorials.Count > 0 || activeTutorial != null)
         {
-            // Only a manually triggered id can start a tutorial here; with none set, the loop
-            // idles even if other tutorials are pending.
-            if (manuallyTriggeredTutorial == null || disableTutorials)
+            // Only a manually triggered id can start a tutorial here; with none set and none
+            // active, the loop idles even if other tutorials are pending.
+            if ((manuallyTriggeredTutorial == null && activeTutorial == null) || disableTutorials)
                 yield return null;
             else if (activeTutorial == null && pauseRequestCount > 0)
                 yield return null;
