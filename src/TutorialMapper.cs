@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using DorvaDex.Data;
 using Synapse.Utils;
@@ -35,10 +36,10 @@ public class TutorialMapper : IDataMapper
             line.Message = lineNode.NodeToString("message", string.Empty);
             line.Activate = lineNode.NodeToString("activate", string.Empty);
             line.PointTo = lineNode.NodeToString("point_to", string.Empty);
-            // float.Parse uses the current culture, so the offset text must match its decimal
-            // separator.
-            line.XOffset = float.Parse(lineNode.NodeToString("x_offset", "0"));
-            line.YOffset = float.Parse(lineNode.NodeToString("y_offset", "0"));
+            // Offsets are parsed with the invariant culture, so the offset text uses a period as
+            // its decimal separator.
+            line.XOffset = float.Parse(lineNode.NodeToString("x_offset", "0"), CultureInfo.InvariantCulture);
+            line.YOffset = float.Parse(lineNode.NodeToString("y_offset", "0"), CultureInfo.InvariantCulture);
             // Absent "if" or "end_req" elements give null requirements; the manager treats a null
             // condition as met and a null end requirement as never met.
             line.ConditionalRequirement = MapRequirement(tutorial.TutorialID, (XmlElement)lineNode.OptimSelectSingleNode("if"));
@@ -84,9 +85,8 @@ public class TutorialMapper : IDataMapper
             string config = resetEarnings.OwnAttributeToString("config");
             if (!string.IsNullOrEmpty(config))
             {
-                // The value returned from this config call is not stored, so ResetEarnings keeps
-                // the value read from the element.
-                Managers.App.GetConfigInt(config, tr.ResetEarnings);
+                // The config value replaces the element value, which serves as its default.
+                tr.ResetEarnings = Managers.App.GetConfigInt(config, tr.ResetEarnings);
             }
         }
         
