@@ -80,7 +80,7 @@ public static class UtilitiesUI
 
 		if (inTransform.IsScreenspaceOverlay())
 		{
-			worldPos = Camera.main.ScreenToWorldPoint(inViewport);
+			worldPos = Camera.main.ViewportToScreenPoint(inViewport);
 		}
 		else
 		{

@@ -44,9 +44,14 @@ namespace UnityEngine
             return ScreenToViewportPoint(WorldToScreenPoint(position));
         }
 
+        public Vector3 ViewportToScreenPoint(Vector3 position)
+        {
+            return new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z);
+        }
+
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
-            return ScreenToWorldPoint(new Vector3(position.x * pixelWidth, position.y * pixelHeight, position.z));
+            return ScreenToWorldPoint(ViewportToScreenPoint(position));
         }
 
         public Ray ScreenPointToRay(Vector3 position)
