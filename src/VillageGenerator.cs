@@ -59,7 +59,7 @@ public class VillageGenerator : MonoBehaviour
         var data = generatorData;
         // The attention scroll is armed once, only for non-event buildings from ID 3 up that are
         // still unbuilt. UpdateWhileLocked disarms it after it fires.
-        shouldTriggeredAttentionGrabbingScroll = !data.IsEventGenerator && data.ID >= 3 && data.Level == 0;
+        shouldTriggeredAttentionGrabbingScroll = data != null && !data.IsEventGenerator && data.ID >= 3 && data.Level == 0;
     }
 
     public void OnEnable()
@@ -124,7 +124,7 @@ public class VillageGenerator : MonoBehaviour
                 generatorName.text = generatorData.Name;
             }
         }
-        if (heroPipsGroup)
+        if (heroPipsGroup && generatorData != null)
         {
             heroPipsGroup.SetActive(generatorData.EventID > 0);
             if (heroPipsGroup.activeSelf)
@@ -151,7 +151,7 @@ public class VillageGenerator : MonoBehaviour
 
     private void OnGeneratorModeUpdated(int mode)
     {
-        rewardRoot.SetActive(mode == (int)AppConstants.GeneratorDisplayMode.NORMAL && generatorData.Level > 0);
+        rewardRoot.SetActive(mode == (int)AppConstants.GeneratorDisplayMode.NORMAL && generatorData != null && generatorData.Level > 0);
     }
 
     public void OnTapUpgrade()
@@ -262,6 +262,7 @@ public class VillageGenerator : MonoBehaviour
                     generatorArt.transform.SetParent(imageAsset.transform);
                     generatorArt.transform.Identity();
                     artAnimator = generatorArt.gameObject.GetComponentInChildren<Animator>();
+                    buildingArtAnimator = artAnimator;
                     if (artAnimator != null) { artAnimator.SetTrigger("bounce"); }
                 }
                 imageAsset.gameObject.SetActive(generatorArt != null);
