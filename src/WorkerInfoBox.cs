@@ -232,19 +232,25 @@ public class WorkerInfoBox : MonoBehaviour
         {
             bg.sprite = bgOn;
             ServiceActionData action = Managers.Action.GetActionByID(workerData.WorkerActionID);
-            // The icon comes from the first reward item of the action, so the action needs at
-            // least one reward.
-            ServiceItemData sprite = Managers.Item.GetItemData(action.rewards[0].itemID);
-            AssetManager.Instance.LoadSprite(sprite.ImageAsset.assetName, sprite.ImageAsset.assetBundleID, (Sprite s) =>
+            // The icon comes from the first reward item of the action; without rewards the
+            // action's own image is used, as on the hero's details.
+            ServiceAssetPrefabData sprite = action.rewards.Count > 0 ? Managers.Item.GetItemData(action.rewards[0].itemID).ImageAsset : action.image;
+            AssetManager.Instance.LoadSprite(sprite.assetName, sprite.assetBundleID, (Sprite s) =>
             {
                 this.actionIcon.sprite = s;
             });
             this.actionIcon.GetOrAddComponent<SpriteDropShadow>().Refresh();
-            productionInfo.Populate(workerData.CheckProductionRatePerHour().ToString("n0") + "/hr");
+            if (productionInfo != null)
+            {
+                productionInfo.Populate(workerData.CheckProductionRatePerHour().ToString("n0") + "/hr");
+            }
         }
         else
         {
-            productionInfo.Populate(string.Empty);
+            if (productionInfo != null)
+            {
+                productionInfo.Populate(string.Empty);
+            }
             bg.sprite = bgOff;
             this.actionProgress.fillAmount = 0.0f;
         }
@@ -260,7 +266,7 @@ public class WorkerInfoBox : MonoBehaviour
             return;
         }
 
-        if (workerData == null || workerData.WorkerActionID == 0)
+        if (workerData == null)
         {
             return;
         }
@@ -270,6 +276,11 @@ public class WorkerInfoBox : MonoBehaviour
         {
             currentActionID = workerData.WorkerActionID;
             SetActionInfo();
+        }
+
+        if (workerData.WorkerActionID == 0)
+        {
+            return;
         }
 
         actionProgress.fillAmount = workerData.actionProgress;
