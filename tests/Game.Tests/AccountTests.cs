@@ -1,4 +1,4 @@
-// Issue 12, account and connection: forced update and restart, lost connection, profile sync,
+// Account and connection: forced update and restart, lost connection, profile sync,
 // Google Play Games, notifications, analytics and experiments, the debug cheats.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 11: the timed event (data.json's "Reef Rush"), driven as the player's taps do. The event ends
+// The timed event (data.json's "Reef Rush"), driven as the player's taps do. The event ends
 // by moving its start on the stopped server (server-state.json "event_starts", which the server sets
 // the first time it shows the event) before the next start.
 using System;

@@ -1,4 +1,4 @@
-// Generators, forge and town buildings (issue 5): each job through the player's code on the stand-in
+// Generators, forge and town buildings: each job through the player's code on the stand-in
 // server's data, its result on the screen and in the next save; then the rules they rest on.
 using System.Linq;
 using System.Text.Json.Nodes;

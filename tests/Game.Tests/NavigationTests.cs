@@ -1,4 +1,4 @@
-// Issue 12, navigation and the menu's screens: the nav bar, the popup stack, the map buttons and
+// Navigation and the menu's screens: the nav bar, the popup stack, the map buttons and
 // their level gate, the back key; settings, stats and audio; rating the game.
 using System.Linq;
 using UnityEngine;

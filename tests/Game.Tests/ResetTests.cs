@@ -1,4 +1,4 @@
-// Issue 10: boat repair, the sail-away reset and the ascension statue, driven as the player's taps do.
+// Boat repair, the sail-away reset and the ascension statue, driven as the player's taps do.
 using System.IO;
 using System.Linq;
 using UnityEngine;

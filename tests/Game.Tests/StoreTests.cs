@@ -1,4 +1,4 @@
-// The store, real-money purchases, the ads and the offline earnings (issue 9), driven as the
+// The store, real-money purchases, the ads and the offline earnings, driven as the
 // player's taps. The store's sections list: Specials: Island Bundle (50 gems); Boosts: Energy
 // Drink (500 sand dollars), Sand Dollar Booster (20 gems); Gems: Daily Gems (free each day), Pile of
 // Gems (real money), Free Offers (offerwall). A new account holds 50 sand dollars, 20 gems, 1 refill.

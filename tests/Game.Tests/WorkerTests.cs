@@ -1,4 +1,4 @@
-// Issue 6: survivors work the village's actions (picked for a slot or auto-assigned), produce items
+// Survivors work the village's actions (picked for a slot or auto-assigned), produce items
 // that pop out as bubbles, need a tool or an unlock; the hero roster; the inventory. Then the rules
 // they rest on: production over time, slot limits, refusing what the player cannot pay.
 using System.Linq;
