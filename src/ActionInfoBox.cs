@@ -138,8 +138,8 @@ public class ActionInfoBox : MonoBehaviour
     public void OnTapUnlockAction()
     {
         // is the player buying this action?
-        if (!Managers.Action.IsLockedByUpgrade(actionData) && Managers.Item.GetNumUserItem(1) >= actionData.unlockCost) {
-            Managers.Item.RemoveUserItem(1, actionData.unlockCost);
+        if (!Managers.Action.IsLockedByUpgrade(actionData) && Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GOLD) >= actionData.unlockCost) {
+            Managers.Item.RemoveUserItem(ServiceItemData.ITEM_GOLD, actionData.unlockCost);
             actionData.LevelsGained++;
         }
     }

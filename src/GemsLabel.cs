@@ -16,23 +16,23 @@ public class GemsLabel : MonoBehaviour
 
 	private void Start()
 	{
-		oldGems = Managers.Item.GetNumUserItem(2);
-		label.text = Managers.Item.GetNumUserItem(2).ToString();
+		oldGems = Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS);
+		label.text = Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS).ToString();
 	}
 
 	private void Update()
 	{	
 		// Polled every frame. A change starts a 0.5s count tween and a punch on the icon.
-		if (oldGems != Managers.Item.GetNumUserItem(2))
+		if (oldGems != Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS))
 		{
-            iTween.ValueTo(gameObject, iTween.Hash("from", oldGems, "to", Managers.Item.GetNumUserItem(2), "time", 0.5f, "easetype", iTween.EaseType.linear, "onupdate", "ChangeCount", "onupdatetarget", gameObject));
+            iTween.ValueTo(gameObject, iTween.Hash("from", oldGems, "to", Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS), "time", 0.5f, "easetype", iTween.EaseType.linear, "onupdate", "ChangeCount", "onupdatetarget", gameObject));
 
 			if (icon != null){
 				
 				iTween.PunchScale(icon.gameObject, new Vector3(1, 1, 1), 0.5f);
 			}
 
-			oldGems = Managers.Item.GetNumUserItem(2);
+			oldGems = Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS);
 			
 			// Toggling off then on restarts the effects object's enable-driven animation.
 			effects.SetActive(false);

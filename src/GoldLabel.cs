@@ -33,7 +33,7 @@ public class GoldLabel : MonoBehaviour
 	{
 		if (isPlayerTotal)
 		{
-			prevNumber = Managers.Item.GetNumUserItem(1);
+			prevNumber = Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GOLD);
 			SetItem(1);
 			SetValue(prevNumber, string.Empty);
 		}

@@ -168,10 +168,10 @@ public class VillageGenerator : MonoBehaviour
         ServiceEventData gameEvent = Managers.Events.GetEventByID(generatorData.EventID);
         // The purchase is blocked while this building's event exists but is not tracking.
         // Buildings without an event can always buy.
-        if (Managers.Item.GetNumUserItem(1) >= totalCost
+        if (Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GOLD) >= totalCost
                 && (gameEvent == null || gameEvent.IsEventTracking))
         {
-            Managers.Item.RemoveUserItem(1, totalCost);
+            Managers.Item.RemoveUserItem(ServiceItemData.ITEM_GOLD, totalCost);
             Managers.Stats.IncrementSessionStatistic("num_taps", numToBuy);
             // This local oldRank hides the field of the same name. It is only used to choose the
             // sound.
