@@ -378,12 +378,12 @@ public class TutorialManager : GameManager
         if (tr.StoreItems != null)
             foreach (KeyValuePair<int, bool> kv in tr.StoreItems)
             {
-                var premiumCurrency = Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GOLD);
+                var softCurrency = Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GOLD);
                 var hardCurrency = Managers.Item.GetNumUserItem(ServiceItemData.ITEM_GEMS);
                 var storeItem = Managers.Store.GetStoreItem(kv.Key);
                 // The entry's bool is whether the player should afford the item: true fails when
                 // either cost is too high, false fails when both are affordable.
-                if ((storeItem.SoftCost > premiumCurrency || storeItem.Cost > hardCurrency) == kv.Value)
+                if ((storeItem.SoftCost > softCurrency || storeItem.Cost > hardCurrency) == kv.Value)
                     requirementMet = false;
             }
         return requirementMet;
