@@ -59,7 +59,7 @@ public class StoreSectionItem : MonoBehaviour {
             // shrinks, the extra items are hidden.
             if ( i >= itemList.Count ) {
                 // The template is turned on only while it is being cloned, so the clones start
-                // active and line 261 turns the template back off.
+                // active, and the template is turned back off after the loop.
                 listItemTemplate.gameObject.SetActive( true );
                 li = Instantiate( listItemTemplate.gameObject ).GetComponent<StoreListItem>();
                 li.transform.SetParent( content );
