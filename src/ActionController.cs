@@ -129,8 +129,7 @@ public class ActionController : MonoBehaviour {
             }
         }
 
-        foreach (var extrawWorker in workers) {
-            ServiceHeroData worker = extrawWorker;
+        foreach (ServiceHeroData worker in workers) {
             // workerids skips a worker listed twice, so only one model loads per hero.
             if (!workerids.Contains(worker.ID)) {
                
@@ -175,10 +174,7 @@ public class ActionController : MonoBehaviour {
         // The outer loop repeats the inner pass once per worker, but rewardsGiven is cleared after
         // the first pass, so later passes find nothing to spawn.
         for (var ii = 0; ii < workers.Count; ii++) {
-            // Each worker is copied to a local so the sprite callback keeps its own worker
-            // reference.
-            foreach (var ssworker in workers) {
-                ServiceHeroData worker = ssworker;
+            foreach (ServiceHeroData worker in workers) {
                 if (worker.rewardsGiven.Count > 0) {
                     ServiceItemData itemData = Managers.Item.GetItemData(action.rewards[0].itemID);
 

@@ -76,7 +76,7 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
   {
     // Only acquired characters have their animator toggled by visibility; for unacquired ones this
     // call leaves the animator's state as it is.
-    if ((bool) (Object) animator && isAquired)
+    if (animator && isAquired)
       animator.enabled = isVisible;
   }
 
@@ -92,7 +92,7 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
   private void Start()
   {
     // Rows outside an optimized scroll view skip registration and are never culled.
-    if ((Object) GetComponentInParent<ScrollRectOptimized>() == (Object) null)
+    if (GetComponentInParent<ScrollRectOptimized>() == null)
       return;
     GetComponentInParent<ScrollRectOptimized>().RegisterElement(this);
   }
@@ -101,9 +101,9 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
   {
     // The continuous bar is shown only above one action per second, where a per-action fill would
     // cycle too fast to read.
-    if ((bool) (Object) contProgressbar)
+    if (contProgressbar)
       contProgressbar.SetActive(_hero && (double) _hero.CheckProductionRatePerSec() > 1.0);
-    if (!(bool) (Object) taskProgress)
+    if (!taskProgress)
       return;
     // Below one action per second the fill tracks the current action's progress; at or above it
     // the bar is simply held full.
@@ -126,49 +126,47 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
     // and animator culling.
     isAquired = hero.Level > 0;
     ServiceActionData actionById = Managers.Action.GetActionByID(hero.WorkerActionID);
-    if ((bool) (Object) nameLabel)
+    if (nameLabel)
       nameLabel.text = hero.TitledName;
-    if ((bool) (Object) descLabel)
+    if (descLabel)
       descLabel.text = hero.GetFlavor();
-    if ((bool) (Object) taskRateLabel)
+    if (taskRateLabel)
     {
       if (Managers.App.IsExploreMissionVersion)
         taskRateLabel.text = string.Format("{0} Power", (object) hero.BaseDamage);
       else
         taskRateLabel.text = string.Format("{0:N0}/hr", (object) hero.CheckProductionRatePerHour());
     }
-    if ((bool) (Object) levelExpLabel)
+    if (levelExpLabel)
       levelExpLabel.text = string.Format("{0:N0}/{1:N0}", (object) hero.EP, (object) hero.EPReq);
-    if ((bool) (Object) levelLabel)
+    if (levelLabel)
       levelLabel.text = hero.Level.ToString();
-    if ((bool) (Object) levelIcon)
+    if (levelIcon)
       levelIcon.sprite = Resources.Load<Sprite>(hero.GetRarityIconName());
-    if ((bool) (Object) levelProgressGroup)
+    if (levelProgressGroup)
       levelProgressGroup.SetActive(isAquired);
-    if ((bool) (Object) levelProgress)
+    if (levelProgress)
     {
-      // If EP and EPReq are integer types this is integer division, so the fill reads 0 until EP
-      // reaches EPReq, e.g. 40/100 gives 0, not 0.4.
       levelProgress.fillAmount = hero.EP / hero.EPReq;
       levelProgress.color = hero.GetRarityColor();
     }
-    if ((bool) (Object) taskIcon && actionById != null)
+    if (taskIcon && actionById != null)
     {
       // Only the first reward is used for the icon. Without rewards the action's own image is
       // used.
-      ServiceItemData serviceItemData = actionById.rewards != null && actionById.rewards.Count > 0 ? Managers.Item.GetItemData(actionById.rewards[0].itemID) : (ServiceItemData) null;
+      ServiceItemData serviceItemData = actionById.rewards != null && actionById.rewards.Count > 0 ? Managers.Item.GetItemData(actionById.rewards[0].itemID) : null;
       if (serviceItemData != null)
-        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(serviceItemData.ImageAsset.assetName, serviceItemData.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.taskIcon.sprite = s));
+        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(serviceItemData.ImageAsset.assetName, serviceItemData.ImageAsset.assetBundleID, s => this.taskIcon.sprite = s);
       else
-        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(actionById.image.assetName, actionById.image.assetBundleID, (System.Action<Sprite>) (s => this.taskIcon.sprite = s));
+        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(actionById.image.assetName, actionById.image.assetBundleID, s => this.taskIcon.sprite = s);
     }
-    if ((bool) (Object) taskProgressGroup)
+    if (taskProgressGroup)
       taskProgressGroup.SetActive(isAquired && actionById != null);
-    if ((bool) (Object) portrait)
+    if (portrait)
     {
       // The card is created once and reused on later SetData calls, so pooled rows do not stack
       // cards.
-      if ((Object) heroCard == (Object) null)
+      if (heroCard == null)
       {
         SurvivorCard original = Resources.Load<SurvivorCard>("Prefabs/SurvivorCard");
         heroCard = Instantiate<SurvivorCard>(original);
@@ -183,7 +181,7 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
     {
       productionModifier.text = hero.Energy.ToString();
       productionModifier.color = Color.green;
-      if ((Object) productionModDesc != (Object) null)
+      if (productionModDesc != null)
       {
         // Energy missing is shown as minutes, one per point: 3 missing gives "Refilled in\n3
         // minutes", 1 gives "minute", full gives an empty text.
@@ -209,7 +207,7 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
         productionModifier.text = string.Format("{1}{0:P0}", (object) ((double) hero.ProdMultiplier - 1.0), (object) ((double) hero.ProdMultiplier >= 1.0 ? (object) "+" : (object) string.Empty));
         productionModifier.color = (double) hero.ProdMultiplier <= 1.0 ? ((double) hero.ProdMultiplier >= 1.0 ? Color.white : Color.red) : Color.green;
       }
-      if ((Object) productionModDesc != (Object) null)
+      if (productionModDesc != null)
         productionModDesc.text = string.Empty;
     }
     // Explore-mission builds show only the super skill; otherwise one row per skill.
@@ -235,8 +233,8 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
         // The production icon shows the current location's currency; the callback assigns it when
         // the sprite finishes loading.
         ServiceItemData itemData = Managers.Item.GetItemData(DorvaDex.SynapseBehaviourSingleton<WorldMapController>.Instance.CurrentLocationData.currencyItemID);
-        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(itemData.ImageAsset.assetName, itemData.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.productionModifierIcon.sprite = s));
-        if ((Object) generatorName != (Object) null)
+        DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(itemData.ImageAsset.assetName, itemData.ImageAsset.assetBundleID, s => this.productionModifierIcon.sprite = s);
+        if (generatorName != null)
         {
           // Name and icon are shown only when the hero has a generator in this event, and are read
           // only while active, so a null generator is never dereferenced.
@@ -244,11 +242,11 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
           if (generatorName.gameObject.activeSelf)
             generatorName.text = assignedGenerator.Name;
         }
-        if ((Object) generatorIcon != (Object) null)
+        if (generatorIcon != null)
         {
           generatorIcon.gameObject.SetActive(assignedGenerator != null);
           if (generatorIcon.gameObject.activeSelf)
-            DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(assignedGenerator.ImageAsset.assetName, assignedGenerator.ImageAsset.assetBundleID, (System.Action<Sprite>) (s => this.generatorIcon.sprite = s));
+            DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(assignedGenerator.ImageAsset.assetName, assignedGenerator.ImageAsset.assetBundleID, s => this.generatorIcon.sprite = s);
         }
       }
     }
@@ -259,7 +257,7 @@ public class HeroDetails : MonoBehaviour, IOptimizedScrollingElement
       taskProgressGroup.SetActive(true);
       generatorName.gameObject.SetActive(false);
       generatorIcon.gameObject.SetActive(false);
-      DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite("lightning_icon", 3000, (System.Action<Sprite>) (s => this.productionModifierIcon.sprite = s));
+      DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite("lightning_icon", 3000, s => this.productionModifierIcon.sprite = s);
     }
   }
 

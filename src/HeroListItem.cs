@@ -46,7 +46,7 @@ public class HeroListItem : MonoBehaviour
     this.titleLabel.text = hero.Name;
     this.unitSprite.gameObject.SetActive(false);
     this.workerPortrait.Populate(hero);
-    this.heroLevelProgress.SetValue((double) hero.EP, (double) hero.EPReq, false);
+    this.heroLevelProgress.SetValue(hero.EP, hero.EPReq, false);
     this.heroLevelProgress.gameObject.SetActive(hero.Level > 0);
     this.heroLevel.text = "Level " + (object) hero.Level;
     this.shadow.gameObject.SetActive(hero.Level <= 0);
@@ -63,7 +63,7 @@ public class HeroListItem : MonoBehaviour
     else if (hero.Level > 0)
     {
       this.actionIcon.gameObject.SetActive(true);
-      DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite("hero_blank_button", 3000, (System.Action<Sprite>) (s => this.actionIcon.sprite = s));
+      DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite("hero_blank_button", 3000, s => this.actionIcon.sprite = s);
     }
     else
       this.actionIcon.gameObject.SetActive(false);

@@ -17,7 +17,7 @@ public class HeroRaritySection : MonoBehaviour
 
   public void SetData(int rarity, List<ServiceHeroData> heroes)
   {
-    if ((bool) (Object) nameLabel)
+    if (nameLabel)
       nameLabel.text = ServiceHeroData.GetRarityString(rarity);
     this.CreateList(heroes);
   }
