@@ -122,13 +122,11 @@ public class EventOverviewPopup : GenericPopup {
 				DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadAsset<GameObject>(data.chestImageAssets.assetName, data.chestImageAssets.assetBundleID, g => {
 					if (g != null)
 					{
-						GameObject bj = chest.gameObject; 
 						if (chestInstance != null)
 							Destroy(chestInstance);
-						bj = Instantiate<GameObject>(g);
-						chestInstance = bj;
-						bj.transform.SetParent (chest.transform);
-						bj.transform.Identity ();
+						chestInstance = Instantiate<GameObject>(g);
+						chestInstance.transform.SetParent (chest.transform);
+						chestInstance.transform.Identity ();
 						chest.gameObject.SetActive (true);
 					}
 				});
