@@ -202,7 +202,7 @@ public class ActionManager : GameManager {
 		}
 		ServiceGeneratorUpgradeData gu = Managers.GeneratorUpgrade.GetGeneratorUpgrade(action.requiredUpgradeID);
 		// A missing upgrade record counts as locked, same as level 0.
-		return gu == null || gu.Level == 0 ? true : false;
+		return gu == null || gu.Level == 0;
 	}
 
 	void Update() {
