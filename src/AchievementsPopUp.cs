@@ -61,7 +61,7 @@ public class AchievementsPopup : GenericPopup
 		List<ServiceAchievementData> shownAchievements = Managers.Achievement.GetAllAchievements();
         // Sorts by ascending GetSortOrder. List.Sort is unstable, so equal orders may swap between
         // rebuilds.
-        shownAchievements.Sort((System.Comparison < ServiceAchievementData > )((a, b) => a.GetSortOrder().CompareTo(b.GetSortOrder())));
+        shownAchievements.Sort((a, b) => a.GetSortOrder().CompareTo(b.GetSortOrder()));
         foreach (ServiceAchievementData data in shownAchievements)
 		{
 			AchievementListItem newItem = Instantiate(itemTemplate);

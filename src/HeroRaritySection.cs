@@ -27,7 +27,7 @@ public class HeroRaritySection : MonoBehaviour
     // The template is enabled while cloning so copies start active, then hidden again at the end.
     sectionItemTemplate.gameObject.SetActive(true);
     // Acquired heroes (Level > 0) sort first, then by name. The caller's list is sorted in place.
-    heroes.Sort((System.Comparison<ServiceHeroData>) ((x, y) =>
+    heroes.Sort((x, y) =>
     {
       int num = 0;
       if (x.Level > 0)
@@ -37,7 +37,7 @@ public class HeroRaritySection : MonoBehaviour
       if (num != 0)
         return num;
       return x.Name.CompareTo(y.Name);
-    }));
+    });
     int index = 0;
     foreach (ServiceHeroData serviceHeroData in heroes)
     {
