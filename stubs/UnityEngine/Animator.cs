@@ -45,7 +45,6 @@ namespace UnityEngine
         public List<StateEvent> events = new List<StateEvent>();
 
         public float speed { get; set; } = 1f;
-        public float time { get; set; }
 
         public static int StringToHash(string name)
         {
