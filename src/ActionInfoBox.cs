@@ -54,10 +54,7 @@ public class ActionInfoBox : MonoBehaviour
             }
         }
 
-        foreach (GameObject oldIcon in rewardIcons) {
-            Destroy(oldIcon);
-        }
-        rewardIcons.Clear();
+        ClearRewardIcons();
         foreach (ServiceActionReward reward in action.rewards) {
             ServiceItemData item = Managers.Item.GetItemData(reward.itemID);
             DorvaDex.SynapseBehaviourSingleton<AssetManager>.Instance.LoadSprite(item.ImageAsset.assetName, 3000, s =>
@@ -129,6 +126,10 @@ public class ActionInfoBox : MonoBehaviour
     }
 
     private void OnDestroy() {
+        ClearRewardIcons();
+    }
+
+    private void ClearRewardIcons() {
         foreach (GameObject oldIcon in rewardIcons) {
             Destroy(oldIcon);
         }
