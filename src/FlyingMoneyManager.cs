@@ -17,7 +17,6 @@ public class FlyingMoneyManager : MonoBehaviour
 
 
     [SerializeField]
-	[ContextMenu("sendMoney")]
     private float timer;
 
     [SerializeField]
@@ -47,6 +46,7 @@ public class FlyingMoneyManager : MonoBehaviour
 		}
     }
 
+    [ContextMenu("sendMoney")]
     public void sendMoney()
     {
 

@@ -43,7 +43,7 @@ namespace UnityEngine
     {
     }
 
-    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Field, AllowMultiple = true)]
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class ContextMenu : Attribute
     {
         public readonly string menuItem;
