@@ -47,14 +47,14 @@ public class FeatureLock : MonoBehaviour
     void OnDestroy()
     {
         Managers.Tutorial.RemoveFeatureLock(this);
+
+        Messenger.RemoveListener("MISSION_DATA_UPDATED", Refresh);
+        Messenger.RemoveListener("ASCENSION_UPDATED", Refresh);
     }
 
     void OnEnable()
     {
         Refresh();
-
-        Messenger.RemoveListener("MISSION_DATA_UPDATED", Refresh);
-        Messenger.RemoveListener("ASCENSION_UPDATED", Refresh);
     }
 
     public void Refresh()
