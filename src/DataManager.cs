@@ -28,6 +28,7 @@ public class DataManager : AbstractManager
 	private string missionFile;
 	private string cardsFile;
 	private int _itemsLoaded = 0;
+	private int _itemsToLoad = 0;
 	private bool _isLoading = false;
 
 	private HashSet<APIResponseListener> listeners = new HashSet<APIResponseListener>();
@@ -145,6 +146,7 @@ public class DataManager : AbstractManager
 		if(_isLoading) return;
 		_isLoading = true;
 		_itemsLoaded = 0;
+		_itemsToLoad = (dataFiles == null ? 0 : dataFiles.Length) + (extraDataFiles == null ? 0 : extraDataFiles.Count);
 
 		// Overrides only replace an existing entry with this key and never add one.
 		if(!string.IsNullOrEmpty(tutorialFile)){
@@ -227,14 +229,12 @@ public class DataManager : AbstractManager
 	}
 	
 	/// <summary>
-	/// Arrivals are counted, not tracked per key. The target is re-read on every call, so it
-	/// includes extra files added since Refresh.
+	/// Arrivals are counted, not tracked per key, against the files that Refresh started.
 	/// </summary>
 	private void OnLoaded()
 	{
 		_itemsLoaded++;
-		int extraCount = extraDataFiles == null ? 0 : extraDataFiles.Count;
-		if(_itemsLoaded >= dataFiles.Length + extraCount)
+		if(_itemsLoaded >= _itemsToLoad)
 		{
 			OnComplete();
 		}
@@ -292,6 +292,7 @@ public class DataManager : AbstractManager
 		List<string> path = ParsePath(fieldPath, ref i);
 		for(int j=0; j<path.Count; j++){
 			if(!curJson.TryGetField(path[j], out curJson)){
+				return new JSONObject(JSONObject.Type.NULL);
 			}
 		}
 		return curJson;

@@ -40,6 +40,17 @@ public class DataTests
 	}
 
 	[Fact]
+	public void AMissingDataPathReadsAsNothing()
+	{
+		DataManager data = new UnityEngine.GameObject("Data").AddComponent<DataManager>();
+
+		// A path through a field the replies never held reads as an empty value.
+		JSONObject missing = data.GetJSONData("user\\level");
+		Assert.False(missing);
+		Assert.Equal(0, missing.IntValue);
+	}
+
+	[Fact]
 	public void ServiceDataTakesDefaultsOfMissingFields()
 	{
 		JSONObject json = new JSONObject("{\"id\":\"12\",\"energy\":3,\"node\":[{\"prefab\":\"rock\",\"health\":5},{\"item_id\":2}]}");
